@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class SmokeSource : MonoBehaviour {
+	[HideInInspector] public GameObject smoke;
+	
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class HubDeveloperHelper : MonoBehaviour
+{
+    public HubUI hubUI;
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class MissileLaunchSettings {
+	public MissileLauncher Launcher;
+	public ShipInfo TargetShip;
+	public int BattlefieldWidgetId;
+
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class Obstacle : EventReceiverBehaviour
+{
+	public int size;
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class WayPointInfo 
+{
+	public GameObject waypointMarker;
+	public bool visited;
+	public WayPointInfo()
+	{
+		visited = false;
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[System.Serializable]
+public class HubTiers
+{
+    public int Tier;
+    public int[] Hubs;
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class CreditLine
+{
+    public int textId;
+    public string creditee;
+}

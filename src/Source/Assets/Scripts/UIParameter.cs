@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class UIParameter : MonoBehaviour {
+
+    public int value;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+[System.Serializable]
+public class ShipWeaponPrototypeInfo
+{
+	public string name;
+	public WeaponType weaponType;
+	public GameObject prefab;
+}
