@@ -1,0 +1,115 @@
+// Stand-in for Unity's immediate-mode GUI (GUI, GUIStyle, GUIContent, GUISkin) and textures.
+// Nothing is drawn: each frame's draw calls are recorded as text, and GUI.Button returns true for the
+// caption that the host pressed.
+using System.Collections.Generic;
+
+namespace UnityEngine {
+
+	public static class GUI {
+		static List<string> frame = new List<string>();
+		static string pressed;
+		public static IList<string> LastFrame { get; private set; } = new List<string>();
+
+		public static Color color = Color.white;
+		public static Color backgroundColor = Color.white;
+		public static Color contentColor = Color.white;
+		public static bool enabled = true;
+		public static int depth;
+		public static string tooltip = "";
+		public static GUISkin skin = new GUISkin();
+		public static Matrix4x4 matrix = Matrix4x4.identity;
+
+		// the host presses a button by its caption; it answers true in the next OnGUI pass
+		public static void Press(string caption) { pressed = caption; }
+		internal static void BeginFrame() { frame = new List<string>(); enabled = true; color = Color.white; }
+		internal static void EndFrame() { LastFrame = frame; }
+		internal static void Reset() { pressed = null; LastFrame = new List<string>(); }
+
+		static string Text(GUIContent c) { return c == null ? "" : (c.text ?? "") + (c.image != null ? "[" + c.image.name + "]" : ""); }
+
+		public static void Label(Rect position, string text) { Label(position, new GUIContent(text), skin.label); }
+		public static void Label(Rect position, string text, GUIStyle style) { Label(position, new GUIContent(text), style); }
+		public static void Label(Rect position, Texture image) { Label(position, new GUIContent(image), skin.label); }
+		public static void Label(Rect position, GUIContent content) { Label(position, content, skin.label); }
+		public static void Label(Rect position, GUIContent content, GUIStyle style) {
+			if (content.text != "" || content.image != null) frame.Add("label: " + Text(content));
+		}
+		public static void Box(Rect position, string text) { Box(position, new GUIContent(text), skin.box); }
+		public static void Box(Rect position, string text, GUIStyle style) { Box(position, new GUIContent(text), style); }
+		public static void Box(Rect position, GUIContent content, GUIStyle style) {
+			if (content.text != "" || content.image != null) frame.Add("box: " + Text(content));
+		}
+
+		public static bool Button(Rect position, string text) { return Button(position, new GUIContent(text), skin.button); }
+		public static bool Button(Rect position, string text, GUIStyle style) { return Button(position, new GUIContent(text), style); }
+		public static bool Button(Rect position, Texture image) { return Button(position, new GUIContent(image), skin.button); }
+		public static bool Button(Rect position, Texture image, GUIStyle style) { return Button(position, new GUIContent(image), style); }
+		public static bool Button(Rect position, GUIContent content) { return Button(position, content, skin.button); }
+		public static bool Button(Rect position, GUIContent content, GUIStyle style) {
+			string caption = Text(content);
+			frame.Add("button: " + caption + (enabled ? "" : " (disabled)"));
+			if (!enabled || pressed == null || pressed != caption) return false;
+			pressed = null;
+			return true;
+		}
+
+		public static void DrawTexture(Rect position, Texture image) { DrawTexture(position, image, ScaleMode.StretchToFill, true); }
+		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode) { DrawTexture(position, image, scaleMode, true); }
+		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend) {
+			if (image != null && color.a > 0) frame.Add("texture: " + image.name);
+		}
+	}
+
+	public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
+	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+
+	public class GUIContent {
+		public string text = "";
+		public Texture image;
+		public string tooltip = "";
+		public GUIContent() { }
+		public GUIContent(string text) { this.text = text ?? ""; }
+		public GUIContent(Texture image) { this.image = image; }
+		public GUIContent(string text, Texture image) { this.text = text ?? ""; this.image = image; }
+		public GUIContent(string text, string tooltip) { this.text = text ?? ""; this.tooltip = tooltip; }
+	}
+
+	public class GUIStyleState {
+		public Texture2D background;
+		public Color textColor = Color.black;
+	}
+
+	public class GUIStyle {
+		public string name = "";
+		public GUIStyleState normal = new GUIStyleState();
+		public int fontSize;
+		public TextAnchor alignment;
+		public bool wordWrap;
+		public GUIStyle() { }
+		public GUIStyle(GUIStyle other) {
+			name = other.name; fontSize = other.fontSize; alignment = other.alignment; wordWrap = other.wordWrap;
+			normal = new GUIStyleState { background = other.normal.background, textColor = other.normal.textColor };
+		}
+	}
+
+	public class GUISkin : Object {
+		public GUIStyle label = new GUIStyle { name = "label" };
+		public GUIStyle button = new GUIStyle { name = "button" };
+		public GUIStyle box = new GUIStyle { name = "box" };
+		readonly Dictionary<string, GUIStyle> custom = new Dictionary<string, GUIStyle>();
+		public GUIStyle GetStyle(string styleName) {
+			if (!custom.TryGetValue(styleName, out GUIStyle s)) custom[styleName] = s = new GUIStyle { name = styleName };
+			return s;
+		}
+	}
+
+	public class Texture : Object {
+		public virtual int width { get; set; }
+		public virtual int height { get; set; }
+	}
+
+	// missing art: a blank texture of the given size
+	public class Texture2D : Texture {
+		public Texture2D(int width, int height) { this.width = width; this.height = height; }
+	}
+}

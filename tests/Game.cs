@@ -1,0 +1,30 @@
+// Test helper: a fresh player with the host's scenes and an empty persistent-data folder.
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public abstract class Game : IDisposable {
+	protected readonly string DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+
+	protected Game() {
+		Directory.CreateDirectory(DataPath);
+		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", DataPath);
+		Directory.SetCurrentDirectory(AppContext.BaseDirectory);
+		Engine.Reset();
+		Scenes.Register();
+	}
+
+	// runs frames until the condition holds, failing after the given seconds
+	protected static void RunUntil(Func<bool> condition, float seconds = 10) {
+		for (int i = 0; i < seconds / Engine.FrameTime && !condition(); i++) Engine.Frame();
+		Assert.True(condition(), "condition not reached in " + seconds + " s");
+	}
+
+	public void Dispose() {
+		Engine.Reset();
+		Directory.Delete(DataPath, true);
+	}
+}
