@@ -3,10 +3,16 @@
 using UnityEngine;
 using UnityEngine.Audio;
 
-public static class Scenes {
+public static partial class Scenes {
 	public static void Register() {
 		Engine.RegisterScene("startup", StartUpScene);
-		Engine.RegisterScene("main_menu", () => { });
+		Engine.RegisterScene("main_menu", MainMenuScene);
+		Engine.RegisterScene("data_archives", DataArchivesScene);
+		Engine.RegisterScene("story", StoryScene);
+		Engine.RegisterScene("timeline", TimelineScene);
+		Engine.RegisterScene("ships_info", ShipsInfoScene);
+		Engine.RegisterScene("nautilid_intel", NautilidIntelScene);
+		Engine.RegisterScene("help", HelpScene);
 	}
 
 	static T Make<T>(string name, Transform parent = null) where T : Component {
@@ -17,6 +23,17 @@ public static class Scenes {
 
 	static Texture2D Placeholder(string name, int width = 256, int height = 128) {
 		return new Texture2D(width, height) { name = name };
+	}
+
+	static EventDelegate Call(MonoBehaviour target, string method) {
+		return new EventDelegate(target, method);
+	}
+
+	// an NGUI button that calls a method of the target
+	static UIButton Button(string name, Transform parent, MonoBehaviour target, string method) {
+		UIButton button = Make<UIButton>(name, parent);
+		button.onClick.Add(Call(target, method));
+		return button;
 	}
 
 	static void StartUpScene() {
@@ -30,9 +47,8 @@ public static class Scenes {
 		GameObject dialog = new GameObject("SerialEntryDialog");
 		startUp.serialEntryDialog = dialog;
 		startUp.serialField = Make<UIInput>("SerialField", dialog.transform);
-		startUp.proceedButton = Make<UIButton>("ProceedButton", dialog.transform);
-		startUp.proceedButton.onClick.Add(new EventDelegate(startUp, "OnEnterSerial"));
-		Make<UIButton>("CancelButton", dialog.transform).onClick.Add(new EventDelegate(startUp, "OnCancelSerial"));
+		startUp.proceedButton = Button("ProceedButton", dialog.transform, startUp, "OnEnterSerial");
+		Button("CancelButton", dialog.transform, startUp, "OnCancelSerial");
 		startUp.serialOKLabel = Make<UILabel>("SerialOKLabel", dialog.transform);
 	}
 }

@@ -26,9 +26,9 @@ public class StartUpTests : Game {
 	public void TheFirstRunEventIsSentOnce() {
 		Engine.LoadScene("startup");
 		RunUntil(() => Engine.LoadedScene == "main_menu");
-		int events = GA.Events.Count;
+		int events = GA.API.Events.Count;
 		Engine.LoadScene("startup");
 		RunUntil(() => Engine.LoadedScene == "main_menu");
-		Assert.Equal(events, GA.Events.Count);
+		Assert.Equal(events, GA.API.Events.Count);
 	}
 }

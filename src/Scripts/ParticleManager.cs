@@ -127,4 +127,14 @@ public class ParticleManager : EventReceiverBehaviour, IBattleCommandExecutor
 			p.Particles.Pause();
 		}
 	}
+
+	public void Add(ParticleSystem particleSystem, int lifetimeInTicks)
+	{
+		Add(particleSystem, lifetimeInTicks, false);
+	}
+
+	public void Stop(ParticleSystem particleSystem)
+	{
+		Stop(particleSystem, 0);
+	}
 }

@@ -1,4 +1,3 @@
-using NodeCanvas.Tasks.Actions;
 using UnityEngine;
 
 [FullSerializer.fsObject(MemberSerialization = FullSerializer.fsMemberSerialization.OptIn)]

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System;
+using CalriVik.SerializableEntities;
 
 public class SkirmishUI : MonoBehaviour {
 
@@ -927,7 +928,7 @@ public class SkirmishUI : MonoBehaviour {
 		}
 		//also check overlap with spawning circle for player
 		for(int i=0; i<positionedEnemies.Count; i++){
-			if(Vector3.Distance(playerFleetCentre, positionedEnemies[i].transform.position) < startingPadRadius){
+			if(Vector3.Distance(this.playerFleetCentre, positionedEnemies[i].transform.position) < startingPadRadius){
 				overlaps[i] = true;
 				goodPosition = false;
 			}

@@ -1,5 +1,4 @@
 using System;
-using NodeCanvas.Tasks.Actions;
 using UnityEngine;
 
 public class WeaponController : EventReceiverBehaviour

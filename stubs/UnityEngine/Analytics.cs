@@ -10,6 +10,8 @@ namespace UnityEngine.Cloud.Analytics {
 	public static class UnityAnalytics {
 		public static readonly List<KeyValuePair<string, IDictionary<string, object>>> Events = new List<KeyValuePair<string, IDictionary<string, object>>>();
 
+		public static AnalyticsResult StartSDK(string appId) { Debug.Log("Analytics started " + appId); return AnalyticsResult.Ok; }
+
 		public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData) {
 			Events.Add(new KeyValuePair<string, IDictionary<string, object>>(customEventName, eventData));
 			Debug.Log("Analytics event " + customEventName + " {" + string.Join(", ", eventData.Select(p => p.Key + "=" + p.Value)) + "}");

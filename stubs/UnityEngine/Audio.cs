@@ -13,4 +13,7 @@ namespace UnityEngine.Audio {
 		}
 		public bool GetFloat(string name, out float value) { return parameters.TryGetValue(name, out value); }
 	}
+
+	// an output of a mixer that an AudioSource routes to
+	public class AudioMixerGroup : Object { }
 }

@@ -39,7 +39,7 @@ namespace UnityEngine {
 			foreach (GameObject go in objects.ToArray()) { go.keep = false; if (go.transform.parent == null) DestroyNow(go); }
 			objects.Clear(); coroutines.Clear(); toDestroy.Clear();
 			pendingScene = null; LoadedScene = null; QuitRequested = false; fixedTime = 0;
-			Time.Reset(); Input.Reset(); GUI.Reset();
+			Time.Reset(); Input.Reset(); GUI.Reset(); Physics.Reset();
 		}
 
 		internal static void RequestLoad(string name) {
@@ -75,6 +75,7 @@ namespace UnityEngine {
 			while (fixedTime >= Time.fixedDeltaTime && Time.fixedDeltaTime > 0) {
 				fixedTime -= Time.fixedDeltaTime;
 				foreach (MonoBehaviour b in Live()) if (b.started) Send(b, "FixedUpdate");
+				Physics.Simulate();
 				Resume(Coroutine.Wait.Fixed);
 			}
 			foreach (MonoBehaviour b in Live()) if (!b.started && Live(b)) { b.started = true; Send(b, "Start"); }
@@ -257,7 +258,8 @@ namespace UnityEngine {
 				return list;
 			}
 			if (type.IsClass && type != typeof(string) && type.IsDefined(typeof(SerializableAttribute), false)) {
-				object c = Activator.CreateInstance(type, true);
+				object c = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+					? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
 				CopyFields(v, c, map, depth + 1);
 				return c;
 			}
@@ -266,10 +268,13 @@ namespace UnityEngine {
 	}
 
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public sealed class RequireComponent : Attribute {
-		public RequireComponent(Type type) { }
-		public RequireComponent(Type type, Type type2) { }
+	// AddComponent adds the required components first, when the object lacks them
+	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public sealed class RequireComponent : Attribute {
+		internal readonly Type[] types;
+		public RequireComponent(Type type) { types = new[] { type }; }
+		public RequireComponent(Type type, Type type2) { types = new[] { type, type2 }; }
 	}
+	[AttributeUsage(AttributeTargets.Method)] public sealed class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
 	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
 	[AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menu) { } }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }

@@ -16,7 +16,10 @@ namespace UnityEngine {
 		public static bool enabled = true;
 		public static int depth;
 		public static string tooltip = "";
-		public static GUISkin skin = new GUISkin();
+		static readonly GUISkin defaultSkin = new GUISkin();
+		static GUISkin currentSkin = defaultSkin;
+		// null means the default skin, as Unity
+		public static GUISkin skin { get { return currentSkin; } set { currentSkin = value ?? defaultSkin; } }
 		public static Matrix4x4 matrix = Matrix4x4.identity;
 
 		// the host presses a button by its caption; it answers true in the next OnGUI pass
@@ -58,6 +61,31 @@ namespace UnityEngine {
 		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend) {
 			if (image != null && color.a > 0) frame.Add("texture: " + image.name);
 		}
+		public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords) { DrawTexture(position, image); }
+
+		// a toggle flips when the host presses its caption
+		public static bool Toggle(Rect position, bool value, string text) {
+			frame.Add("toggle: " + text + (value ? " [x]" : " [ ]") + (enabled ? "" : " (disabled)"));
+			if (!enabled || pressed == null || pressed != text) return value;
+			pressed = null;
+			return !value;
+		}
+		public static string TextField(Rect position, string text) {
+			frame.Add("textfield: " + text);
+			return text;
+		}
+		public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue) { return Slider(value, leftValue, rightValue); }
+		public static float VerticalSlider(Rect position, float value, float topValue, float bottomValue) { return Slider(value, topValue, bottomValue); }
+		public static float VerticalSlider(Rect position, float value, float topValue, float bottomValue, GUIStyle slider, GUIStyle thumb) { return Slider(value, topValue, bottomValue); }
+		static float Slider(float value, float a, float b) { return Mathf.Clamp(value, Mathf.Min(a, b), Mathf.Max(a, b)); }
+
+		// the window's contents are drawn (and recorded) at once, after its title
+		public delegate void WindowFunction(int id);
+		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text) {
+			frame.Add("window: " + text);
+			func?.Invoke(id);
+			return clientRect;
+		}
 	}
 
 	public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
@@ -82,13 +110,38 @@ namespace UnityEngine {
 	public class GUIStyle {
 		public string name = "";
 		public GUIStyleState normal = new GUIStyleState();
+		public GUIStyleState hover = new GUIStyleState();
+		public GUIStyleState active = new GUIStyleState();
+		public Vector2 contentOffset;
 		public int fontSize;
 		public TextAnchor alignment;
 		public bool wordWrap;
 		public GUIStyle() { }
 		public GUIStyle(GUIStyle other) {
 			name = other.name; fontSize = other.fontSize; alignment = other.alignment; wordWrap = other.wordWrap;
-			normal = new GUIStyleState { background = other.normal.background, textColor = other.normal.textColor };
+			normal = Copy(other.normal); hover = Copy(other.hover); active = Copy(other.active);
+			contentOffset = other.contentOffset;
+		}
+		static GUIStyleState Copy(GUIStyleState s) { return new GUIStyleState { background = s.background, textColor = s.textColor }; }
+
+		// a style named in a string is the current skin's style of that name
+		public static implicit operator GUIStyle(string str) { return GUI.skin.GetStyle(str); }
+
+		// text metrics of a plain font: characters 0.6 of the font size wide, lines 1.25 high (default size 13)
+		float Size { get { return fontSize > 0 ? fontSize : 13; } }
+		public Vector2 CalcSize(GUIContent content) {
+			string[] lines = (content?.text ?? "").Split('\n');
+			float w = 0;
+			foreach (string l in lines) w = Mathf.Max(w, l.Length * Size * 0.6f);
+			Vector2 size = new Vector2(w, lines.Length * Size * 1.25f);
+			if (content?.image != null) size = new Vector2(size.x + content.image.width, Mathf.Max(size.y, content.image.height));
+			return size;
+		}
+		public float CalcHeight(GUIContent content, float width) {
+			if (!wordWrap) return CalcSize(content).y;
+			int perLine = Mathf.Max(1, (int)(width / (Size * 0.6f))), n = 0;
+			foreach (string l in (content?.text ?? "").Split('\n')) n += Mathf.Max(1, (l.Length + perLine - 1) / perLine);
+			return n * Size * 1.25f;
 		}
 	}
 

@@ -38,6 +38,7 @@ namespace UnityEngine {
 			if (delay > 0) Engine.DestroyLater(obj, Time.time + delay);
 			else Engine.DestroyLater(obj, 0);
 		}
+		public static void DestroyObject(Object obj, float delay = 0) { Destroy(obj, delay); }
 		public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) Engine.DestroyNow(obj); }
 		public static void DontDestroyOnLoad(Object obj) {
 			GameObject go = obj as GameObject ?? (obj as Component)?.gameObject;
@@ -46,6 +47,12 @@ namespace UnityEngine {
 
 		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
 		public static Object Instantiate(Object original) {
+			if (!(original is GameObject) && !(original is Component)) {
+				// an asset (material, mesh, ...): a copy of its own
+				Object asset = original is Material m ? new Material(m) : (Object)original.MemberwiseClone();
+				asset.name = original.name + "(Clone)";
+				return asset;
+			}
 			GameObject go = original as GameObject ?? ((Component)original).gameObject;
 			GameObject copy = Engine.Clone(go);
 			if (original is GameObject) return copy;
@@ -111,6 +118,8 @@ namespace UnityEngine {
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type type) {
+			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
+				foreach (Type t in r.types) if (t != null && GetComponent(t) == null) AddComponent(t);
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.gameObject = this;
 			components.Add(c);
@@ -186,6 +195,12 @@ namespace UnityEngine {
 		public static GameObject[] FindGameObjectsWithTag(string tag) {
 			return Engine.objects.Where(go => !go.destroyed && go.activeInHierarchy && go.tag == tag).ToArray();
 		}
+	}
+
+	// what Unity throws when a destroyed object is used
+	public class MissingReferenceException : Exception {
+		public MissingReferenceException() { }
+		public MissingReferenceException(string message) : base(message) { }
 	}
 
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }

@@ -77,6 +77,30 @@ namespace UnityEngine {
 		public static int width { get { return 1280; } }
 		public static int height { get { return 720; } }
 		public static bool lockCursor { get; set; }
+		public static bool fullScreen { get; set; } = true;
+
+		// the window keeps its fixed size; a chosen resolution is remembered in PlayerPrefs, as Unity does (and printed)
+		public static Resolution[] resolutions {
+			get { return new[] { new Resolution { width = 1280, height = 720 }, new Resolution { width = 1600, height = 900 }, new Resolution { width = 1920, height = 1080 } }; }
+		}
+		public static Resolution currentResolution {
+			get { return new Resolution { width = PlayerPrefs.GetInt(WIDTH_KEY, 1280), height = PlayerPrefs.GetInt(HEIGHT_KEY, 720) }; }
+		}
+		const string WIDTH_KEY = "Screenmanager Resolution Width", HEIGHT_KEY = "Screenmanager Resolution Height";
+		public static void SetResolution(int width, int height, bool fullscreen) {
+			PlayerPrefs.SetInt(WIDTH_KEY, width);
+			PlayerPrefs.SetInt(HEIGHT_KEY, height);
+			fullScreen = fullscreen;
+			Console.WriteLine("Screen.SetResolution " + width + "x" + height + (fullscreen ? " fullscreen" : ""));
+		}
+	}
+
+	public struct Resolution {
+		public int width, height;
+	}
+
+	public static class Cursor {
+		public static bool visible { get; set; } = true;
 	}
 
 	public enum LogType { Error, Assert, Warning, Log, Exception }
@@ -90,6 +114,7 @@ namespace UnityEngine {
 		public static void LogWarning(object message) { Write(LogType.Warning, message); }
 		public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
 		public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
+		public static void LogWarningFormat(Object context, string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
 		public static void LogError(object message) { Write(LogType.Error, message); }
 		public static void LogError(object message, Object context) { Write(LogType.Error, message); }
 		public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
@@ -133,6 +158,51 @@ namespace UnityEngine {
 			}
 		}
 		public static string dataPath { get { return AppContext.BaseDirectory; } }
+
+		// the report server is on this machine: the network counts as reachable
+		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
+		// no browser: the URL is printed
+		public static void OpenURL(string url) { Console.WriteLine("Application.OpenURL " + url); }
+		// nothing is rendered: the file is a blank (black) PNG of the screen's size
+		public static void CaptureScreenshot(string filename) { File.WriteAllBytes(filename, Png.Blank(Screen.width, Screen.height)); }
+	}
+
+	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+
+	// a minimal PNG writer: 8-bit RGB, one zlib stream
+	static class Png {
+		public static byte[] Blank(int width, int height) {
+			byte[] raw = new byte[(width * 3 + 1) * height];   // each row: filter byte 0, then black pixels
+			MemoryStream z = new MemoryStream();
+			using (var zs = new System.IO.Compression.ZLibStream(z, System.IO.Compression.CompressionLevel.Optimal, true)) zs.Write(raw, 0, raw.Length);
+			MemoryStream png = new MemoryStream();
+			png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8);
+			byte[] header = new byte[13];
+			BigEndian(header, 0, (uint)width); BigEndian(header, 4, (uint)height);
+			header[8] = 8; header[9] = 2;   // bit depth 8, colour type RGB
+			Chunk(png, "IHDR", header);
+			Chunk(png, "IDAT", z.ToArray());
+			Chunk(png, "IEND", new byte[0]);
+			return png.ToArray();
+		}
+		static void Chunk(Stream s, string type, byte[] data) {
+			byte[] b = new byte[4];
+			BigEndian(b, 0, (uint)data.Length); s.Write(b, 0, 4);
+			byte[] td = new byte[4 + data.Length];
+			for (int i = 0; i < 4; i++) td[i] = (byte)type[i];
+			Array.Copy(data, 0, td, 4, data.Length);
+			s.Write(td, 0, td.Length);
+			BigEndian(b, 0, Crc(td)); s.Write(b, 0, 4);
+		}
+		static void BigEndian(byte[] b, int at, uint v) { b[at] = (byte)(v >> 24); b[at + 1] = (byte)(v >> 16); b[at + 2] = (byte)(v >> 8); b[at + 3] = (byte)v; }
+		static uint Crc(byte[] data) {
+			uint c = 0xFFFFFFFF;
+			foreach (byte x in data) {
+				c ^= x;
+				for (int k = 0; k < 8; k++) c = (c & 1) != 0 ? 0xEDB88320 ^ (c >> 1) : c >> 1;
+			}
+			return c ^ 0xFFFFFFFF;
+		}
 	}
 
 	// kept in playerprefs.json under persistentDataPath
@@ -168,6 +238,7 @@ namespace UnityEngine {
 		static readonly Dictionary<string, Object> registered = new Dictionary<string, Object>();
 		public static void Register(string path, Object asset) { registered[path] = asset; }
 
+		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true }; }
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
 		public static Object Load(string path, Type type) {

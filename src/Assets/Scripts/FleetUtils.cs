@@ -23,7 +23,7 @@ public class FleetUtils {
         return starting3Ships;
     }
 
-    public static FleetShipInfo AddNewShip(CampaignData campaign, ShipType shipType, bool isFlagship)
+    public static FleetShipInfo AddNewShip(CampaignData campaign, ShipType shipType, bool isFlagship = false)
     {
         FleetShipInfo si = new FleetShipInfo(shipType);
         si.shipId = campaign.NextShipId++;

@@ -137,6 +137,9 @@ public class MainMenu : MonoBehaviour {
 		if(GUI.Button(SlidingRectPosition(dataArchivesRect,buttonPanel),generalStrings.GetString(103))){
 			SelectOption(MenuOption.DataArchives);
 		}
+		if(GUI.Button(SlidingRectPosition(helpRect,buttonPanel),generalStrings.GetString(105))){
+			SelectOption(MenuOption.Help);
+		}
 		GUI.enabled=allowInput;
 		if(GUI.Button(exitRect,generalStrings.GetString(106))){
 			SelectOption(MenuOption.Exit);
@@ -212,6 +215,9 @@ public class MainMenu : MonoBehaviour {
 			this.ResumeMission(true);
 			StartCoroutine(StartFade(loadingFadePrefab,true));
 			break;
+		case MenuOption.Help:
+			StartCoroutine(StartFade(loadingFadePrefab,true));
+			break;
 		case MenuOption.Exit:
 			StartCoroutine(StartFade(exitFadePrefab,false));
 			break;
@@ -268,7 +274,7 @@ public class MainMenu : MonoBehaviour {
 
 	IEnumerator _ConfirmStartNewCampaign(){
 		// wait for result
-		while (confirmNewCampaign.Result==DialogResult.NoResult){
+		while (confirmNewCampaign.Result==DialogResult.None){
 			yield return new WaitForEndOfFrame();
 		}
 		if (confirmNewCampaign.Result==DialogResult.Yes){
@@ -306,11 +312,12 @@ public class MainMenu : MonoBehaviour {
 
 	IEnumerator _OpenDataArchives(){
 		confirmOpenDataArchives=ConfirmDialog.Show(confirmPrefab, generalStrings.GetString(37), generalStrings.GetString(411));
-		while (confirmOpenDataArchives.Result==DialogResult.NoResult){
+		while (confirmOpenDataArchives.Result==DialogResult.None){
 			yield return new WaitForEndOfFrame();
 		}
 		if (confirmOpenDataArchives.Result==DialogResult.Yes){
 			Application.OpenURL(this.DataArchivesURL);
+			StartCoroutine(StartFade(loadingFadePrefab,true));
 		}
 		confirmOpenDataArchives.End();
 		confirmOpenDataArchives=null;
@@ -351,7 +358,7 @@ public class MainMenu : MonoBehaviour {
 			Application.LoadLevel("intro");
 			break;
 		case MenuOption.ResumeCampaign:
-			Application.LoadLevel("Hub");
+			Application.LoadLevel("hub");
 			break;
 		case MenuOption.Skirmish:
 			Application.LoadLevel("config_skirmish");

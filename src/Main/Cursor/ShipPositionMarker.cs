@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Text;
 using System;
+using Extensions;
 
 [RequireComponent(typeof(ShipInfo))]
 public class ShipPositionMarker : EventReceiverBehaviour

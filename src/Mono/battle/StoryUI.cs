@@ -55,7 +55,7 @@ public class StoryUI : MonoBehaviour
 			
 			if (GUI.Button(new Rect(20,680,80,80),"Home"))
 			{
-				Application.LoadLevel("mainmenu");
+				Application.LoadLevel("main_menu");
 			}
 		
 			// PREV

@@ -1,4 +1,5 @@
 using UnityEngine;
+using FluffyUnderware.Curvy;
 using System.Collections;
 
 public class TeaserController : MonoBehaviour

@@ -38,7 +38,7 @@ public class TimelineUI : MonoBehaviour
 		
 			if (GUI.Button(new Rect(20,680,80,80),"Home"))
 			{
-				Application.LoadLevel("mainmenu");
+				Application.LoadLevel("main_menu");
 			}
 			// PREV
 			if (GUI.Button(new Rect(50,50,100,60),"<<"))

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using VOSMT_3D;
 
 //Likes to get close (just out of range of its weapons) before firing. 
 //Has missiles to attack from a distance.

@@ -22,7 +22,7 @@ public class HintAgent : MonoBehaviour
         LoadHints();
     }
 
-    public string GetHint(int minTier, bool allowLore)
+    public string GetHint(int minTier, bool allowLore = true)
     {
         bool valid = false;
         int hintNum = -1;

@@ -36,6 +36,16 @@ public class TextRepository {
 		return text;
 	}
 
+	/// <returns>the text, or the default text if the id has none</returns>
+	public string GetString(int id, string defaultText) {
+		string text;
+		return strings.TryGetValue(id, out text) ? text : defaultText;
+	}
+
+	public string GetString(GeneralStrings id) {
+		return GetString((int)id);
+	}
+
 	public string GetStringFormatted(int id, params object[] args) {
 		return string.Format(GetString(id), args);
 	}

@@ -105,7 +105,7 @@ public class ShipFactory : MonoBehaviour
 		return req.team;
 	}
 
-	public GameObject CreateShip(ShipType type, Vector3 startingPosition, Vector3 startingRotationEuler, bool aiControlled)
+	public GameObject CreateShip(ShipType type, Vector3 startingPosition, Vector3 startingRotationEuler, bool aiControlled = false)
 	{
 		var req = prototype.Where(x => x.shipType == type).FirstOrDefault();
 		if (req == null)

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using VOSMT_3D;
 
 public class AIBrainRemnant : AIBrain {
     public float enginePower = 0.33f;

@@ -1,4 +1,5 @@
 using UnityEngine;
+using VOSMT_3D;
 
 public class DamageModifier : Armour 
 {

@@ -45,7 +45,7 @@ public class MusicMixer : EventReceiverBehaviour
         mixer.SetFloat("MusicVol", vol);
     }
 
-    public void Play(MusicTrack track, bool fadeIn)
+    public void Play(MusicTrack track, bool fadeIn = false)
     {
         if (track != _track)
         {

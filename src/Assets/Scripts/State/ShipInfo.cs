@@ -1,8 +1,8 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Pathfinding;
 using FullSerializer;
 using System.Linq;
+using VOSMT_3D;
 
 [fsObject(MemberSerialization = fsMemberSerialization.OptIn)]
 public class ShipInfo : EventReceiverBehaviour, IBattleCommandExecutor {

@@ -922,4 +922,9 @@ public class InputManager : EventReceiverBehaviour
         GUI.enabled = true;
     }
     #endregion
+
+    public bool Button(InputManagerButton button)
+    {
+        return Button(button, null);
+    }
 }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Boomlagoon.JSON;
 
 public class DataArchivesUI : MonoBehaviour {
 
@@ -38,7 +37,7 @@ public class DataArchivesUI : MonoBehaviour {
 		GUI.enabled = !_disableUI;
 
 		if (scanlineRenderer.Button(new Rect (20, 680, 80, 80), "Home")) {
-			Application.LoadLevel("mainmenu");
+			Application.LoadLevel("main_menu");
 		}
 
 		for(int i = 0; i < buttonRect.Length; ++i) {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Boomlagoon.JSON;
 
 public class HelpUI : MonoBehaviour {
 
@@ -35,7 +34,7 @@ public class HelpUI : MonoBehaviour {
 		GUI.enabled = !_showing;
 	
 		if (scanlineEffect.Button(new Rect (20, 680, 80, 80), "Home")) {
-			Application.LoadLevel("mainmenu");
+			Application.LoadLevel("main_menu");
 			_showing = true;
 		}
 

@@ -23,7 +23,7 @@ public class NautilidUI : MonoBehaviour {
 		GUI.DrawTexture(new Rect(0,0,1024, 768), backgroundTexture);
 		
 		if (GUI.Button(new Rect (20, 680, 80, 80), "Home")) {
-			Application.LoadLevel("mainmenu");
+			Application.LoadLevel("main_menu");
 		}
 		scanlineEffect.LabelShadow(new Vector2(350, 70), "FILE : NAUTILID_INTEL");
 		for(int i = 0; i < _lines.Length; ++i) { 

@@ -34,7 +34,7 @@ public class ShipsUI : MonoBehaviour {
 		scanlineRenderer.LabelShadow(new Vector2(350, 70), "FILE : ALLIANCE_VESSEL_SPECS");
 		
 		if (GUI.Button(new Rect (20, 680, 80, 80), "Home")) {
-			Application.LoadLevel("mainmenu");
+			Application.LoadLevel("main_menu");
 		}
 		
 		ShowPage();

@@ -77,7 +77,7 @@ public class ReplayAgent : MonoBehaviour {
         IsBusy = true;
 
         // publish event
-        Manager<PubSub>.Instance.Publish(GameEvent.OnStartReplay);
+        Manager<PubSub>.Instance.Publish(GameEvent.OnStartReplay, null);
 
         tick = 0;
         RestoreMaterials(round);
@@ -130,7 +130,7 @@ public class ReplayAgent : MonoBehaviour {
         if (!restart)
         {
             // publish event
-            Manager<PubSub>.Instance.Publish(GameEvent.OnEndReplay);
+            Manager<PubSub>.Instance.Publish(GameEvent.OnEndReplay, null);
         }
 
         IsBusy = false;

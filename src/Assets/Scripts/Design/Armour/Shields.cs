@@ -1,5 +1,6 @@
 using FullSerializer;
 using UnityEngine;
+using VOSMT_3D;
 
 [fsObject(MemberSerialization = fsMemberSerialization.OptIn)]
 public class Shields : Armour 

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using System.IO;
-using UnityExtender;
 using Newtonsoft.Json;
 using System.Linq;
 
@@ -936,9 +935,9 @@ public class HubUI : MonoBehaviour, IMainMenuOptionValidateInvokeCallback {
         sb.AppendLine(generalStrings.GetString(348));
 
         int resourceId = 0;
-        if (hubInfo.WarscaleTypeToAccess == WarscaleType.CampaignForces) {
+        if (hubInfo.WarscaleTypeToAccess == HubInfo.WarscaleType.Destruction) {
             resourceId = 206;
-        } else if (hubInfo.WarscaleTypeToAccess == WarscaleType.EnemyForces) {
+        } else if (hubInfo.WarscaleTypeToAccess == HubInfo.WarscaleType.Taking) {
             resourceId = 205;
         }
 

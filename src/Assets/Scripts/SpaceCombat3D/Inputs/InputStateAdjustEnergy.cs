@@ -16,7 +16,7 @@ public class InputStateAdjustEnergy : InputState
 
     public override void ProcessCommand(InputCommandData command)
     {
-        if (adjustEnergyUI.Result != EnergyAdjustResult.None)
+        if (adjustEnergyUI.Result != DialogResult.None)
         {
             inputManager.SetState(InputContext.ChooseAction);
             inputManager.IgnoreNextCommand = true;

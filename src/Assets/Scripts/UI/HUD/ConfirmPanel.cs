@@ -43,7 +43,7 @@ public class ConfirmPanel : MonoBehaviour
 
     void OnGUI()
     {
-        if (_panel.Visibility == SlidingUIPanel.State.Hidden)
+        if (_panel.Visibility == SlidingPanelUIState.Hidden)
             return;
 
         GUI.skin = skin;

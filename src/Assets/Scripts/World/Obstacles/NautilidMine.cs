@@ -155,7 +155,7 @@ public class NautilidMine : Obstacle
 
 		RecorderAgent.Instance.RecordDetonatorActivation(explosion);
 
-		GameObject[] allShips = BattleManager.Instance.AllShips;
+		GameObject[] allShips = BattleManager.Instance.AllShips.ToArray();
 
 		for(int i = 0; i < allShips.Length; ++i)
 		{

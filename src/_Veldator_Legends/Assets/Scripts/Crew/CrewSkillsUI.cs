@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json;
 using System.Linq;
-using DarkTonic.MasterAudio;
 
 public class CrewSkillsUI : MonoBehaviour
 {

@@ -3,6 +3,8 @@ using System.Collections;
 using System.Linq;
 using System.Collections.Generic;
 using CalriVik.StarHammerVP;
+using Extensions;
+using CalriVik.SerializableEntities;
 
 [FullSerializer.fsObject(MemberSerialization = FullSerializer.fsMemberSerialization.OptIn)]
 public class BattleManager : EventReceiverBehaviour

@@ -1,0 +1,12 @@
+/// <summary>
+/// What a drone is doing (DroneMovementAgent).
+/// </summary>
+public enum DroneAction {
+	Launch,
+	Circle,
+	Attack,
+	Retreat,
+	Dock,
+	FinalApproach,
+	Drift
+}

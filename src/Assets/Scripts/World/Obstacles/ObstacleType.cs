@@ -1,0 +1,8 @@
+/// <summary>
+/// Obstacles that ObstacleFactory can place on the battle grid.
+/// </summary>
+public enum ObstacleType {
+	SmallAsteroid,
+	LargeAsteroid,
+	NautilidMine
+}

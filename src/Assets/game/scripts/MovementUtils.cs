@@ -1,0 +1,5 @@
+/// <summary>
+/// Movement helper held by AntiCollisionAgent.
+/// </summary>
+public class MovementUtils {
+}

@@ -1,0 +1,31 @@
+/// <summary>
+/// What the hub does when it starts.
+/// </summary>
+public enum HubStartAction {
+	StartCampaign,
+	ResumeCampaign,
+	Continue,
+	LastScenario,
+	RetryMission,
+	ProceedFromWin,
+	ProceedFromDefeat,
+	Repair,
+	UpdateAvailableMissions
+}
+
+/// <summary>
+/// The hub's start action, with the outcome of the scenario just played.
+/// </summary>
+public class HubStartActionInfo {
+	public HubStartAction Action;
+	public string LastScenario;
+	public bool LastScenarioSuccess;
+	public float Warscale;
+
+	public HubStartActionInfo() {
+	}
+
+	public HubStartActionInfo(HubStartAction action) {
+		Action = action;
+	}
+}
