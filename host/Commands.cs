@@ -15,6 +15,7 @@ public static class Commands {
 				Engine.Frame();
 				Input.SetKey(key, false);
 				Engine.Frame();
+				Engine.Frame();
 				break;
 			case "mouse":
 				Input.MoveMouse(Point(rest));
@@ -28,15 +29,18 @@ public static class Commands {
 				Engine.Frame();
 				Input.SetMouseButton(button, false);
 				Engine.Frame();
+				Engine.Frame();
 				break;
 			case "ngui":
 				GameObject go = GameObject.Find(rest);
 				if (go == null) throw new ArgumentException("no active object named " + rest);
 				UICamera.Click(go);
 				Engine.Frame();
+				Engine.Frame();
 				break;
 			case "button":
 				GUI.Press(rest);
+				Engine.Frame();
 				Engine.Frame();
 				break;
 			case "wait":
@@ -60,7 +64,11 @@ public static class Commands {
 
 	public static void Show() {
 		Console.WriteLine("scene: " + Engine.LoadedScene);
-		foreach (string shown in GUI.LastFrame) Console.WriteLine("  " + shown);
+		string last = null;
+		foreach (string shown in GUI.LastFrame) {
+			if (shown != last) Console.WriteLine("  " + shown);
+			last = shown;
+		}
 		foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
 			if (label.enabled && label.text != "") Console.WriteLine("  label " + label.name + ": " + label.text);
 		foreach (UIButton b in UnityEngine.Object.FindObjectsOfType<UIButton>())

@@ -147,7 +147,9 @@ public static partial class Scenes {
 		MainCamera();
 		Audio();
 		T screen = Make<T>(name);
-		screen.gameObject.AddComponent<ScanlineEffect>().dimColor = new Color(0.8f, 0.8f, 0.8f, 1f);
+		ScanlineEffect scanline = screen.gameObject.AddComponent<ScanlineEffect>();
+		scanline.dimColor = new Color(0.8f, 0.8f, 0.8f, 1f);
+		scanline.imageTintColor = new Color(0.8f, 1f, 0.8f, 0.9f);
 		return screen;
 	}
 

@@ -23,6 +23,22 @@ public abstract class Game : IDisposable {
 		Assert.True(condition(), "condition not reached in " + seconds + " s");
 	}
 
+	// presses an IMGUI button by caption, as the host does
+	protected static void Press(string caption) {
+		GUI.Press(caption);
+		Engine.Frame();
+		Engine.Frame();
+	}
+
+	protected static void Click(string objectName) {
+		UICamera.Click(GameObject.Find(objectName));
+		Engine.Frame();
+	}
+
+	protected static bool Shows(string line) {
+		return GUI.LastFrame.Contains(line);
+	}
+
 	public void Dispose() {
 		Engine.Reset();
 		Directory.Delete(DataPath, true);

@@ -51,7 +51,7 @@ namespace UnityEngine {
 		public static bool Button(Rect position, GUIContent content, GUIStyle style) {
 			string caption = Text(content);
 			frame.Add("button: " + caption + (enabled ? "" : " (disabled)"));
-			if (!enabled || pressed == null || pressed != caption) return false;
+			if (!enabled || pressed == null || (pressed != caption && pressed != content.text)) return false;
 			pressed = null;
 			return true;
 		}

@@ -1,0 +1,123 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class MenuTests : Game {
+	void OpenMainMenu() {
+		Engine.LoadScene("main_menu");
+		RunUntil(() => Shows("button: New Campaign"));
+	}
+
+	[Fact]
+	public void SkirmishNeedsACampaignAndLoadsTheSkirmishSetUp() {
+		if (!Engine.HasScene("config_skirmish")) Engine.RegisterScene("config_skirmish", () => { });
+		OpenMainMenu();
+		Assert.True(Shows("button: Skirmish (disabled)"));
+
+		Manager<GlobalData>.Instance.ActiveCampaign = new CampaignData();
+		Manager<GlobalData>.Instance.AutoSaveCampaign();
+		OpenMainMenu();
+		Press("Skirmish");
+
+		RunUntil(() => Engine.LoadedScene == "config_skirmish");
+		Assert.Equal(GameType.Skirmish, Manager<GlobalData>.Instance.State.GameType);
+	}
+
+	[Fact]
+	public void NewCampaignSavesTheStartingFleetAndLoadsTheIntro() {
+		if (!Engine.HasScene("intro")) Engine.RegisterScene("intro", () => { });
+		OpenMainMenu();
+		Press("New Campaign");
+		RunUntil(() => Shows("button: Hard"));
+		Press("Hard");
+		RunUntil(() => Engine.LoadedScene == "intro");
+
+		CampaignData saved = Manager<GlobalData>.Instance.LoadCampaign(0);
+		Assert.Equal(CampaignData.CampaignDifficulty.Hard, saved.Difficulty);
+		Assert.Equal(new[] { ShipType.Victory, ShipType.Heavy, ShipType.Heavy }, saved.PlayerFleet.Select(s => s.shipType));
+		Assert.Equal(3, saved.StrikeGroup.Count);
+	}
+
+	[Fact]
+	public void OptionsResetTheTutorialAndKeepAChosenResolution() {
+		Manager<GlobalData>.Instance.TutorialStatus.Completed.Add("rounds");
+		Manager<GlobalData>.Instance.SaveTutorialState();
+		OpenMainMenu();
+		Press("Options");
+		Press("Reset tutorial hints");
+		Assert.Empty(Manager<GlobalData>.Instance.TutorialStatus.Completed);
+
+		Press("Graphics Options");
+		Click("Resolution1600x900");
+		Click("ApplyButton");
+		Click("CloseButton");
+		Engine.Reset();
+		Assert.Equal(1600, Screen.currentResolution.width);
+		Assert.Equal(900, Screen.currentResolution.height);
+	}
+
+	[Fact]
+	public void ExitQuits() {
+		OpenMainMenu();
+		Press("Exit");
+		RunUntil(() => Engine.QuitRequested);
+	}
+
+	[Fact]
+	public void EachArchiveFileOpensAndComesBack() {
+		OpenMainMenu();
+		Press("Data Archives");
+		Press("Yes");
+		RunUntil(() => Engine.LoadedScene == "data_archives");
+		foreach (var file in new[] { ("Story", "story"), ("Timeline", "timeline"), ("Ships", "ships_info"), ("Nautilid Intel", "nautilid_intel") }) {
+			Press(file.Item1);
+			Assert.Equal(file.Item2, Engine.LoadedScene);
+			Press("<<");
+			Assert.Equal("data_archives", Engine.LoadedScene);
+		}
+		Press("Home");
+		Assert.Equal("main_menu", Engine.LoadedScene);
+	}
+
+	[Fact]
+	public void HelpTurnsItsPageAndReturns() {
+		OpenMainMenu();
+		Press("Help");
+		RunUntil(() => Engine.LoadedScene == "help");
+		Press("Combat");
+		Assert.True(Shows("texture: helpCombat"));
+		Press("Home");
+		Assert.Equal("main_menu", Engine.LoadedScene);
+	}
+
+	[Fact]
+	public void AConfirmDialogAnswersWhatWasPressed() {
+		OpenMainMenu();
+		GameObject prefab = Object.FindObjectOfType<MainMenu>().confirmPrefab;
+		ConfirmDialog dialog = ConfirmDialog.Show(prefab, "Title", "Sure?");
+		Engine.Frame();
+		Assert.Equal(DialogResult.None, dialog.Result);
+		Press("No");
+		Assert.Equal(DialogResult.No, dialog.Result);
+		dialog.End();
+
+		ConfirmDialog message = ConfirmDialog.ShowMessage(prefab, "Title", "Done.");
+		Engine.Frame();
+		Assert.False(Shows("button: Yes"));
+		Press("OK");
+		Assert.Equal(DialogResult.OK, message.Result);
+	}
+
+	[Fact]
+	public void HintsKeepToTheTierAndLeaveOutLoreWhenAsked() {
+		OpenMainMenu();
+		HintAgent hints = Object.FindObjectOfType<HintAgent>();
+		string[] lines = System.IO.File.ReadAllLines("data/loading_screen_hints.txt");
+		for (int i = 0; i < 50; i++) {
+			string hint = hints.GetHint(0, false);
+			string[] line = lines.Select(l => l.Split('\t')).First(l => l[3].Trim() == hint);
+			Assert.NotEqual("lore", line[0].ToLower());
+			Assert.Equal("0", line[2]);
+		}
+	}
+}
