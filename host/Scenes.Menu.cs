@@ -142,6 +142,19 @@ public static partial class Scenes {
 		menu.hardRect = rects[3];
 	}
 
+	// the campaign's opening: three pictures with their texts, each after a fade
+	static void IntroScene() {
+		MainCamera();
+		Audio();
+		CinematicManager intro = Make<CinematicManager>("Intro");
+		intro.background = Make<UITexture>("Background", intro.transform);
+		intro.proceedButton = Button("ProceedButton", intro.transform, intro, "OnClickProceed").gameObject;
+		intro.blackFader = FaderPrefab("BlackFader");
+		intro.text = Text("data/intro.txt");
+		intro.images = Enumerable.Range(1, 3).Select(i => Placeholder("intro" + i, 1920, 1080)).ToArray();
+		intro.label = Enumerable.Range(1, 3).Select(i => Make<UILabel>("Text" + i, intro.transform)).ToArray();
+	}
+
 	// the archive screens share a look: a background and the scanline effect
 	static T ArchiveScreen<T>(string name) where T : Component {
 		MainCamera();

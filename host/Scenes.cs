@@ -1,5 +1,7 @@
 // The scene table: each builder creates the objects that the scene's scripts look up and sets the
 // fields that the editor would set. Missing art is a blank placeholder texture.
+using System.IO;
+using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.Audio;
 
@@ -13,12 +15,20 @@ public static partial class Scenes {
 		Engine.RegisterScene("ships_info", ShipsInfoScene);
 		Engine.RegisterScene("nautilid_intel", NautilidIntelScene);
 		Engine.RegisterScene("help", HelpScene);
+		Engine.RegisterScene("intro", IntroScene);
 	}
 
 	static T Make<T>(string name, Transform parent = null) where T : Component {
 		GameObject go = new GameObject(name);
 		if (parent != null) go.transform.SetParent(parent, false);
 		return go.AddComponent<T>();
+	}
+
+	// the inspector values of a component, as the editor would set them: data/inspector/{type}.json, when there
+	static T Inspector<T>(T component) where T : Component {
+		string path = "data/inspector/" + typeof(T).Name + ".json";
+		if (File.Exists(path)) JsonConvert.PopulateObject(File.ReadAllText(path), component);
+		return component;
 	}
 
 	static Texture2D Placeholder(string name, int width = 256, int height = 128) {
