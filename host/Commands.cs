@@ -73,5 +73,10 @@ public static class Commands {
 			if (label.enabled && label.text != "") Console.WriteLine("  label " + label.name + ": " + label.text);
 		foreach (UIButton b in UnityEngine.Object.FindObjectsOfType<UIButton>())
 			Console.WriteLine("  ngui button " + b.name + (b.isEnabled ? "" : " (disabled)"));
+		if (BattleManager.Instance == null) return;
+		Console.WriteLine("  round " + BattleManager.Instance.Rounds + ", " + BattleManager.Instance.Phase);
+		foreach (ShipInfo s in UnityEngine.Object.FindObjectsOfType<ShipInfo>().Where(s => !s.IsProxy))
+			Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "  ship {0} \"{1}\" faction {2} at ({3:0.#}, {4:0.#}, {5:0.#}) health {6:0.#}/{7}{8}",
+				s.name, s.ShipName, s.Faction, s.transform.position.x, s.transform.position.y, s.transform.position.z, s.LifePoints, s.MaxLifePoints, s.IsAlive ? "" : " hulk"));
 	}
 }

@@ -16,6 +16,9 @@ public static partial class Scenes {
 		Engine.RegisterScene("nautilid_intel", NautilidIntelScene);
 		Engine.RegisterScene("help", HelpScene);
 		Engine.RegisterScene("intro", IntroScene);
+		Engine.RegisterScene("hub", HubScene);
+		Engine.RegisterScene("battle", BattleScene);
+		Engine.RegisterScene("config_skirmish", SkirmishScene);
 	}
 
 	static T Make<T>(string name, Transform parent = null) where T : Component {

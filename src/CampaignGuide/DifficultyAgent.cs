@@ -24,6 +24,7 @@ public class DifficultyAgent : MonoBehaviour
     {
         Instance = this;
         globalData = Manager<GlobalData>.Instance;
+        if (globalData.ActiveCampaign == null) return; // a skirmish: the profiles apply to campaigns only
         difficulty = globalData.ActiveCampaign.Difficulty;
         if (difficulty == CampaignData.CampaignDifficulty.Easy)
             profile = easyProfile;

@@ -457,7 +457,7 @@ public class SkirmishUI : MonoBehaviour {
 
 			//for now add only 1 of each boat
 			if(data.value < playerPointsAvailable ){
-				playerPointsAvailable -= (data.value * model.minimumQty);
+				playerPointsAvailable -= data.value;
 				
 				ShipStartingPosition position = new ShipStartingPosition();
 				position.enemyId = counter;
@@ -1142,7 +1142,7 @@ public class SkirmishUI : MonoBehaviour {
 		
 		SetInitialFriendlyPoints();
 		
-		LocationIndex =UnityEngine.Random.Range(0,this.skirmishLocations.Length-1);
+		LocationIndex =UnityEngine.Random.Range(0,this.skirmishLocations.Length);
 		LoadLocation(skirmishLocations[LocationIndex].scenarioId, false);
 		
 		yield return new WaitForEndOfFrame();

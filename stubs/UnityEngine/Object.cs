@@ -77,7 +77,10 @@ namespace UnityEngine {
 				foreach (Component c in go.components)
 					if (!c.destroyed && type.IsInstanceOfType(c)) found.Add(c);
 			}
-			return found.ToArray();
+			// an array of the type asked for, as Unity's (callers cast it: FindObjectsOfType(typeof(T)) as T[])
+			Object[] typed = (Object[])Array.CreateInstance(typeof(Object).IsAssignableFrom(type) ? type : typeof(Object), found.Count);
+			found.CopyTo(typed);
+			return typed;
 		}
 	}
 

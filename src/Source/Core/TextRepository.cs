@@ -24,6 +24,7 @@ public class TextRepository {
 	}
 
 	public void LoadFromFile(string path) {
+		if (!File.Exists(path)) { Debug.LogError("Text file not found: " + path); return; }
 		Parse(File.ReadAllText(path));
 	}
 

@@ -266,7 +266,7 @@ public class ShipInfo : EventReceiverBehaviour, IBattleCommandExecutor {
 					Max = (float) SkillsAgent.Instance.ApplyEscortMovementSpeedModifier(Max);
 				} else {
 					Max = (float) SkillsAgent.Instance.ApplyFleetMovementSpeedModifier(Max);
-					if(shipUpgrades != null && shipUpgrades.AllowTurnRateUpgrade) {
+					if(shipUpgrades != null && shipUpgrades.AllowVelocityUpgrade) {
 						float bonus = 1f + ((this.DevelopmentLevel-1) * shipUpgrades.VelocityUpgradePerLevelPC);
 						Max *= bonus;
 					}

@@ -88,7 +88,7 @@ public class HubUI : MonoBehaviour, IMainMenuOptionValidateInvokeCallback {
         var cd = globalData.LoadCampaign(0);
         if (cd == null) {
             Application.LoadLevel("main_menu");
-             
+            yield break;
         }
         
         var startInfo = Manager<GlobalData>.Instance.HubStartAction;

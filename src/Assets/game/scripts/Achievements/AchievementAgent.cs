@@ -134,7 +134,7 @@ public class AchievementAgent : EventReceiverBehaviour
 			Unlock("ACH_COMPLETE_HUB4");
 			break;
 		case 5:
-			Unlock("ACH_COMPLETE_HUB4");
+			Unlock("ACH_COMPLETE_HUB5");
 			break;
 		case 9:
 			Unlock("ACH_COMPLETE_HUB9");

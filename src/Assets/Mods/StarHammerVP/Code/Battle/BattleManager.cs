@@ -1457,7 +1457,7 @@ public class BattleManager : EventReceiverBehaviour
                 startingPos.z += 25f;
                 startingPos = startingPos.RotateY(Mathf.Deg2Rad * _scenarioData.playerFleetStartingAngle);
                 startingPos += _scenarioData.playerFleetStartingPosition;
-                CreatePlayerShip(i, fleetShip, startingPos);
+                CreatePlayerShip(shipIndex - 1, fleetShip, startingPos);
                 shipIndex++;
             }
         }
@@ -2486,6 +2486,7 @@ public class BattleManager : EventReceiverBehaviour
         {
             case MissionObjectiveType.LastShipStanding:                
             case MissionObjectiveType.ProtectShip:
+            case MissionObjectiveType.DestroyAllAIImmediate:
                 status = AllEnemyDestroyed();
                 break;
             case MissionObjectiveType.TravelTo:
