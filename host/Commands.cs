@@ -32,10 +32,18 @@ public static class Commands {
 				Engine.Frame();
 				break;
 			case "ngui":
-				GameObject go = GameObject.Find(rest);
-				if (go == null) throw new ArgumentException("no active object named " + rest);
-				UICamera.Click(go);
+				UICamera.Click(Find(rest));
 				Engine.Frame();
+				Engine.Frame();
+				break;
+			case "drag":
+				string[] names = rest.Split(' ');
+				UICamera.DragDrop(Find(names[0]), Find(names[1]));
+				Engine.Frame();
+				Engine.Frame();
+				break;
+			case "hover":
+				UICamera.Hover(Find(rest));
 				Engine.Frame();
 				break;
 			case "button":
@@ -55,6 +63,12 @@ public static class Commands {
 			default:
 				throw new ArgumentException("unknown command " + words[0]);
 		}
+	}
+
+	static GameObject Find(string name) {
+		GameObject go = GameObject.Find(name);
+		if (go == null) throw new ArgumentException("no active object named " + name);
+		return go;
 	}
 
 	static Vector3 Point(string text) {

@@ -91,10 +91,13 @@ public class GlobalData : MonoBehaviour {
 
 	#region Campaign saves
 	/// <summary>
-	/// True when there is a campaign to load: the autosave or a saved slot.
+	/// True when there is a campaign to load: the autosave (loaded as the active campaign if none is) or a saved slot.
 	/// </summary>
 	public bool IsCampaignInProgress {
 		get {
+			if (ActiveCampaign == null && CanCampaignResume) {
+				LoadCampaign(0);
+			}
 			for (int slot = 0; slot <= SAVE_SLOTS; slot++) {
 				if (File.Exists(CampaignPath(slot))) {
 					return true;

@@ -203,8 +203,10 @@ public class UICamera : MonoBehaviour {
 	// the NGUI object under the mouse (the host sets it, or Hover does)
 	public static GameObject hoveredObject;
 
-	// the host's click: the object gets OnClick (its buttons, toggles and listeners react), unless its button is disabled
+	// the host's click: the object gets OnClick (its buttons, toggles and listeners react), unless its button or collider is disabled
 	public static void Click(GameObject go) {
+		Collider collider = go.GetComponent<Collider>();
+		if (collider != null && !collider.enabled) return;
 		UIButton button = go.GetComponent<UIButton>();
 		if (button != null && !button.isEnabled) return;
 		go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
