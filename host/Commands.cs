@@ -38,6 +38,10 @@ public static class Commands {
 				break;
 			case "drag":
 				string[] names = rest.Split(' ');
+				if (names.Length >= 4 && float.TryParse(names[0], NumberStyles.Float, CultureInfo.InvariantCulture, out _)) {
+					MouseDrag(Point(rest), Point(names[2] + " " + names[3]), names.Length > 4 ? int.Parse(names[4]) : 0);
+					break;
+				}
 				UICamera.DragDrop(Find(names[0]), Find(names[1]));
 				Engine.Frame();
 				Engine.Frame();
@@ -65,8 +69,29 @@ public static class Commands {
 		}
 	}
 
+	// a mouse drag with a button held, in ten steps (the mouse axes move as Unity's, a tenth of the pixels)
+	static void MouseDrag(Vector3 from, Vector3 to, int button) {
+		Input.MoveMouse(from);
+		Input.SetMouseButton(button, true);
+		Engine.Frame();
+		for (int i = 1; i <= 10; i++) {
+			Vector3 step = (to - from) / 10;
+			Input.MoveMouse(from + step * i);
+			Input.SetAxis("Mouse X", step.x * 0.1f);
+			Input.SetAxis("Mouse Y", step.y * 0.1f);
+			Engine.Frame();
+		}
+		Engine.Frame();
+		Input.SetMouseButton(button, false);
+		Engine.Frame();
+		Engine.Frame();
+	}
+
+	// NAME, a path Parent/Child, or NAME#N: the Nth active object of that name (copies in a list)
 	static GameObject Find(string name) {
-		GameObject go = GameObject.Find(name);
+		string[] at = name.Split('#');
+		GameObject go = at.Length < 2 ? GameObject.Find(name) : UnityEngine.Object.FindObjectsOfType<Transform>()
+			.Select(t => t.gameObject).Where(g => g.name == at[0]).ElementAtOrDefault(int.Parse(at[1]) - 1);
 		if (go == null) throw new ArgumentException("no active object named " + name);
 		return go;
 	}
@@ -80,7 +105,7 @@ public static class Commands {
 		Console.WriteLine("scene: " + Engine.LoadedScene);
 		string last = null;
 		foreach (string shown in GUI.LastFrame) {
-			if (shown != last) Console.WriteLine("  " + shown);
+			if (shown != last) Console.WriteLine("  " + shown.TrimEnd('\n').Replace("\n", " / "));
 			last = shown;
 		}
 		foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
@@ -88,9 +113,23 @@ public static class Commands {
 		foreach (UIButton b in UnityEngine.Object.FindObjectsOfType<UIButton>())
 			Console.WriteLine("  ngui button " + b.name + (b.isEnabled ? "" : " (disabled)"));
 		if (BattleManager.Instance == null) return;
-		Console.WriteLine("  round " + BattleManager.Instance.Rounds + ", " + BattleManager.Instance.Phase);
-		foreach (ShipInfo s in UnityEngine.Object.FindObjectsOfType<ShipInfo>().Where(s => !s.IsProxy))
-			Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "  ship {0} \"{1}\" faction {2} at ({3:0.#}, {4:0.#}, {5:0.#}) health {6:0.#}/{7}{8}",
-				s.name, s.ShipName, s.Faction, s.transform.position.x, s.transform.position.y, s.transform.position.z, s.LifePoints, s.MaxLifePoints, s.IsAlive ? "" : " hulk"));
+		ShipInfo active = BattleManager.Instance.ActiveShip;
+		Console.WriteLine("  round " + BattleManager.Instance.Rounds + ", " + BattleManager.Instance.Phase + (InputManager.Instance == null ? "" : ", input " + InputManager.Instance.Context)
+			+ (CameraManager.Instance == null ? "" : ", camera " + CameraManager.Instance.ActiveMode) + (active == null ? "" : ", active " + active.name));
+		foreach (ShipInfo s in UnityEngine.Object.FindObjectsOfType<ShipInfo>().Where(s => !s.IsProxy)) {
+			// in planning, a player's ship shows its orders: where its path ends (its ghost) with the heading there, and its fire mode
+			bool orders = s.Faction == 0 && s.IsAlive && s.MovementAgent != null && BattleManager.Instance.Phase == BattlePhase.Planning;
+			Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "  ship {0} \"{1}\" faction {2} at {3} health {4:0.#}/{5}{6}",
+				s.name, s.ShipName, s.Faction, Place(s.transform.position, s.transform.eulerAngles.y), s.LifePoints, s.MaxLifePoints, s.IsAlive ? "" : " hulk")
+				+ (!orders ? "" : (s.MovementAgent.HasPath ? ", path to " + Place(s.MovementAgent.Path.EndPoint, s.MovementAgent.Path.EndOrientation().eulerAngles.y) : "")
+					+ ", " + s.PendingWeaponMode + (s.PendingWeaponTarget == null ? "" : " at " + s.PendingWeaponTarget.name)));
+		}
+	}
+
+	// a point in the world with a heading, and where it is on the screen (mouse coordinates) when in view
+	static string Place(Vector3 p, float heading) {
+		Vector3 v = Camera.main == null ? Vector3.back : Camera.main.WorldToScreenPoint(p);
+		return string.Format(CultureInfo.InvariantCulture, "({0:0.#}, {1:0.#}, {2:0.#}) heading {3:0}", p.x, p.y, p.z, heading)
+			+ (v.z > 0 && v.x >= 0 && v.y >= 0 && v.x < Screen.width && v.y < Screen.height ? string.Format(CultureInfo.InvariantCulture, " screen {0:0} {1:0}", v.x, v.y) : "");
 	}
 }

@@ -23,7 +23,9 @@ public static partial class Scenes {
 		Make<MistController>("MistController").MistParticlesPrefab = Particles("Mist");
 		Serialized(Inspector(Make<NautilidHealingAgent>("NautilidHealingAgent"))).HealingCloudParticlesPrefab = Particles("HealingCloud");
 		Make<DamageMarker>("DamageMarker").skin = new GUISkin();
-		ShipFactoryObject();
+		ShipFactory factory = ShipFactoryObject();
+		factory.WaypointMarker = Engine.Prefab(() => Model("WaypointMarker", Sized(4, 4, 4), false).AddComponent<WaypointController>().gameObject);
+		factory.CountermeasureMarkerPrefab = Engine.Prefab(() => Model("CountermeasureMarker", Sized(10, 10, 10), false).AddComponent<CountermeasureMarker>().gameObject);
 		Make<PropsFactory>("PropsFactory").propPrototypes = Props();
 		Make<SpriteFactory>("SpriteFactory").spriteMesh = Engine.Prefab(() => Model("Sprite", Sized(1, 0, 1), false).AddComponent<FaceCamera>().gameObject);
 		foreach (int faction in new[] { ShipInfo.SHIPFACTION_NAUTILID, ShipInfo.SHIPFACTION_REMNANT }) {
@@ -50,6 +52,8 @@ public static partial class Scenes {
 		// the battle's screens
 		Transform ui = new GameObject("UI Root").transform;
 		MissionDialogueUI dialogue = Widgets(Make<MissionDialogueUI>("MissionDialogue", ui));
+		Button("OpenLog", dialogue.commsLogButtons.transform, dialogue, "OnOpenLog");
+		Button("CloseLog", dialogue.extendedDialogue.transform, dialogue, "OnCloseLog");
 		MissionEvents events = Make<MissionEvents>("MissionEvents");
 		events.missionDialogueUI = dialogue;
 		CalriVik.StarHammerVP.PostBattleUI postBattle = Make<CalriVik.StarHammerVP.PostBattleUI>("PostBattle", ui);
@@ -59,21 +63,63 @@ public static partial class Scenes {
 		Make<UILabel>("Label", postBattle.shipButton.transform);
 		Button("NextButton", Widgets(postBattle).canvas.transform, postBattle, "OnClickNext");
 
+		// the planning screens: the selected ship's panel, the ship selector, energy, weapon and ship info
+		battle.objectiveUI = Widgets(Make<ObjectiveUI>("Objective", ui));
 		InputManager input = Make<InputManager>("InputManager");
 		input.activeShipDisplay = Make<SelectedShipPanel>("SelectedShip", ui);
 		input.activeShipDisplay.weapons = Enumerable.Range(0, 6).Select(i => Widgets(Make<WeaponWidget>("Weapon" + i, input.activeShipDisplay.transform))).ToArray();
 		input.activeShipDisplay.insigniaTextures = Enumerable.Range(1, 4).Select(i => Placeholder("insignia" + i, 32, 32)).ToArray();
-		input.activeShipDisplay.droneControlPanel = Engine.Prefab(() => Widgets(Make<DroneSquadronUI>("DroneSquadronUI")).gameObject);
+		input.activeShipDisplay.droneControlPanel = Engine.Prefab(() => {
+			DroneSquadronUI panel = Widgets(Make<DroneSquadronUI>("DroneSquadronUI"));
+			foreach (string order in new[] { "SetTarget", "HoldFire", "Recall" }) Button("Drones" + order, panel.transform, panel, "OnClick" + order);
+			return panel.gameObject;
+		});
 		Widgets(input.activeShipDisplay);
 		input.shipSelector = Widgets(Make<ShipSelector>("ShipSelector"));
-		input.adjustEnergyUI = Widgets(Make<AdjustEnergyUI>("AdjustEnergy", ui));
+		input.adjustEnergyUI = Widgets(Inspector(Make<AdjustEnergyUI>("AdjustEnergy", ui)));
+		input.adjustEnergyUI.backgroundTexture = Placeholder("adjustEnergyBackground", 512, 480);
 		input.dialogueUI = dialogue;
 		input.weaponInfoUI = Widgets(Make<WeaponInfoPopupUI>("WeaponInfo", ui));
+		Button("CloseWeaponInfo", input.weaponInfoUI.transform, input.weaponInfoUI, "OnClickClose", 6);
+		Button("NextAutofire", input.weaponInfoUI.autofireButtons.transform, input.weaponInfoUI, "OnClickNextAutofire");
+		Button("PreviousAutofire", input.weaponInfoUI.autofireButtons.transform, input.weaponInfoUI, "OnClickPreviousAutofire");
 		input.shipDisplayUI = Widgets(Make<ShipDisplayUI>("ShipDisplay", ui));
-		input.States = new[] { InputContext.ChooseAction, InputContext.Simulation, InputContext.PostBattle }.Select(context => new InputManager.InputStateInfo {
-			State = context, Behaviour = Widgets((InputState)input.gameObject.AddComponent(typeof(InputState).Assembly.GetType("InputState" + context))) }).ToArray();
+		Button("CloseShipDisplay", input.shipDisplayUI.transform, input.shipDisplayUI, "OnHide", 6);
+		input.confirmDialogPrefab = ConfirmPrefab();
+		Widgets(Make<ActiveShipDisplay>("ActiveShipDisplay", ui));
+
+		// each input context with its state (InputState and the context's name, or the name after the colon) and the screens
+		// that the states look up (target choice, 3D cursor, shield balance, pause menu with its shortcut keys)
+		input.States = ("ChooseAction ChooseTarget Choose3DLocation SelectShipDestination:ShipDestination SetFireMode:SetWeaponMode AdjustEnergy " +
+			"AdjustShieldDistribution:ShieldRedistribution WeaponInfo ShipInfo Map Paused:Pause Simulation PostBattle ExtendedDialogue:Dialogue")
+			.Split(' ').Select(s => s.Split(':')).Select(s => new InputManager.InputStateInfo { State = Parse<InputContext>(s[0]),
+				Behaviour = (InputState)input.gameObject.AddComponent(typeof(InputState).Assembly.GetType("InputState" + s[s.Length - 1])) }).ToArray();
 		input.GetComponent<InputStatePostBattle>().postBattleUI = postBattle;
-		Widgets(input);
+		input.GetComponent<InputStateMap>().objectiveUI = battle.objectiveUI;
+		input.GetComponent<InputStateShieldRedistribution>().shieldBalanceUI = Widgets(Make<ShieldBalanceUI>("ShieldBalance", ui));
+		input.GetComponent<InputStateChoose3DLocation>().Cursor3DPrefab = Engine.Prefab(() => Serialized(Model("Cursor3D", Sized(2, 2, 2), false).AddComponent<Cursor3D>()).gameObject);
+		InputStateChooseTarget chooseTarget = input.GetComponent<InputStateChooseTarget>();
+		SelectTargetWidget target = chooseTarget.widget = Widgets(Make<SelectTargetWidget>("SelectTarget", ui));
+		Button("TargetOK", target.transform, chooseTarget, "OnClickOK", 40);
+		Button("TargetCancel", target.transform, chooseTarget, "OnClickCancel", 24);
+		target.previousButton.AddComponent<UIButton>().onClick.Add(Call(chooseTarget, "OnClickPrev"));
+		target.nextButton.AddComponent<UIButton>().onClick.Add(Call(chooseTarget, "OnClickNext"));
+		target.quantityLabel.transform.SetParent(target.quantityPanel.transform, false);
+		Button("MoreMissiles", target.quantityPanel.transform, target, "OnClickIncrease").gameObject.AddComponent<LocalisedTooltip>().textId = 285;
+		Button("FewerMissiles", target.quantityPanel.transform, target, "OnClickDecrease").gameObject.AddComponent<LocalisedTooltip>().textId = 285;
+		InputStatePause pause = input.GetComponent<InputStatePause>();
+		pause.optionsDialogPrefab = OptionsPrefab();
+		pause.confirmDialogPrefab = input.confirmDialogPrefab;
+		pause.graphicsOptionsUI = GraphicsOptions();
+		pause.saveGameUI = SaveGame();
+		pause.shortcutKeyUI = Make<ShortcutKeyUI>("ShortcutKeys", ui);
+		pause.shortcutKeyUI.shortcutKeyWidgetPrefab = Engine.Prefab(() => Widgets(Make<ShortcutKeyWidget>("ShortcutKey")).gameObject);
+		Widgets(pause.shortcutKeyUI);
+		Make<UILabel>("Title", pause.shortcutKeyUI.transform).gameObject.AddComponent<UILocaliser>().textId = 367;
+		Button("CloseShortcutKeys", pause.shortcutKeyUI.transform, pause.shortcutKeyUI, "OnClose", 6);
+		foreach (InputManager.InputStateInfo state in input.States) Icons(Widgets(state.Behaviour));
+		Icons(Widgets(input));
+		BattlefieldWidgets widgets = Widgets(Make<BattlefieldWidgets>("BattlefieldWidgets"));
 
 		battle.cameraManager = cameras;
 		battle.Grids = cameras.config.Select(c => c.camera.GetComponent<Grid>()).ToArray();
@@ -81,7 +127,6 @@ public static partial class Scenes {
 		battle.fullscreenFader = Make<FullScreenFade>("FullScreenFade", ui);
 		battle.combatMessageUI = Widgets(Make<CombatMessage>("CombatMessage", ui));
 		battle.cinematicUI = Widgets(Make<OpeningCinematicUI>("OpeningCinematic", ui));
-		battle.objectiveUI = Widgets(Make<ObjectiveUI>("Objective", ui));
 		battle.newReinforcementsUI = Widgets(Make<NewReinforcementsUI>("NewReinforcements", ui));
 		battle.postBattleUI = postBattle;
 		battle.postBattleFailedUI = Make<UIPanel>("PostBattleFailed", ui);
@@ -92,6 +137,21 @@ public static partial class Scenes {
 			overlay.animationFrames = new[] { Placeholder("target", 32, 32) };
 			return overlay.gameObject;
 		});
+		widgets.missileTargetOverlayPrefab = battle.missileTargetOverlayPrefab;
+	}
+
+	// an NGUI button captioned from the general strings
+	static UIButton Button(string name, Transform parent, MonoBehaviour target, string method, int caption) {
+		UIButton button = Button(name, parent, target, method);
+		Make<UILabel>("Label", button.transform).gameObject.AddComponent<UILocaliser>().textId = caption;
+		return button;
+	}
+
+	// the icon buttons of the battle screen, each named after its field (IMGUI shows and presses them by that name)
+	static T Icons<T>(T owner) {
+		foreach (FieldInfo f in owner.GetType().GetFields().Where(f => f.FieldType == typeof(InputManagerButton)))
+			((InputManagerButton)f.GetValue(owner)).normal.name = f.Name;
+		return owner;
 	}
 
 	static GameObject Particles(string name) {
@@ -104,6 +164,7 @@ public static partial class Scenes {
 		camera.gameObject.SetActive(mode == CameraMode.Default);
 		camera.farClipPlane = 5000;
 		camera.orthographic = mode == CameraMode.Overhead || mode == CameraMode.Map;
+		camera.gameObject.AddComponent<Lines>();
 		Serialized(Inspector(camera.gameObject.AddComponent<Grid>()));
 		if (mode == CameraMode.Default) Inspector(camera.gameObject.AddComponent<OrbitCamera>());
 		else if (mode == CameraMode.Overhead) Serialized(Inspector(camera.gameObject.AddComponent<OverheadCamera>()));

@@ -19,6 +19,7 @@ public static partial class Scenes {
 		Engine.RegisterScene("hub", HubScene);
 		Engine.RegisterScene("battle", BattleScene);
 		Engine.RegisterScene("config_skirmish", SkirmishScene);
+		Engine.RegisterScene("fleet_loadout", FleetLoadoutScene);
 	}
 
 	static T Make<T>(string name, Transform parent = null) where T : Component {

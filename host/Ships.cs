@@ -133,6 +133,11 @@ public static partial class Scenes {
 		Explosions explosions = Serialized(go.AddComponent<Explosions>());
 		explosions.mesh = hull;
 		if (entry["Shields"] != null) go.AddComponent<Forcefield>().forceField = Part("ForceField", go.transform, Vector3.zero);
+		// on the battlefield: its marker, its height line and its tooltip (the shields, or else the damage modifiers)
+		Serialized(go.AddComponent<ShipPositionMarker>());
+		Serialized(go.AddComponent<ShipHeightVisualiser>());
+		BattlefieldTooltip tooltip = go.AddComponent<BattlefieldTooltip>();
+		tooltip.showDamageModifiers = !(tooltip.showShields = entry["Shields"] != null);
 		foreach (JObject part in (JArray)entry["parts"] ?? new JArray()) {
 			GameObject p = Part((string)part["name"], go.transform, part["at"]?.ToObject<Vector3>() ?? Vector3.zero, (float?)part["yaw"] ?? 0);
 			Components(p, part);

@@ -21,6 +21,7 @@ namespace UnityEngine {
 		// null means the default skin, as Unity
 		public static GUISkin skin { get { return currentSkin; } set { currentSkin = value ?? defaultSkin; } }
 		public static Matrix4x4 matrix = Matrix4x4.identity;
+		static Vector2 origin; // a window's controls are placed in it
 
 		// the host presses a button by its caption; it answers true in the next OnGUI pass
 		public static void Press(string caption) { pressed = caption; }
@@ -49,9 +50,11 @@ namespace UnityEngine {
 		public static bool Button(Rect position, Texture image, GUIStyle style) { return Button(position, new GUIContent(image), style); }
 		public static bool Button(Rect position, GUIContent content) { return Button(position, content, skin.button); }
 		public static bool Button(Rect position, GUIContent content, GUIStyle style) {
-			string caption = Text(content);
+			// an icon button shows its style's background: recorded, and pressed, by "[texture name]"
+			string icon = content.image == null && style?.normal.background != null ? "[" + style.normal.background.name + "]" : null;
+			string caption = Text(content) + icon;
 			frame.Add("button: " + caption + (enabled ? "" : " (disabled)"));
-			if (!enabled || pressed == null || (pressed != caption && pressed != content.text)) return false;
+			if (!enabled || pressed == null || (pressed != caption && pressed != content.text && pressed != icon)) return false;
 			pressed = null;
 			return true;
 		}
@@ -74,7 +77,18 @@ namespace UnityEngine {
 			frame.Add("textfield: " + text);
 			return text;
 		}
-		public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue) { return Slider(value, leftValue, rightValue); }
+		// a horizontal slider is recorded with its ends on the screen (host mouse coordinates, origin bottom left); the
+		// left mouse button held over it moves it to the mouse
+		public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue) {
+			Vector3 a = matrix.MultiplyPoint(new Vector3(origin.x + position.x, origin.y + position.y, 0));
+			Vector3 b = matrix.MultiplyPoint(new Vector3(origin.x + position.xMax, origin.y + position.yMax, 0));
+			Vector3 m = Input.mousePosition;
+			float y = Screen.height - (a.y + b.y) / 2;
+			frame.Add(string.Format(System.Globalization.CultureInfo.InvariantCulture, "slider: {0:0.#} ({1:0.#} to {2:0.#}) from {3:0},{4:0} to {5:0},{4:0}", value, leftValue, rightValue, a.x, y, b.x));
+			if (enabled && Input.GetMouseButton(0) && m.x >= a.x && m.x <= b.x && Screen.height - m.y >= a.y && Screen.height - m.y <= b.y)
+				value = leftValue + (rightValue - leftValue) * (m.x - a.x) / (b.x - a.x);
+			return Slider(value, leftValue, rightValue);
+		}
 		public static float VerticalSlider(Rect position, float value, float topValue, float bottomValue) { return Slider(value, topValue, bottomValue); }
 		public static float VerticalSlider(Rect position, float value, float topValue, float bottomValue, GUIStyle slider, GUIStyle thumb) { return Slider(value, topValue, bottomValue); }
 		static float Slider(float value, float a, float b) { return Mathf.Clamp(value, Mathf.Min(a, b), Mathf.Max(a, b)); }
@@ -83,7 +97,8 @@ namespace UnityEngine {
 		public delegate void WindowFunction(int id);
 		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text) {
 			frame.Add("window: " + text);
-			func?.Invoke(id);
+			origin = clientRect.position;
+			try { func?.Invoke(id); } finally { origin = Vector2.zero; }
 			return clientRect;
 		}
 	}

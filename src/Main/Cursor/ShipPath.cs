@@ -121,7 +121,7 @@ public class ShipPath
     {
         Quaternion ret = Quaternion.identity;
 
-        if (i == 0)
+        if (i == 0 && Points.Count > 1)
             ret = Quaternion.LookRotation(Points[1] - Points[0], Vector3.up);
         else if (i == Points.Count - 1)
             ret = EndOrientation();

@@ -117,8 +117,8 @@ public class ShipSelector : EventReceiverBehaviour
 
     public override void OnDronesDocked(GameObject droneSquadron)
     {
-        if (ships.Remove(droneSquadron.GetComponent<ShipInfo>()))
-            shipRegion.RemoveAt(0);
+        int indx = ships.IndexOf(droneSquadron.GetComponent<ShipInfo>());
+        if (indx >= 0) { ships.RemoveAt(indx); shipRegion.RemoveAt(indx); }
     }
 
     public override void OnChangeActiveShip(ShipInfo ship)

@@ -22,11 +22,15 @@ public class NameGenerator : MonoBehaviour {
 		}
 	}
 
+	private static int Wrap(int id, int count) {
+		return ((id % count) + count) % count;
+	}
+
 	public string GetShipName(ShipType shipType, int nicknameId, int nameNumber) {
-		return string.Format("{0} {1}", shipNames.GetString(nicknameTextIdStart + Mathf.Abs(nicknameId) % nicknameCount), nameNumber);
+		return string.Format("{0} {1}", shipNames.GetString(nicknameTextIdStart + Wrap(nicknameId, nicknameCount)), nameNumber);
 	}
 
 	public string GetCaptainName(ShipType shipType, int captainTextId) {
-		return string.Format("{0} {1}", shipNames.GetString(captainRankTextId), shipNames.GetString(captainTextIdStart + Mathf.Abs(captainTextId) % captainCount));
+		return string.Format("{0} {1}", shipNames.GetString(captainRankTextId), shipNames.GetString(captainTextIdStart + Wrap(captainTextId, captainCount)));
 	}
 }

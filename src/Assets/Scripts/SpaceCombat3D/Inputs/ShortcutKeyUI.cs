@@ -5,11 +5,11 @@ using UnityEngine;
 /// <summary>
 /// The shortcut keys panel of the pause menu. Show lists the keys of the battle screen: the fixed keys of the
 /// planning and simulation screens, the camera keys (CameraManager.config) and the command keys of the active
-/// ship's commands (IUICommand.Shortcut), keys in one column and what they do in the other. Close hides it.
+/// ship's commands (IUICommand.Shortcut), a row (ShortcutKeyWidget) for each: the key and what it does. Close hides it.
 /// </summary>
 public class ShortcutKeyUI : MonoBehaviour {
-	public UILabel keysLabel;
-	public UILabel actionsLabel;
+	public UIGrid grid;
+	public GameObject shortcutKeyWidgetPrefab;
 
 	private static readonly string[,] FixedKeys = {
 		{ "Return", "End turn" },
@@ -55,12 +55,13 @@ public class ShortcutKeyUI : MonoBehaviour {
 			}
 		}
 
-		if (keysLabel != null) {
-			keysLabel.text = string.Join("\n", keys.ToArray());
+		foreach (Transform row in grid.GetChildList()) {
+			Destroy(row.gameObject);
 		}
-		if (actionsLabel != null) {
-			actionsLabel.text = string.Join("\n", actions.ToArray());
+		for (int i = 0; i < keys.Count; i++) {
+			NGUITools.AddChild(grid.gameObject, shortcutKeyWidgetPrefab).GetComponent<ShortcutKeyWidget>().Configure(keys[i], actions[i]);
 		}
+		grid.Reposition();
 
 		gameObject.SetActive(true);
 		Visible = true;

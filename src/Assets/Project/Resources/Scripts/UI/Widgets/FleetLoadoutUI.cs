@@ -186,7 +186,7 @@ public class FleetLoadoutUI : EventReceiverBehaviour {
 			lastMouseWasDown = false;
 		}
 
-		if (strikeGroup.Count > 1) {
+		if (strikeGroup.Count > 0) {
 			overlap = CheckForOverlap();
 		}
 		proceedButton.isEnabled = !anyCollision && InputManager.AllowInput;

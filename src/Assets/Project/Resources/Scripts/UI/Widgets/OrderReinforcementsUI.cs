@@ -17,7 +17,7 @@ public class OrderReinforcementsUI : MonoBehaviour {
 	public ShipType CurrentShipType {
 		get;
 		private set;
-	}
+	} = ShipType.Light;
 
 	public int AvailablePoints {
 		get { return availablePoints; }
