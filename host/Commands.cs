@@ -109,13 +109,14 @@ public static class Commands {
 			last = shown;
 		}
 		foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
-			if (label.enabled && label.text != "") Console.WriteLine("  label " + label.name + ": " + label.text);
+			if (label.enabled && label.text != "") Console.WriteLine("  label " + label.name + ": " + label.text.TrimEnd('\n').Replace("\n", " / "));
 		foreach (UIButton b in UnityEngine.Object.FindObjectsOfType<UIButton>())
 			Console.WriteLine("  ngui button " + b.name + (b.isEnabled ? "" : " (disabled)"));
 		if (BattleManager.Instance == null) return;
 		ShipInfo active = BattleManager.Instance.ActiveShip;
 		Console.WriteLine("  round " + BattleManager.Instance.Rounds + ", " + BattleManager.Instance.Phase + (InputManager.Instance == null ? "" : ", input " + InputManager.Instance.Context)
-			+ (CameraManager.Instance == null ? "" : ", camera " + CameraManager.Instance.ActiveMode) + (active == null ? "" : ", active " + active.name));
+			+ (CameraManager.Instance == null ? "" : ", camera " + CameraManager.Instance.ActiveMode + (CameraManager.Instance.Target == null ? "" : " on " + CameraManager.Instance.Target.name))
+			+ (active == null ? "" : ", active " + active.name));
 		foreach (ShipInfo s in UnityEngine.Object.FindObjectsOfType<ShipInfo>().Where(s => !s.IsProxy)) {
 			// in planning, a player's ship shows its orders: where its path ends (its ghost) with the heading there, and its fire mode
 			bool orders = s.Faction == 0 && s.IsAlive && s.MovementAgent != null && BattleManager.Instance.Phase == BattlePhase.Planning;

@@ -29,6 +29,7 @@ public static partial class Scenes {
 		});
 		OrderReinforcementsUI order = Make<OrderReinforcementsUI>("OrderReinforcements", ui);
 
+		TutorialObject();   // before FleetLoadoutUI: it hears the loadout's start
 		FleetLoadoutUI loadout = Make<FleetLoadoutUI>("FleetLoadout", ui);
 		loadout.grid = camera.gameObject.AddComponent<Grid>();
 		loadout.selectedShipInfo = info;

@@ -20,6 +20,7 @@ public static partial class Scenes {
 		lines.defenceZoneMaterial = Material("DefenceZone");
 		lines.deploymentRadiusMaterial = Material("DeploymentRadius");
 		lines.settlementLineMaterial = Material("SettlementLine");
+		TutorialObject();
 		MissionDialogueUI comms = Comms();   // before HubUI: it registers the character strings that HubUI reads
 
 		GraphicsOptionsUI graphics = GraphicsOptions();

@@ -5,7 +5,7 @@ using Xunit;
 public class BattleTests : Game {
 	// a skirmish as StartUp and the set-up screen leave it (config, strings, GlobalData.SkirmishData), then the battle
 	// until its first planning phase
-	static BattleManager Skirmish(ShipStartingPosition[] player, params ShipStartingPosition[] enemy) {
+	internal static BattleManager Skirmish(ShipStartingPosition[] player, params ShipStartingPosition[] enemy) {
 		Random.InitState(8);
 		GlobalData global = Manager<GlobalData>.Instance;
 		global.LoadConfig();
@@ -20,14 +20,14 @@ public class BattleTests : Game {
 		return BattleManager.Instance;
 	}
 
-	static ShipStartingPosition At(ShipType type, float x, float z, float heading) {
+	internal static ShipStartingPosition At(ShipType type, float x, float z, float heading) {
 		return new ShipStartingPosition { enemyTypeId = type, position = new Vector3(x, 20, z), eulerStartingRotation = new Vector3(0, heading, 0) };
 	}
 
-	static ShipInfo Ship(string name) { return GameObject.Find(name).GetComponent<ShipInfo>(); }
+	internal static ShipInfo Ship(string name) { return GameObject.Find(name).GetComponent<ShipInfo>(); }
 
 	// the end-turn button's request, then the round runs until the next planning phase or the end of the battle
-	static void EndTurn(BattleManager battle) {
+	internal static void EndTurn(BattleManager battle) {
 		int round = battle.Rounds;
 		Manager<PubSub>.Instance.Publish(GameEvent.OnRequestEndTurn, null);
 		RunUntil(() => battle.Phase == BattlePhase.GameOver || battle.Rounds > round && battle.Phase == BattlePhase.Planning && battle.CanEndPlanning, 30);

@@ -47,13 +47,6 @@ public class InputTests : Game {
 	static void ClickOn(Vector3 p) { Do("click " + OnScreen(p)); }
 	static void ClickOn(ShipInfo ship) { ClickOn(ship.transform.position); }
 
-	static void EndTurn(BattleManager battle) {
-		RunUntil(() => battle.CanEndPlanning);
-		Do("key Return");
-		Assert.Equal(InputContext.Simulation, Context);
-		RunUntil(() => battle.Rounds == 1 && battle.Phase == BattlePhase.Planning && battle.CanEndPlanning, 30);
-	}
-
 	[Fact]
 	public void EachShipIsSelectedInTurnAndGivenItsCourse() {
 		Do("key RightBracket");
@@ -182,7 +175,10 @@ public class InputTests : Game {
 		Do("key H");
 		Do("key RightBracket");
 		Do("key H");
-		EndTurn(battle);
+		RunUntil(() => battle.CanEndPlanning);
+		Do("key Return");
+		Assert.Equal(InputContext.Simulation, Context);
+		RunUntil(() => battle.Rounds == 1 && battle.Phase == BattlePhase.Planning && battle.CanEndPlanning, 30);
 
 		Assert.True(Vector3.Distance(end, medium.transform.position) < 0.01f);
 		Assert.True(medium.transform.eulerAngles.y < 90);

@@ -536,7 +536,7 @@ public class AIBrainNautilid : AIBrain
         if (dist < 5f)
         {
             //Now turn around to face to healing base
-            if(Mathf.DeltaAngle(transform.eulerAngles.y, fwdBaseAngle) < 22.5f)
+            if(Mathf.Abs(Mathf.DeltaAngle(transform.eulerAngles.y, fwdBaseAngle)) < 22.5f)
                 isHealing = false;
 
             BattleManager.Instance.CreateRotateCommand(Ship, fwdBaseAngle);

@@ -154,7 +154,7 @@ public class AIBrainRemnant : AIBrain {
 
             if (launcher != null) {
                 settings.Launcher = launcher;
-                settings.TargetShip = missileTargets[targetIndex];
+                settings.TargetShip = targetShip;
                 BattleManager.Instance.CreateFireMissileCommand(settings);
                 missileCooldownRemaining = MissileCooldown;
 

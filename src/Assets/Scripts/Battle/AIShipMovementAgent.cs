@@ -129,7 +129,7 @@ public class AIShipMovementAgent : MovementAgent, IBattleCommandExecutor
 	{
 		for ( int theta = -45; theta <= 45; theta+=15 )
 		{
-			Vector3 dir = VectorUtils.RotateY( transform.forward, theta );
+			Vector3 dir = VectorUtils.RotateY( transform.forward, theta * Mathf.Deg2Rad );
 			Ray r = new Ray( transform.position + dir*Ship.CollisionExclusionZoneRadius, dir );
 
 			int layerMask = 1 << LayerMask.NameToLayer("Pickable");

@@ -32,7 +32,7 @@ public class MissileMoverTargetSeeking : MissileMover
     {
 
         Vector3 direction = transform.forward;
-        float chance = RandomEx.Range(0, 1);
+        float chance = RandomEx.Range(0f, 1f);
 
         if (chance < accuracyPC)
         {

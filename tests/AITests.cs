@@ -1,0 +1,126 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static BattleTests;
+
+// The AI turn: as each planning phase starts, every AI overlord has its ships' brains choose their orders from the
+// battle; the player's end of turn has the simulation carry them out.
+public class AITests : Game {
+	static AIOverlord Overlord(int faction) { return GameObject.Find("AIOverlord" + faction).GetComponent<AIOverlord>(); }
+
+	// the overlord thinks again, as at the start of a turn, and its brains choose new orders
+	static void Think(AIOverlord overlord) {
+		overlord.ComputeMoves();
+		RunUntil(() => !overlord.IsWorking);
+	}
+
+	// the rules that the brains share, asked of a brain of its own
+	class Probe : AIBrain {
+		public Quadrant Weakest(ShipInfo target) { return FindWeakestQuadrant(target); }
+		public bool Flankable(ShipInfo target, Quadrant from, Quadrant to) {
+			SetTarget(target);
+			return IsFlankable(from, to);
+		}
+	}
+
+	[Fact]
+	public void AfterTheTurnEachAIShipHasCarriedOutTheOrdersItsBrainChose() {
+		// the Heavy is the closest to the cruiser but off its bow, the Light dead ahead
+		BattleManager battle = Skirmish(new[] { At(ShipType.Heavy, 150, -130, 90), At(ShipType.Light, 80, -250, 90) },
+			At(ShipType.RemnantCruiser, 300, -250, 270), At(ShipType.RemnantFrigate, 420, -150, 270));
+		ShipInfo heavy = Ship("Heavy0000"), light = Ship("Light0001"), cruiser = Ship("RemnantCruiser0002");
+		ShipInfo[] ai = { cruiser, Ship("RemnantFrigate0003") };
+		Assert.Equal(light, cruiser.Brain.AssignedTarget);
+		Assert.All(ai, s => Assert.Contains(s.Brain.AssignedTarget, new[] { heavy, light }));
+		Vector3[] ends = ai.Select(s => s.MovementAgent.Path.EndPoint).ToArray();
+		float[] ranges = ai.Select(s => Vector3.Distance(s.transform.position, s.Brain.AssignedTarget.transform.position)).ToArray();
+
+		Manager<PubSub>.Instance.Publish(GameEvent.OnRequestEndTurn, null);
+		RunUntil(() => Object.FindObjectOfType<MissileMoverTargetSeeking>() != null);
+		Assert.Equal(light, Object.FindObjectOfType<MissileMoverTargetSeeking>().TargetShip);
+		RunUntil(() => battle.Rounds == 1 && battle.Phase == BattlePhase.Planning, 30);
+		Assert.Equal(ends, ai.Select(s => s.transform.position));
+		Assert.All(ai, s => Assert.True(Vector3.Distance(s.transform.position, s.Brain.AssignedTarget.transform.position) < ranges[System.Array.IndexOf(ai, s)]));
+	}
+
+	[Theory]
+	[InlineData(ShipType.NautilidWarrior, ShipType.NautilidScout)]
+	[InlineData(ShipType.RemnantCruiser, ShipType.RemnantFrigate)]
+	public void AnAIFleetBeatsAPlayerWhoGivesNoOrders(ShipType heavy, ShipType light) {
+		BattleManager battle = Skirmish(new[] { At(ShipType.Light, 100, -250, 90) }, At(heavy, 300, -250, 270), At(light, 300, -190, 270), At(light, 300, -310, 270));
+		for (int round = 0; round < 5 && battle.Phase != BattlePhase.GameOver; round++) EndTurn(battle);
+		Assert.Equal(BattlePhase.GameOver, battle.Phase);
+		Assert.False(battle.postBattleUI.Succeeded);
+	}
+
+	[Fact]
+	public void TheStrategyChoosesTheTarget() {
+		// two Lights side by side ahead of the warrior, the second badly hit, a third off by itself
+		Skirmish(new[] { At(ShipType.Light, 250, -250, 90), At(ShipType.Light, 250, -225, 90), At(ShipType.Light, 300, -350, 90) },
+			At(ShipType.NautilidWarrior, 400, -250, 270));
+		Ship("Light0001").SetLifePoints(30);
+		AIOverlord overlord = Overlord(1);
+		ShipInfo warrior = Ship("NautilidWarrior0003");
+		// the skirmish drew Defend (the seed's draw): the Light off by itself
+		Assert.Equal(AIStrategy.AIStrategyDefend, overlord.Strategy);
+		Assert.Equal("Light0002", warrior.Brain.AssignedTarget.name);
+		overlord.Strategy = AIStrategy.AIStrategyStrike;
+		Think(overlord);
+		Assert.Equal("Light0001", warrior.Brain.AssignedTarget.name);
+		overlord.Strategy = AIStrategy.AIStrategyLinear;
+		Think(overlord);
+		Assert.Equal("Light0000", warrior.Brain.AssignedTarget.name);
+	}
+
+	[Fact]
+	public void TheWeakestSideHasTheLowestShieldsThenTheFewestGuns() {
+		Skirmish(new[] { At(ShipType.Heavy, 100, -250, 90) }, At(ShipType.RemnantFrigate, 400, -250, 270));
+		ShipInfo heavy = Ship("Heavy0000");
+		Probe probe = Ship("RemnantFrigate0001").gameObject.AddComponent<Probe>();
+		Assert.Equal(Quadrant.Aft, probe.Weakest(heavy));
+		heavy.ApplyDamageModifier(30, heavy.transform.position - heavy.transform.right * 6, false);
+		Assert.Equal(Quadrant.Port, probe.Weakest(heavy));
+	}
+
+	[Fact]
+	public void AFlankGoesRoundTheTargetOnlyPastASideWithoutGuns() {
+		Skirmish(new[] { At(ShipType.Heavy, 100, -250, 90), At(ShipType.Medium, 100, -100, 90), At(ShipType.Light, 100, -400, 90) },
+			At(ShipType.RemnantFrigate, 400, -250, 270));
+		ShipInfo heavy = Ship("Heavy0000"), medium = Ship("Medium0001"), light = Ship("Light0002");
+		Probe probe = Ship("RemnantFrigate0003").gameObject.AddComponent<Probe>();
+		Assert.True(probe.Flankable(medium, Quadrant.Fore, Quadrant.Port));
+		Assert.True(probe.Flankable(light, Quadrant.Fore, Quadrant.Aft));
+		Assert.True(probe.Flankable(heavy, Quadrant.Port, Quadrant.Starboard));
+		Assert.False(probe.Flankable(heavy, Quadrant.Fore, Quadrant.Aft));
+		Assert.False(probe.Flankable(medium, Quadrant.Port, Quadrant.Starboard));
+	}
+
+	[Fact]
+	public void AShipHitHardEscapesOutOfReachOfTheEnemyGuns() {
+		Skirmish(new[] { At(ShipType.Heavy, 100, -250, 90) }, At(ShipType.RemnantFrigate, 260, -250, 270));
+		ShipInfo heavy = Ship("Heavy0000"), frigate = Ship("RemnantFrigate0001");
+		AIOverlord overlord = Overlord(2);
+		Vector3 safe = overlord.FindSafeLocation(frigate.Brain);
+		Assert.True(Vector3.Distance(safe, heavy.transform.position) > 170 + frigate.CollisionExclusionZoneRadius);
+		// hit for a tenth of its life, the frigate turns away from the fight towards that place
+		frigate.Damage(14, 14, frigate.transform.position, heavy);
+		Think(overlord);
+		Vector3 end = frigate.MovementAgent.Path.EndPoint;
+		Assert.True(Vector3.Distance(end, safe) < Vector3.Distance(frigate.transform.position, safe) - 50);
+		Assert.Null(frigate.Brain.AssignedTarget);
+	}
+
+	[Fact]
+	public void AWeakNautilidSeeksItsHealerAndIsHealed() {
+		BattleManager battle = Skirmish(new[] { At(ShipType.Light, 100, -450, 90) }, At(ShipType.BioNautilidBoss, 400, -250, 270),
+			At(ShipType.NautilidScout, 350, -210, 270), At(ShipType.NautilidScout, 400, -150, 270), At(ShipType.NautilidScout, 400, -350, 270));
+		ShipInfo boss = Ship("BioNautilidBoss0001"), scout = Ship("NautilidScout0002");
+		scout.SetLifePoints(15);
+		Think(Overlord(1));
+		float before = Vector3.Distance(scout.transform.position, boss.transform.position);
+		EndTurn(battle);
+		Assert.True(Vector3.Distance(scout.transform.position, boss.transform.position) < before / 2);
+		Assert.True(scout.LifePoints > 15);
+		Assert.Null(scout.Brain.AssignedTarget);
+	}
+}

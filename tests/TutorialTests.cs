@@ -1,0 +1,152 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class TutorialTests : Game {
+	static GlobalData Data { get { return Manager<GlobalData>.Instance; } }
+
+	// a new campaign as MainMenu.InitialiseCampaign sets it up, with the general strings that StartUp loads
+	static CampaignData NewCampaign() {
+		TextRepository strings = new TextRepository();
+		strings.LoadFromResource("generalStrings");
+		RepositoryManager<TextRepository>.Instance.RegisterRepository("generalStrings", strings);
+		Data.LoadConfig();
+		CampaignData campaign = new CampaignData { CurrentHub = 1, HubTier = 1 };
+		campaign.PlayerFleet = FleetUtils.CreateStartingFleet(campaign);
+		campaign.CharacterList.Add(new CharacterInstance("valeron"));
+		campaign.CharacterList.Add(new CharacterInstance("haven"));
+		campaign.ActiveCrew[0] = "valeron";
+		campaign.StrikeGroup.AddRange(new[] { new StrikeGroupInfo(0, true, new Vector3(50f, 20f, -50f)),
+			new StrikeGroupInfo(1, false, new Vector3(40f, 20f, -60f)), new StrikeGroupInfo(2, false, new Vector3(60f, 20f, -60f)) });
+		Data.ActiveCampaign = campaign;
+		return campaign;
+	}
+
+	// the campaign's mission as the hub starts it; the battle's tutorial added here while the battle scene lacks one
+	static BattleManager Battle(string scenario) {
+		Random.InitState(8);
+		Data.State.GameType = GameType.Campaign;
+		Data.State.CampaignScenarioId = scenario;
+		Engine.LoadScene("battle");
+		if (Object.FindObjectOfType<TutorialManager>() == null) Scenes.TutorialObject();
+		return BattleManager.Instance;
+	}
+
+	// the heading of the hint window when one shows within the seconds given, else null
+	static string Hint(float seconds = 10) {
+		for (int i = 0; i < seconds / Engine.FrameTime && Heading() == null; i++) Engine.Frame();
+		return Heading();
+	}
+
+	static string Heading() {
+		return GUI.LastFrame.Where(l => l.StartsWith("window: ")).Select(l => l.Substring(8)).FirstOrDefault();
+	}
+
+	// the hint read to its last page and closed
+	static string Read() {
+		string heading = Hint();
+		Assert.NotNull(heading);
+		while (!Shows("button: Close")) Press("Next");
+		Press("Close");
+		Engine.Frame();
+		return heading;
+	}
+
+	static void EndTurn(BattleManager battle) {
+		int round = battle.Rounds;
+		Manager<PubSub>.Instance.Publish(GameEvent.OnRequestEndTurn, null);
+		RunUntil(() => battle.Rounds > round && battle.Phase == BattlePhase.Planning && battle.CanEndPlanning, 30);
+	}
+
+	// the hints of the first battle's sections, as the first battle leaves them saved
+	static void Completed(params string[] sections) {
+		Data.TutorialStatus.Completed.AddRange(sections);
+		Data.SaveTutorialState();
+		Engine.Reset();
+	}
+
+	[Fact]
+	public void TheFirstBattlesHintsComeInOrderEachWaitingToBeReadThenMarkedComplete() {
+		NewCampaign();
+		BattleManager battle = Battle("H1M1");
+		Assert.Equal("Rounds", Hint(20));
+		Engine.Run(3);
+		Assert.Equal("Rounds", Heading());   // it waits for the player
+		Assert.False(InputManager.AllowInput);
+		Press("Next");
+		Assert.True(Shows("button: Back"));
+		Press("Close");
+		Engine.Frame();
+		Assert.Equal(new[] { "rounds" }, Data.TutorialStatus.Completed);
+		List<string> read = new List<string> { "Rounds", Read() };
+		for (int round = 1; round <= 4; round++) {   // the battle is won in round 5, before the replay hint
+			EndTurn(battle);
+			while (Hint(1.5f) != null) read.Add(Read());
+		}
+		Assert.Equal(new[] { "Rounds", "Movement", "Camera", "Selecting ships", "Command buttons", "Power", "Shields" }, read);
+		Assert.True(InputManager.AllowInput);
+		Engine.Reset();
+		Assert.Equal(new[] { "rounds", "movement", "camera", "selecting_ships", "command_buttons", "power", "shield_rebalance" },
+			Data.TutorialStatus.Completed);   // as saved
+	}
+
+	[Fact]
+	public void InTheSecondBattleCompletedHintsStayAwayAndOnlyItsOwnShows() {
+		Completed("rounds", "movement", "camera", "selecting_ships", "command_buttons", "power", "shield_rebalance");
+		NewCampaign().CompletedScenarios.Add("H1M1");
+		BattleManager battle = Battle("H1M2");
+		RunUntil(() => battle.Phase == BattlePhase.Planning && battle.CanEndPlanning, 20);
+		Assert.Null(Hint(3));
+		EndTurn(battle);
+		Assert.Equal("Missiles", Read());
+		Assert.Contains("missiles", Data.TutorialStatus.Completed);
+	}
+
+	[Fact]
+	public void ResettingHintsFromTheOptionsBringsThemBack() {
+		Completed("rounds", "movement");
+		Engine.LoadScene("startup");
+		RunUntil(() => Shows("button: Options"));
+		Press("Options");
+		Press("Reset tutorial hints");
+		NewCampaign();
+		Battle("H1M1");
+		Assert.Equal("Rounds", Read());
+		Assert.Equal("Movement", Read());
+	}
+
+	[Fact]
+	public void TheHubItsCrewScreenAndTheLoadoutHintOnceEach() {
+		CampaignData campaign = NewCampaign();
+		campaign.CurrentHub = campaign.HubTier = 2;
+		campaign.CompletedScenarios.Add("H1M1");
+		campaign.AvailableScenarios.Add("H2M1");
+		Data.AutoSaveCampaign();
+		Data.HubStartAction = new HubStartActionInfo(HubStartAction.ResumeCampaign);
+		Data.State.CurrentHubScope = HubScope.MissionSelect;   // as the hub left it
+		Engine.LoadScene("hub");
+		Assert.Equal("The hub", Read());
+		Assert.Equal("Warscale", Read());
+		RunUntil(() => Data.State.CurrentHubScope == HubScope.MissionSelect);   // the camera at the hub
+		Press("Crew");
+		Assert.Equal("Crew", Read());
+		Click("CrewCloseButton");
+
+		Vector3 mission = Camera.main.WorldToScreenPoint(new Vector3(-16, 0, 0));   // H2M1 on the map
+		Input.MoveMouse(new Vector3(mission.x, mission.y, 0));
+		Engine.Frame();
+		Input.SetMouseButton(0, true);
+		Engine.Frame();
+		Input.SetMouseButton(0, false);
+		Engine.Frame();
+		Engine.Frame();
+		Click("AcceptMissionButton");
+		RunUntil(() => Engine.LoadedScene == "fleet_loadout");
+		Assert.Equal("Fleet loadout", Read());
+		Click("BackButton");
+		RunUntil(() => Engine.LoadedScene == "hub");
+		Assert.Null(Hint(3));
+		Assert.Equal(new[] { "hub", "warscale", "crew_skills", "fleet_loadout" }, Data.TutorialStatus.Completed);
+	}
+}
