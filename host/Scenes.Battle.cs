@@ -1,5 +1,6 @@
 // The battle scene: BattleManager and BattleSimulation with what they look up (the cameras with their grids, the
-// factories, the agents of the simulation, the AI overlords, the backdrop, the input and the battle's screens).
+// factories, the agents of the simulation and of achievements, the AI overlords, the backdrop, the music, the input and the
+// battle's screens: objective, comms, post-battle).
 // Screens get placeholder art and widgets (Widgets); tuning values live in data/inspector.
 using System;
 using System.Linq;
@@ -23,7 +24,16 @@ public static partial class Scenes {
 		Make<MistController>("MistController").MistParticlesPrefab = Particles("Mist");
 		Serialized(Inspector(Make<NautilidHealingAgent>("NautilidHealingAgent"))).HealingCloudParticlesPrefab = Particles("HealingCloud");
 		Make<DamageMarker>("DamageMarker").skin = new GUISkin();
+		Make<AchievementAgent>("AchievementAgent");
+		TimeRemainingUI timeLeft = Make<TimeRemainingUI>("TimeRemaining");
+		timeLeft.fullColor = Color.green;
+		timeLeft.emptyColor = Color.red;
+		BattleMusic music = new GameObject("BattleMusic", typeof(AudioSource)).AddComponent<BattleMusic>();
+		music.mixer = mixer;
+		music.themes = new[] { new BattleTheme { intro = AudioClip.Create("battleIntro", 44100 * 120, 1, 44100, false),
+			loops = new[] { AudioClip.Create("battleLoop", 44100 * 300, 1, 44100, false) } } };
 		ShipFactory factory = ShipFactoryObject();
+		factory.TimedZonePrefab = Engine.Prefab(() => Serialized(Make<TimedZone>("TimedZone")).gameObject);
 		factory.WaypointMarker = Engine.Prefab(() => Model("WaypointMarker", Sized(4, 4, 4), false).AddComponent<WaypointController>().gameObject);
 		factory.CountermeasureMarkerPrefab = Engine.Prefab(() => Model("CountermeasureMarker", Sized(10, 10, 10), false).AddComponent<CountermeasureMarker>().gameObject);
 		Make<PropsFactory>("PropsFactory").propPrototypes = Props();
@@ -58,9 +68,12 @@ public static partial class Scenes {
 		events.missionDialogueUI = dialogue;
 		CalriVik.StarHammerVP.PostBattleUI postBattle = Make<CalriVik.StarHammerVP.PostBattleUI>("PostBattle", ui);
 		postBattle.dialogUI = dialogue;
-		postBattle.shipButton = Make<UIButton>("ShipButton", postBattle.transform);
-		postBattle.shipButton.gameObject.AddComponent<UIParameter>();
-		Make<UILabel>("Label", postBattle.shipButton.transform);
+		postBattle.shipButton = Engine.Prefab(() => {
+			UIButton ship = Make<UIButton>("ShipButton");
+			ship.gameObject.AddComponent<UIParameter>();
+			Make<UILabel>("Label", ship.transform);
+			return ship;
+		});
 		Button("NextButton", Widgets(postBattle).canvas.transform, postBattle, "OnClickNext");
 
 		// the planning screens: the selected ship's panel, the ship selector, energy, weapon and ship info

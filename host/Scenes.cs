@@ -20,6 +20,8 @@ public static partial class Scenes {
 		Engine.RegisterScene("battle", BattleScene);
 		Engine.RegisterScene("config_skirmish", SkirmishScene);
 		Engine.RegisterScene("fleet_loadout", FleetLoadoutScene);
+		Engine.RegisterScene("endgame", EndgameScene);
+		Engine.RegisterScene("creditroll", CreditRollScene);
 	}
 
 	static T Make<T>(string name, Transform parent = null) where T : Component {

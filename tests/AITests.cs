@@ -28,16 +28,17 @@ public class AITests : Game {
 		// the Heavy is the closest to the cruiser but off its bow, the Light dead ahead
 		BattleManager battle = Skirmish(new[] { At(ShipType.Heavy, 150, -130, 90), At(ShipType.Light, 80, -250, 90) },
 			At(ShipType.RemnantCruiser, 300, -250, 270), At(ShipType.RemnantFrigate, 420, -150, 270));
-		ShipInfo heavy = Ship("Heavy0000"), light = Ship("Light0001"), cruiser = Ship("RemnantCruiser0002");
+		ShipInfo cruiser = Ship("RemnantCruiser0002");
 		ShipInfo[] ai = { cruiser, Ship("RemnantFrigate0003") };
-		Assert.Equal(light, cruiser.Brain.AssignedTarget);
-		Assert.All(ai, s => Assert.Contains(s.Brain.AssignedTarget, new[] { heavy, light }));
+		Assert.Equal("Light0001", cruiser.Brain.AssignedTarget.name);
+		Assert.All(ai, s => Assert.Contains(s.Brain.AssignedTarget.name, new[] { "Heavy0000", "Light0001" }));
+		Assert.All(ai, s => Assert.True(s.MovementAgent.HasPath));
 		Vector3[] ends = ai.Select(s => s.MovementAgent.Path.EndPoint).ToArray();
 		float[] ranges = ai.Select(s => Vector3.Distance(s.transform.position, s.Brain.AssignedTarget.transform.position)).ToArray();
 
 		Manager<PubSub>.Instance.Publish(GameEvent.OnRequestEndTurn, null);
 		RunUntil(() => Object.FindObjectOfType<MissileMoverTargetSeeking>() != null);
-		Assert.Equal(light, Object.FindObjectOfType<MissileMoverTargetSeeking>().TargetShip);
+		Assert.Equal("Light0001", Object.FindObjectOfType<MissileMoverTargetSeeking>().TargetShip.name);
 		RunUntil(() => battle.Rounds == 1 && battle.Phase == BattlePhase.Planning, 30);
 		Assert.Equal(ends, ai.Select(s => s.transform.position));
 		Assert.All(ai, s => Assert.True(Vector3.Distance(s.transform.position, s.Brain.AssignedTarget.transform.position) < ranges[System.Array.IndexOf(ai, s)]));

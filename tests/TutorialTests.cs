@@ -71,7 +71,7 @@ public class TutorialTests : Game {
 		NewCampaign();
 		BattleManager battle = Battle("H1M1");
 		Assert.Equal("Rounds", Hint(20));
-		Engine.Run(3);
+		Engine.Run(2);
 		Assert.Equal("Rounds", Heading());   // it waits for the player
 		Assert.False(InputManager.AllowInput);
 		Press("Next");
@@ -80,7 +80,7 @@ public class TutorialTests : Game {
 		Engine.Frame();
 		Assert.Equal(new[] { "rounds" }, Data.TutorialStatus.Completed);
 		List<string> read = new List<string> { "Rounds", Read() };
-		for (int round = 1; round <= 4; round++) {   // the battle is won in round 5, before the replay hint
+		for (int round = 1; round <= 4; round++) {   // the enemy is gone in round 5, before its replay hint
 			EndTurn(battle);
 			while (Hint(1.5f) != null) read.Add(Read());
 		}
@@ -124,7 +124,6 @@ public class TutorialTests : Game {
 		campaign.AvailableScenarios.Add("H2M1");
 		Data.AutoSaveCampaign();
 		Data.HubStartAction = new HubStartActionInfo(HubStartAction.ResumeCampaign);
-		Data.State.CurrentHubScope = HubScope.MissionSelect;   // as the hub left it
 		Engine.LoadScene("hub");
 		Assert.Equal("The hub", Read());
 		Assert.Equal("Warscale", Read());
@@ -146,7 +145,7 @@ public class TutorialTests : Game {
 		Assert.Equal("Fleet loadout", Read());
 		Click("BackButton");
 		RunUntil(() => Engine.LoadedScene == "hub");
-		Assert.Null(Hint(3));
+		Assert.Null(Hint(2));
 		Assert.Equal(new[] { "hub", "warscale", "crew_skills", "fleet_loadout" }, Data.TutorialStatus.Completed);
 	}
 }

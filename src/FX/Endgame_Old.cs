@@ -114,7 +114,7 @@ public class Endgame : MonoBehaviour
 
         var foundImage = images[startImage];
 
-        for (int j = 0; j < foundImage.leadsTo.Length; j++)
+        for (int j = 0; j < foundImage.leadsTo.Length && id == -1; j++)
         {
             EndgameImageData found = System.Linq.Enumerable.FirstOrDefault(System.Linq.Enumerable.Where(images, x => x.name == foundImage.leadsTo[j]));
             foreach (int hub in found.hubPrequisite)

@@ -14,10 +14,13 @@ namespace UnityEngine {
 
 		// the first enabled camera tagged "MainCamera"
 		public static Camera main { get { return allCameras.FirstOrDefault(c => c.CompareTag("MainCamera")); } }
+		// every camera made, in order; the destroyed ones are dropped as they are found
+		static readonly System.Collections.Generic.List<Camera> made = new System.Collections.Generic.List<Camera>();
+		public Camera() { made.Add(this); }
 		public static Camera[] allCameras {
 			get {
-				return Engine.objects.Where(go => !go.destroyed && go.activeInHierarchy)
-					.SelectMany(go => go.components.OfType<Camera>()).Where(c => !c.destroyed && c.enabled).ToArray();
+				made.RemoveAll(c => c.destroyed);
+				return made.Where(c => c.enabled && c.gameObject != null && !c.gameObject.destroyed && c.gameObject.activeInHierarchy).ToArray();
 			}
 		}
 		public static int allCamerasCount { get { return allCameras.Length; } }

@@ -7,10 +7,10 @@ public enum HubStartAction {
 	Continue,
 	LastScenario,
 	RetryMission,
-	ProceedFromWin,
-	ProceedFromDefeat,
 	Repair,
-	UpdateAvailableMissions
+	UpdateAvailableMissions,
+	ProceedFromWin = UpdateAvailableMissions,	// BattleManager's names for what the hub does after a battle won or lost
+	ProceedFromDefeat = RetryMission
 }
 
 /// <summary>

@@ -111,7 +111,7 @@ public class MissionEvents : EventReceiverBehaviour
 
 	public override void OnScenarioEnded(ScenarioEndedEventArgs args)
 	{
-		if (conversations != null && args.GameType == GameType.Campaign && args.Winner == Faction.PLAYER)
+		if (conversations != null && args.GameType == GameType.Campaign && args.Winner == Faction.Player)
 		{
 			Conversation convo = conversations.Where(x => x.trigger == DialogueTrigger.SCENARIO_ENDING).FirstOrDefault();
 			if (convo != null)
@@ -128,7 +128,7 @@ public class MissionEvents : EventReceiverBehaviour
             return;
 
         ShipInfo victim = e.Victim;
-        if (victim.Faction != Faction.PLAYER) // destroyed enemy ship
+        if (victim.Faction != Faction.Player) // destroyed enemy ship
 		{
 			enemiesDestroyed++;
 

@@ -3,7 +3,6 @@
 /// </summary>
 public static class Faction {
 	public const int Player = ShipInfo.SHIPFACTION_COALITION;
-	public const int PLAYER = Player;
 	public const int Valeron = Player;
 	public const int Enemy = ShipInfo.SHIPFACTION_NAUTILID;
 	public const int Nautilid = ShipInfo.SHIPFACTION_NAUTILID;

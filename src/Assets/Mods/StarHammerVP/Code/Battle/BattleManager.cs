@@ -459,6 +459,7 @@ public class BattleManager : EventReceiverBehaviour
                 if (!rv)
                 {
                     Application.LoadLevel("main_menu");
+                    yield break;
                 }
 
                 missionEvents.RepopulateDialogue();

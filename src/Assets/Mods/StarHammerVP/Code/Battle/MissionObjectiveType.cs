@@ -10,6 +10,6 @@ public enum MissionObjectiveType
     SingleTargetElimination,
     DefendPoint,
     ProximityZone,
-    StayAlive,
+    StayAlive = ProximityZone,  // InputManager's name for the zone held for a number of rounds (it shows the rounds left)
     DestroyAllAIImmediate
 }
