@@ -58,6 +58,10 @@ public static class Commands {
 			case "wait":
 				Engine.Run(float.Parse(rest, CultureInfo.InvariantCulture));
 				break;
+			case "load":   // open a scene, as the editor does (the developer scenes)
+				Application.LoadLevel(rest);
+				Engine.Frame();
+				break;
 			case "show":
 				Show();
 				break;

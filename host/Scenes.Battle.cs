@@ -13,7 +13,7 @@ public static partial class Scenes {
 		battle.battleSimulation = Make<BattleSimulation>("BattleSimulation");
 		Resources.Register("HighlightLineMaterial", Material("HighlightLine"));
 		Audio();
-		Serialized(Inspector(Make<StaticData>("StaticData")));
+		StaticDataObject();   // with the crew portraits that the comms panel shows
 		Make<SkillsAgent>("SkillsAgent");
 		Make<NameGenerator>("NameGenerator");
 		Serialized(Inspector(Make<DifficultyAgent>("DifficultyAgent")));
@@ -61,7 +61,12 @@ public static partial class Scenes {
 
 		// the battle's screens
 		Transform ui = new GameObject("UI Root").transform;
-		MissionDialogueUI dialogue = Widgets(Make<MissionDialogueUI>("MissionDialogue", ui));
+		TutorialObject();   // the hints; MissionDialogueUI plays its conversations only when one is in the scene
+		MissionDialogueUI dialogue = Make<MissionDialogueUI>("MissionDialogue", ui);
+		dialogue.lineLeftObject = CommsLine("LineLeft");   // the comms log's entries, as in the hub
+		dialogue.lineRightObject = CommsLine("LineRight");
+		dialogue.endTransmissionObject = Engine.Prefab(() => Make<UIWidget>("EndTransmission").gameObject);
+		Widgets(dialogue);
 		Button("OpenLog", dialogue.commsLogButtons.transform, dialogue, "OnOpenLog");
 		Button("CloseLog", dialogue.extendedDialogue.transform, dialogue, "OnCloseLog");
 		MissionEvents events = Make<MissionEvents>("MissionEvents");
@@ -77,7 +82,10 @@ public static partial class Scenes {
 		Button("NextButton", Widgets(postBattle).canvas.transform, postBattle, "OnClickNext");
 
 		// the planning screens: the selected ship's panel, the ship selector, energy, weapon and ship info
-		battle.objectiveUI = Widgets(Make<ObjectiveUI>("Objective", ui));
+		ObjectiveUI objective = battle.objectiveUI = Make<ObjectiveUI>("Objective", ui);
+		objective.panel = Make<UIPanel>("ObjectivePanel", objective.transform);
+		objective.objectiveLabel = Make<UILabel>("ObjectiveText", objective.panel.transform);
+		objective.newObjectiveIndicator = Part("NewObjective", objective.panel.transform, Vector3.zero);
 		InputManager input = Make<InputManager>("InputManager");
 		input.activeShipDisplay = Make<SelectedShipPanel>("SelectedShip", ui);
 		input.activeShipDisplay.weapons = Enumerable.Range(0, 6).Select(i => Widgets(Make<WeaponWidget>("Weapon" + i, input.activeShipDisplay.transform))).ToArray();

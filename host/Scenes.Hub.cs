@@ -41,6 +41,7 @@ public static partial class Scenes {
 		hub.missionDialogueUI = comms;
 		hub.saveGameUI = SaveGame();
 		hub.crewSkillsUI = CrewScreen(comms);
+		HubDeveloperTools(hub);
 
 		HubDescriptionUI hubInfo = Hidden(Make<HubDescriptionUI>("HubDescription"));
 		hubInfo.panel = hubInfo.GetComponent<UIPanel>();

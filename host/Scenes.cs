@@ -22,6 +22,7 @@ public static partial class Scenes {
 		Engine.RegisterScene("fleet_loadout", FleetLoadoutScene);
 		Engine.RegisterScene("endgame", EndgameScene);
 		Engine.RegisterScene("creditroll", CreditRollScene);
+		DeveloperScenes();
 	}
 
 	static T Make<T>(string name, Transform parent = null) where T : Component {
@@ -66,5 +67,11 @@ public static partial class Scenes {
 		startUp.proceedButton = Button("ProceedButton", dialog.transform, startUp, "OnEnterSerial");
 		Button("CancelButton", dialog.transform, startUp, "OnCancelSerial");
 		startUp.serialOKLabel = Make<UILabel>("SerialOKLabel", dialog.transform);
+		// the always-on pieces; the error reports go to REPORT_URL (the product id is added at its end)
+		Make<ExceptionLogger>("ExceptionLogger").url = System.Environment.GetEnvironmentVariable("REPORT_URL") ?? "http://127.0.0.1:8765/report.php?product_id=";
+		Make<ScreenshotAgent>("ScreenshotAgent");
+		Make<FPS>("FPS");
+		Make<Version>("Version").style = new GUIStyle();
+		Make<UnityAnalyticsIntegration>("UnityAnalytics");
 	}
 }

@@ -13,6 +13,7 @@ public class InputTests : Game {
 		Random.InitState(8);
 		GlobalData global = Manager<GlobalData>.Instance;
 		global.LoadConfig();
+		global.TutorialStatus.Completed.Add("rounds");   // a player who has read the first hints
 		TextRepository strings = new TextRepository();
 		strings.LoadFromResource("generalStrings");
 		RepositoryManager<TextRepository>.Instance.RegisterRepository("generalStrings", strings);

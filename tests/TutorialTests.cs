@@ -45,7 +45,7 @@ public class TutorialTests : Game {
 
 	// the hint read to its last page and closed
 	static string Read() {
-		string heading = Hint();
+		string heading = Hint(30);   // a hint waits while the comms panel plays a conversation
 		Assert.NotNull(heading);
 		while (!Shows("button: Close")) Press("Next");
 		Press("Close");

@@ -76,7 +76,7 @@ public class ExceptionLogger : MonoBehaviour
 
     IEnumerator _PostData(WWWForm form)
     {
-        WWW www = new WWW(url, form);
+        WWW www = new WWW(url + productId, form);
 
         yield return www;
     }

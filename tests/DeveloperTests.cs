@@ -1,0 +1,60 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class DeveloperTests : Game {
+	static GlobalData Data { get { return Manager<GlobalData>.Instance; } }
+
+	[Fact]
+	public void AnErrorLoggedInARunReachesTheReportReceiverWithItsText() {
+		string was = Environment.GetEnvironmentVariable("REPORT_URL");
+		using (ReportReceiver receiver = new ReportReceiver()) {
+			Environment.SetEnvironmentVariable("REPORT_URL", receiver.Url);
+			try {
+				Engine.LoadScene("startup");
+				Engine.Run(0.2f);   // ExceptionLogger listens after 5 frames
+				Debug.LogError("the reactor overheated");
+				for (int i = 0; i < 500 && receiver.Reports.Length == 0; i++) { Engine.Frame(); System.Threading.Thread.Sleep(10); }   // the post takes real time
+				Assert.Equal("2", receiver.Reports[0].ProductId);
+				Assert.Contains("Exception : the reactor overheated", receiver.Reports[0].Data);
+				Assert.Contains("the reactor overheated", System.IO.File.ReadAllText(receiver.LogFile));
+			} finally {
+				Environment.SetEnvironmentVariable("REPORT_URL", was);
+				System.IO.File.Delete(receiver.LogFile);
+			}
+		}
+	}
+
+	[Fact]
+	public void SkipMissionCompletesTheCampaignMissionFromTheHub() {
+		string was = Environment.GetEnvironmentVariable("DEVELOPER_TOOLS");
+		Environment.SetEnvironmentVariable("DEVELOPER_TOOLS", "1");
+		try {
+			TextRepository strings = new TextRepository();
+			strings.LoadFromResource("generalStrings");
+			RepositoryManager<TextRepository>.Instance.RegisterRepository("generalStrings", strings);
+			CampaignData campaign = new CampaignData();
+			campaign.PlayerFleet = FleetUtils.CreateStartingFleet(campaign);
+			campaign.CharacterList.Add(new CharacterInstance("valeron"));
+			campaign.ActiveCrew[0] = "valeron";
+			campaign.StrikeGroup.Add(new StrikeGroupInfo(0, true, Vector3.zero));
+			campaign.AvailableScenarios.Add("H1M1");
+			Data.ActiveCampaign = campaign;
+			Data.AutoSaveCampaign();
+			Data.HubStartAction = new HubStartActionInfo(HubStartAction.ResumeCampaign);
+			Data.State.CampaignScenarioId = "H1M1";   // the mission chosen
+			Engine.LoadScene("hub");
+			RunUntil(() => Data.HubStartAction == null);
+			Assert.True(Shows("toggle: Succeed [x]"));
+			HubUI hub = UnityEngine.Object.FindObjectOfType<HubUI>();
+
+			Press("OK");
+			RunUntil(() => Data.HubStartAction == null && UnityEngine.Object.FindObjectOfType<HubUI>() != hub);
+			Assert.Equal("hub", Engine.LoadedScene);
+			Assert.Contains("H1M1", Data.CompletedScenarios);
+		} finally {
+			Environment.SetEnvironmentVariable("DEVELOPER_TOOLS", was);
+		}
+	}
+}
