@@ -20,8 +20,10 @@ public static partial class Scenes {
 		Make<RecorderAgent>("RecorderAgent");
 		Make<ParticleManager>("ParticleManager");
 		Make<PathIntersectionAgent>("PathIntersectionAgent");
+		Make<MineAgent>("MineAgent");
+		Make<CountermeasureAgent>("CountermeasureAgent");
 		Make<CollisionResolutionAgent>("CollisionResolutionAgent");
-		Make<MistController>("MistController").MistParticlesPrefab = Particles("Mist");
+		Make<MistController>("MistController").MistParticlesPrefab = Engine.Prefab(() => Make<ParticleSystem>("Mist").gameObject.AddComponent<Mist>().gameObject);
 		Serialized(Inspector(Make<NautilidHealingAgent>("NautilidHealingAgent"))).HealingCloudParticlesPrefab = Particles("HealingCloud");
 		Make<DamageMarker>("DamageMarker").skin = new GUISkin();
 		Make<AchievementAgent>("AchievementAgent");
@@ -35,7 +37,6 @@ public static partial class Scenes {
 		ShipFactory factory = ShipFactoryObject();
 		factory.TimedZonePrefab = Engine.Prefab(() => Serialized(Make<TimedZone>("TimedZone")).gameObject);
 		factory.WaypointMarker = Engine.Prefab(() => Model("WaypointMarker", Sized(4, 4, 4), false).AddComponent<WaypointController>().gameObject);
-		factory.CountermeasureMarkerPrefab = Engine.Prefab(() => Model("CountermeasureMarker", Sized(10, 10, 10), false).AddComponent<CountermeasureMarker>().gameObject);
 		Make<PropsFactory>("PropsFactory").propPrototypes = Props();
 		Make<SpriteFactory>("SpriteFactory").spriteMesh = Engine.Prefab(() => Model("Sprite", Sized(1, 0, 1), false).AddComponent<FaceCamera>().gameObject);
 		foreach (int faction in new[] { ShipInfo.SHIPFACTION_NAUTILID, ShipInfo.SHIPFACTION_REMNANT }) {

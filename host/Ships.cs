@@ -41,6 +41,7 @@ public static partial class Scenes {
 		factory.loadoutPrototype = factory.prototype.Where(p => p.team == 0 && p.shipType < ShipType.Drone).Select(p => new ShipLoadoutPrototypeInfo {
 			shipType = p.shipType, Prefab = Engine.Prefab(() => Model(p.name, ShipData("ships")[p.name])) }).ToArray();
 		factory.DroneSquadronPrefab = factory.prototype.First(p => p.shipType == ShipType.DroneSquadron).prefab;
+		Ordnance(factory);
 		factory.WeaponArcLineMaterial = Material("WeaponArcLine");
 		factory.WeaponArcMaterial = Material("WeaponArc");
 		factory.WeaponLineOfFireMaterial = Material("WeaponLineOfFire");
@@ -142,6 +143,8 @@ public static partial class Scenes {
 			GameObject p = Part((string)part["name"], go.transform, part["at"]?.ToObject<Vector3>() ?? Vector3.zero, (float?)part["yaw"] ?? 0);
 			Components(p, part);
 		}
+		Disruptor disruptor = go.GetComponent<Disruptor>();
+		if (disruptor != null) disruptor.disruptEffect = Effect("DisruptorEffect", typeof(EffectSettings), typeof(DisruptorEffect));
 		info.DroneLaunchPoint = go.transform.Cast<Transform>().Where(t => t.name.StartsWith("DroneBay")).ToArray();
 		if (info.MaxSquadrons > 0) info.DronePrefab = drone;
 		return go;
@@ -179,6 +182,57 @@ public static partial class Scenes {
 		Components(missile, entry);
 		missile.GetComponent<Missile>().detonationExplosion = Engine.Prefab(() => Make<Detonator>(name + "Explosion").gameObject);
 		return missile;
+	}
+
+	// what ships launch besides missiles (data/ships.json "ordnance"): countermeasures (a kinematic body whose range sphere
+	// detects missiles, its discharge a Lightning) and their marker, Nautilid mines, repairbots, the mist's projectile
+	static void Ordnance(ShipFactory factory) {
+		factory.CountermeasurePrefab = Ordnance("Countermeasures", go => {
+			Countermeasures cm = go.GetComponent<Countermeasures>();
+			go.layer = LayerMask.NameToLayer("Countermeasures");
+			cm.trailParticles = Part("Trail", go.transform, Vector3.zero).AddComponent<ParticleSystem>();
+			cm.explosion = Blast(go);
+			cm.countermeasureMesh = go.GetComponent<MeshRenderer>();
+			cm.rangeVisualiser = Part("Range", go.transform, Vector3.zero);
+			(cm.rangeCollider = go.AddComponent<SphereCollider>()).isTrigger = true;
+			cm.destructionEffect = Effect("Discharge", typeof(Lightning), typeof(LineRenderer));
+			Serialized(go.AddComponent<ShipHeightVisualiser>());
+		});
+		factory.CountermeasureMarkerPrefab = Ordnance("CountermeasureMarker", null);
+		factory.MinePrefab = Ordnance("Mine", go => { Blast(go); go.AddComponent<SphereCollider>().isTrigger = true; });
+		factory.RepairbotPrefab = Ordnance("Repairbot", go => go.GetComponent<Repairbot>().particles = go.AddComponent<ParticleSystem>());
+		factory.MistPrefab = Ordnance("MistProjectile", null);
+	}
+
+	static GameObject Ordnance(string name, Action<GameObject> wire) {
+		return Engine.Prefab(() => {
+			JObject entry = (JObject)ShipData("ordnance")[name];
+			GameObject go = Model(name, entry, false);
+			go.AddComponent<Lifetime>();
+			go.AddComponent<Rigidbody>().isKinematic = true;
+			Components(go, entry);
+			wire?.Invoke(go);
+			return go;
+		});
+	}
+
+	// an explosion (Explosions with its Detonator) and a short-lived effect built of the given components
+	static Explosions Blast(GameObject go) {
+		Explosions blast = Serialized(go.AddComponent<Explosions>());
+		blast.deathExplosion = Part("Explosion", go.transform, Vector3.zero).AddComponent<Detonator>();
+		blast.deathExplosion.destroyTime = 0;
+		return blast;
+	}
+	static GameObject Effect(string name, params Type[] components) {
+		return Engine.Prefab(() => {
+			GameObject go = new GameObject(name, components);
+			LineRenderer line = go.GetComponent<LineRenderer>();
+			if (line != null) line.SetVertexCount(2);
+			if (go.GetComponent<Lightning>() != null) go.GetComponent<Lightning>().lines = new[] { line };
+			go.AddComponent<Lifetime>();
+			foreach (Component c in go.GetComponents<MonoBehaviour>()) Serialized(c);
+			return go;
+		});
 	}
 
 	// the scenery that scenarios place by name

@@ -87,7 +87,7 @@ public class Disruptor : EventReceiverBehaviour, IBattleCommandExecutor
 				
                 if (disruptionAmount > 0.0f)
                 {
-                    float amount = Mathf.Lerp(DisruptionAmount, DisruptionAmount / 4.0f, distance / DisruptionRange);
+                    float amount = Mathf.Lerp(disruptionAmount, disruptionAmount / 4.0f, distance / DisruptionRange);
                     Debug.Log(string.Format("Disrupt range = {0} Max range = {1} amount = {2} max amount = {3}", distance, DisruptionRange, amount, DisruptionAmount));
                     ship.Debuff(amount, DisruptionDuration);
                     debuffDelay = BattleSimulation.Instance.TotalTicks + DisruptionInterval;

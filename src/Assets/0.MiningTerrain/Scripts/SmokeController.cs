@@ -139,7 +139,7 @@ public class SmokeController : EventReceiverBehaviour, IBattleCommandExecutor {
 		if(healthPC > 0.5f) {
 			return 0;
 		} else {
-			return Mathf.CeilToInt((1f - Mathf.Clamp01(healthPC) * 2f) / 3f);
+			return Mathf.CeilToInt((1f - Mathf.Clamp01(healthPC) * 2f) * MaxSmokeSystems);
 		}
 	}
 	#endregion

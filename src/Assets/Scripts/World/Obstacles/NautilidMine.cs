@@ -146,7 +146,7 @@ public class NautilidMine : Obstacle
 			return;
 		}
 
-		exploding = true;
+		exploding = exploded = true;
 
 		explosion.Detonate();
 

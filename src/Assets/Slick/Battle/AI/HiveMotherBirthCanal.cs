@@ -28,7 +28,7 @@ public class HiveMotherBirthCanal : EventReceiverBehaviour, IBattleCommandExecut
 	{
 		if (e.Victim == Ship)
 		{
-			BattleSimulation.Instance.RegisterAuxillaryExecutor(this);
+			BattleSimulation.Instance.DeregisterAuxillaryExecutor(this);
 		}
 	}
 

@@ -906,7 +906,7 @@ public class BattleManager : EventReceiverBehaviour
             return;
         }
 
-        if (guidance == MissileGuidanceType.Target)
+        if (guidance == MissileGuidanceType.Target || guidance == MissileGuidanceType.Unguided)
         {
             ShipInfo[] potentialTargets = shipInfo.Where(x => x.Faction != faction && x.IsAlive).OrderBy(x=> Vector3.Distance(x.transform.position, ActiveShip.transform.position)).ToArray();
             

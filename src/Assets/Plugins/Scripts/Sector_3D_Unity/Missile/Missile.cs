@@ -354,7 +354,7 @@ public class Missile : EventReceiverBehaviour, IBattleCommandExecutor
         collisionDetected = true;
     }
 
-    void OnTriggerLeave(Collider other)
+    void OnTriggerExit(Collider other)
     {
         collisionDetected = false;
     }
