@@ -17,7 +17,7 @@ public static partial class Scenes {
 		Make<SkillsAgent>("SkillsAgent");
 		Make<NameGenerator>("NameGenerator");
 		Serialized(Inspector(Make<DifficultyAgent>("DifficultyAgent")));
-		Make<RecorderAgent>("RecorderAgent");
+		Make<RecorderAgent>("RecorderAgent").gameObject.AddComponent<ReplayAgent>();
 		Make<ParticleManager>("ParticleManager");
 		Make<PathIntersectionAgent>("PathIntersectionAgent");
 		Make<MineAgent>("MineAgent");
@@ -113,10 +113,15 @@ public static partial class Scenes {
 		// each input context with its state (InputState and the context's name, or the name after the colon) and the screens
 		// that the states look up (target choice, 3D cursor, shield balance, pause menu with its shortcut keys)
 		input.States = ("ChooseAction ChooseTarget Choose3DLocation SelectShipDestination:ShipDestination SetFireMode:SetWeaponMode AdjustEnergy " +
-			"AdjustShieldDistribution:ShieldRedistribution WeaponInfo ShipInfo Map Paused:Pause Simulation PostBattle ExtendedDialogue:Dialogue")
+			"AdjustShieldDistribution:ShieldRedistribution WeaponInfo ShipInfo Map Paused:Pause Simulation PostBattle Replay ExtendedDialogue:Dialogue")
 			.Split(' ').Select(s => s.Split(':')).Select(s => new InputManager.InputStateInfo { State = Parse<InputContext>(s[0]),
 				Behaviour = (InputState)input.gameObject.AddComponent(typeof(InputState).Assembly.GetType("InputState" + s[s.Length - 1])) }).ToArray();
 		input.GetComponent<InputStatePostBattle>().postBattleUI = postBattle;
+		ReplayControlsUI replay = input.GetComponent<InputStateReplay>().replayControls = Widgets(Make<ReplayControlsUI>("ReplayControls", ui));
+		foreach (GameObject b in new[] { replay.playButton, replay.pauseButton, replay.slowPlayspeedButton, replay.normalPlayspeedButton })
+			b.AddComponent<UIButton>().onClick.Add(Call(replay, b == replay.playButton ? "OnPressPlay" : b == replay.pauseButton ? "OnPressPause" : "OnPressSpeedButton"));
+		replay.restartButton.onClick.Add(Call(replay, "OnPressRestart"));
+		replay.continueButton.onClick.Add(Call(replay, "OnContinue"));
 		input.GetComponent<InputStateMap>().objectiveUI = battle.objectiveUI;
 		input.GetComponent<InputStateShieldRedistribution>().shieldBalanceUI = Widgets(Make<ShieldBalanceUI>("ShieldBalance", ui));
 		input.GetComponent<InputStateChoose3DLocation>().Cursor3DPrefab = Engine.Prefab(() => Serialized(Model("Cursor3D", Sized(2, 2, 2), false).AddComponent<Cursor3D>()).gameObject);

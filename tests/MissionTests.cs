@@ -10,7 +10,7 @@ public class MissionTests : Game {
 
 	// a new campaign (MainMenu.InitialiseCampaign) in hub 1 with the given missions open, autosaved as the hub leaves it
 	// when a mission is chosen, the hints of the first battle and the hub read; the general strings as StartUp loads them
-	static CampaignData Campaign(params string[] available) {
+	internal static CampaignData Campaign(params string[] available) {
 		TextRepository strings = new TextRepository();
 		strings.LoadFromResource("generalStrings");
 		RepositoryManager<TextRepository>.Instance.RegisterRepository("generalStrings", strings);
@@ -33,7 +33,7 @@ public class MissionTests : Game {
 	}
 
 	// the mission as the hub starts it, until its first planning phase
-	static BattleManager Battle(string scenario) {
+	internal static BattleManager Battle(string scenario) {
 		Random.InitState(8);
 		Data.State.GameType = GameType.Campaign;
 		Data.State.CampaignScenarioId = scenario;

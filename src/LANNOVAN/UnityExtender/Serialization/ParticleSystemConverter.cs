@@ -55,6 +55,9 @@ public class ParticleSystemConverter : fsDirectConverter<ParticleSystem>
 			p[a].startLifetime = savedParticles[a].startLifetime;
 			p[a].size = savedParticles[a].size;
 			p[a].rotation = savedParticles[a].rotation;
+			p[a].randomSeed = savedParticles[a].randomSeed;
+			p[a].velocity = savedParticles[a].velocity;
+			p[a].angularVelocity = savedParticles[a].angularVelocity;
 		}
 
 		model.SetParticles (p, p.Length);

@@ -2300,11 +2300,11 @@ public class BattleManager : EventReceiverBehaviour
         Phase = BattlePhase.Planning;
 		CreateInitialMoveCommands();
         PathIntersectionAgent.Instance.Test(0);
-        if (rounds != 0)
+        if (rounds != 0 && _stage != GameStage.Initialize)   // a restored battle has its round's enemies already
         {
             SpawnCampaignEnemy();
         }
-        Regenerate();
+        if (_stage != GameStage.Initialize) Regenerate();   // nor regenerates twice
 		_stage = GameStage.TeamUpdates;
         StartTurn();
 		shipSelector.Show();
