@@ -9,12 +9,7 @@ public static partial class Scenes {
 		Camera camera = MainCamera();
 		camera.gameObject.AddComponent<FleetLoadoutCameraController>();
 		Audio();
-		StaticDataObject();
-		ShipFactoryObject();
-		Inspector(Make<HubReinforcements>("HubReinforcements"));
-		Make<SkillsAgent>("SkillsAgent");
-		Make<NameGenerator>("NameGenerator");
-		Make<HintAgent>("HintAgent");
+		CampaignServices();
 		Make<FleetLoadoutGrid>("FleetLoadoutGrid").gridMaterial = Material("FleetLoadoutGrid");
 
 		Transform ui = new GameObject("UI Root").transform;

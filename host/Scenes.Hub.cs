@@ -6,15 +6,20 @@ using System.Linq;
 using UnityEngine;
 
 public static partial class Scenes {
-	static void HubScene() {
-		MainCamera().transform.position = new Vector3(0, 0, -100);
-		Audio();
+	// what the hub and the fleet loadout both look up
+	static void CampaignServices() {
 		StaticDataObject();
 		ShipFactoryObject();
 		Inspector(Make<HubReinforcements>("HubReinforcements"));
 		Make<SkillsAgent>("SkillsAgent");
 		Make<NameGenerator>("NameGenerator");
 		Make<HintAgent>("HintAgent");
+	}
+
+	static void HubScene() {
+		MainCamera().transform.position = new Vector3(0, 0, -100);
+		Audio();
+		CampaignServices();
 		Make<AchievementAgent>("AchievementAgent");
 		GlobalMapLines lines = Make<GlobalMapLines>("GlobalMapLines");
 		lines.defenceZoneMaterial = Material("DefenceZone");

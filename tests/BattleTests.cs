@@ -9,9 +9,7 @@ public class BattleTests : Game {
 		Random.InitState(8);
 		GlobalData global = Manager<GlobalData>.Instance;
 		global.LoadConfig();
-		TextRepository strings = new TextRepository();
-		strings.LoadFromResource("generalStrings");
-		RepositoryManager<TextRepository>.Instance.RegisterRepository("generalStrings", strings);
+		LoadGeneralStrings();
 		global.State.GameType = GameType.Skirmish;
 		global.SkirmishData = new SkirmishData { LocationId = "skirmish_open", GridSize = 500, PlayerShips = player, EnemyShips = enemy,
 			MissionObjectives = new[] { new MissionObjective { missionType = MissionObjectiveType.DestroyAllAIImmediate } } };

@@ -31,9 +31,7 @@ public class DeveloperTests : Game {
 		string was = Environment.GetEnvironmentVariable("DEVELOPER_TOOLS");
 		Environment.SetEnvironmentVariable("DEVELOPER_TOOLS", "1");
 		try {
-			TextRepository strings = new TextRepository();
-			strings.LoadFromResource("generalStrings");
-			RepositoryManager<TextRepository>.Instance.RegisterRepository("generalStrings", strings);
+			LoadGeneralStrings();
 			CampaignData campaign = new CampaignData();
 			campaign.PlayerFleet = FleetUtils.CreateStartingFleet(campaign);
 			campaign.CharacterList.Add(new CharacterInstance("valeron"));

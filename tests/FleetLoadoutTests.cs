@@ -9,9 +9,7 @@ public class FleetLoadoutTests : Game {
 	// a new campaign (MainMenu.InitialiseCampaign: the flagship and two heavy escorts, placed as it places them) at the
 	// hub given, its first mission chosen in the hub; the loadout opened on it
 	static void Open(int hub = 1, bool placed = true, ShipType? joined = null) {
-		TextRepository strings = new TextRepository();   // as StartUp loads them
-		strings.LoadFromResource("generalStrings");
-		RepositoryManager<TextRepository>.Instance.RegisterRepository("generalStrings", strings);
+		LoadGeneralStrings();
 		CampaignData campaign = new CampaignData { CurrentHub = hub, HubTier = 1 };
 		campaign.PlayerFleet = FleetUtils.CreateStartingFleet(campaign);
 		if (joined != null) FleetUtils.AddNewShip(campaign, joined.Value);

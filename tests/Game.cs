@@ -23,6 +23,13 @@ public abstract class Game : IDisposable {
 		Assert.True(condition(), "condition not reached in " + seconds + " s");
 	}
 
+	// the general strings, as StartUp loads them
+	protected static void LoadGeneralStrings() {
+		TextRepository strings = new TextRepository();
+		strings.LoadFromResource("generalStrings");
+		RepositoryManager<TextRepository>.Instance.RegisterRepository("generalStrings", strings);
+	}
+
 	// presses an IMGUI button by caption, as the host does
 	protected static void Press(string caption) {
 		GUI.Press(caption);

@@ -20,9 +20,7 @@ public class HubTests : Game {
 
 	// the hub opened on the campaign (autosaved: the hub loads it) with the start action that the last scene left
 	static HubUI OpenHub(CampaignData campaign, HubStartAction action, string lastScenario = null, float warscale = 0) {
-		TextRepository strings = new TextRepository();   // as StartUp loads them
-		strings.LoadFromResource("generalStrings");
-		RepositoryManager<TextRepository>.Instance.RegisterRepository("generalStrings", strings);
+		LoadGeneralStrings();
 		Data.ActiveCampaign = campaign;
 		Data.AutoSaveCampaign();
 		Data.HubStartAction = new HubStartActionInfo(action) { LastScenario = lastScenario, Warscale = warscale };

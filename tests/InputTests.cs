@@ -14,9 +14,7 @@ public class InputTests : Game {
 		GlobalData global = Manager<GlobalData>.Instance;
 		global.LoadConfig();
 		global.TutorialStatus.Completed.Add("rounds");   // a player who has read the first hints
-		TextRepository strings = new TextRepository();
-		strings.LoadFromResource("generalStrings");
-		RepositoryManager<TextRepository>.Instance.RegisterRepository("generalStrings", strings);
+		LoadGeneralStrings();
 		global.State.GameType = GameType.Skirmish;
 		global.SkirmishData = new SkirmishData { LocationId = "skirmish_open", GridSize = 500,
 			MissionObjectives = new[] { new MissionObjective { missionType = MissionObjectiveType.DestroyAllAIImmediate } },

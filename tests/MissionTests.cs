@@ -11,9 +11,7 @@ public class MissionTests : Game {
 	// a new campaign (MainMenu.InitialiseCampaign) in hub 1 with the given missions open, autosaved as the hub leaves it
 	// when a mission is chosen, the hints of the first battle and the hub read; the general strings as StartUp loads them
 	internal static CampaignData Campaign(params string[] available) {
-		TextRepository strings = new TextRepository();
-		strings.LoadFromResource("generalStrings");
-		RepositoryManager<TextRepository>.Instance.RegisterRepository("generalStrings", strings);
+		LoadGeneralStrings();
 		Data.LoadConfig();
 		Data.TutorialStatus.Completed.AddRange("rounds movement camera command_buttons power replay hub".Split(' '));
 		CampaignData campaign = new CampaignData { CurrentHub = 1, HubTier = 1 };

@@ -8,9 +8,7 @@ public class TutorialTests : Game {
 
 	// a new campaign as MainMenu.InitialiseCampaign sets it up, with the general strings that StartUp loads
 	static CampaignData NewCampaign() {
-		TextRepository strings = new TextRepository();
-		strings.LoadFromResource("generalStrings");
-		RepositoryManager<TextRepository>.Instance.RegisterRepository("generalStrings", strings);
+		LoadGeneralStrings();
 		Data.LoadConfig();
 		CampaignData campaign = new CampaignData { CurrentHub = 1, HubTier = 1 };
 		campaign.PlayerFleet = FleetUtils.CreateStartingFleet(campaign);

@@ -85,8 +85,8 @@ public class WeaponWidget : MonoBehaviour {
 		return name;
 	}
 
-	// "TriPhasorBlueGreen" -> "Tri Phasor Blue Green"
-	private static string Words(string name) {
+	// "TriPhasorBlueGreen" -> "Tri Phasor Blue Green" (the weapon info popup uses it too)
+	internal static string Words(string name) {
 		StringBuilder sb = new StringBuilder(name.Length + 8);
 		for (int i = 0; i < name.Length; i++) {
 			if (i > 0 && char.IsUpper(name[i])) {

@@ -79,18 +79,18 @@ public class WeaponInfoPopupUI : MonoBehaviour {
 		WeaponInfo weapon = mountPoint.Weapon;
 
 		if (titleLabel != null) {
-			titleLabel.text = Words(mountPoint.weaponType.ToString()).ToUpper();
+			titleLabel.text = WeaponWidget.Words(mountPoint.weaponType.ToString()).ToUpper();
 		}
 
 		if (detailsLabel != null) {
 			StringBuilder sb = new StringBuilder(256);
-			sb.AppendFormat("Side: {0}", Words(mountPoint.Quadrant.ToString()));
+			sb.AppendFormat("Side: {0}", WeaponWidget.Words(mountPoint.Quadrant.ToString()));
 			sb.AppendLine();
 			sb.AppendFormat("Arc: {0} x {1} degrees", Mathf.RoundToInt(mountPoint.ArcAngle), Mathf.RoundToInt(mountPoint.VerticalArcAngle));
 			if (weapon != null) {
 				WeaponController effect = weapon.weaponEffectPrefab != null ? weapon.weaponEffectPrefab.GetComponent<WeaponController>() : null;
 				sb.AppendLine();
-				sb.AppendFormat("Type: {0}", Words(weapon.Category.ToString()));
+				sb.AppendFormat("Type: {0}", WeaponWidget.Words(weapon.Category.ToString()));
 				sb.AppendLine();
 				sb.AppendFormat("Range: {0}", Mathf.RoundToInt(weapon.WeaponRange));
 				if (effect != null) {
@@ -110,7 +110,7 @@ public class WeaponInfoPopupUI : MonoBehaviour {
 		}
 
 		if (autofireLabel != null) {
-			autofireLabel.text = "Autofire: " + Words(mountPoint.AutofireHeuristic.ToString()).ToLower();
+			autofireLabel.text = "Autofire: " + WeaponWidget.Words(mountPoint.AutofireHeuristic.ToString()).ToLower();
 		}
 		if (autofireButtons != null) {
 			autofireButtons.SetActive(CanChangeAutofire);
@@ -131,17 +131,5 @@ public class WeaponInfoPopupUI : MonoBehaviour {
 			}
 		}
 		return null;
-	}
-
-	// "TriPhasorBlueGreen" -> "Tri Phasor Blue Green"
-	private static string Words(string name) {
-		StringBuilder sb = new StringBuilder(name.Length + 8);
-		for (int i = 0; i < name.Length; i++) {
-			if (i > 0 && char.IsUpper(name[i])) {
-				sb.Append(' ');
-			}
-			sb.Append(name[i]);
-		}
-		return sb.ToString();
 	}
 }
