@@ -31,19 +31,11 @@ public class DeveloperTests : Game {
 		string was = Environment.GetEnvironmentVariable("DEVELOPER_TOOLS");
 		Environment.SetEnvironmentVariable("DEVELOPER_TOOLS", "1");
 		try {
-			LoadGeneralStrings();
-			CampaignData campaign = new CampaignData();
-			campaign.PlayerFleet = FleetUtils.CreateStartingFleet(campaign);
-			campaign.CharacterList.Add(new CharacterInstance("valeron"));
-			campaign.ActiveCrew[0] = "valeron";
-			campaign.StrikeGroup.Add(new StrikeGroupInfo(0, true, Vector3.zero));
-			campaign.AvailableScenarios.Add("H1M1");
-			Data.ActiveCampaign = campaign;
-			Data.AutoSaveCampaign();
-			Data.HubStartAction = new HubStartActionInfo(HubStartAction.ResumeCampaign);
-			Data.State.CampaignScenarioId = "H1M1";   // the mission chosen
+			MissionTests.Campaign("H1M1");
+			Data.HubStartAction = new HubStartActionInfo(HubStartAction.RetryMission) { LastScenario = "H1M1" };
+			Data.State.CampaignScenarioId = "H1M1";   // the mission chosen, its battle aborted
 			Engine.LoadScene("hub");
-			RunUntil(() => Data.HubStartAction == null);
+			RunUntil(() => Data.HubStartAction == null && Data.State.CurrentHubScope == HubScope.MissionSelect);   // zoomed in
 			Assert.True(Shows("toggle: Succeed [x]"));
 			HubUI hub = UnityEngine.Object.FindObjectOfType<HubUI>();
 
@@ -51,6 +43,9 @@ public class DeveloperTests : Game {
 			RunUntil(() => Data.HubStartAction == null && UnityEngine.Object.FindObjectOfType<HubUI>() != hub);
 			Assert.Equal("hub", Engine.LoadedScene);
 			Assert.Contains("H1M1", Data.CompletedScenarios);
+			// the hub went on as after a battle won: the mission is done and the next ones open
+			Assert.DoesNotContain("H1M1", Data.ActiveCampaign.AvailableScenarios);
+			Assert.NotEmpty(Data.ActiveCampaign.AvailableScenarios);
 		} finally {
 			Environment.SetEnvironmentVariable("DEVELOPER_TOOLS", was);
 		}

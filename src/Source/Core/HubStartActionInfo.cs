@@ -4,13 +4,12 @@
 public enum HubStartAction {
 	StartCampaign,
 	ResumeCampaign,
-	Continue,
-	LastScenario,
 	RetryMission,
-	Repair,
 	UpdateAvailableMissions,
 	ProceedFromWin = UpdateAvailableMissions,	// BattleManager's names for what the hub does after a battle won or lost
-	ProceedFromDefeat = RetryMission
+	ProceedFromDefeat = RetryMission,
+	Continue = UpdateAvailableMissions,	// and SkipMission's
+	Repair = RetryMission
 }
 
 /// <summary>
