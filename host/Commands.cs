@@ -116,7 +116,10 @@ public static class Commands {
 			if (label.enabled && label.text != "") Console.WriteLine("  label " + label.name + ": " + label.text.TrimEnd('\n').Replace("\n", " / "));
 		foreach (UIButton b in UnityEngine.Object.FindObjectsOfType<UIButton>())
 			Console.WriteLine("  ngui button " + b.name + (b.isEnabled ? "" : " (disabled)"));
-		if (BattleManager.Instance == null) return;
+		if (BattleManager.Instance == null) {
+			if (Camera.main != null) Console.WriteLine("  camera at " + Place(Camera.main.transform.position, Camera.main.transform.eulerAngles.y));
+			return;
+		}
 		ShipInfo active = BattleManager.Instance.ActiveShip;
 		Console.WriteLine("  round " + BattleManager.Instance.Rounds + ", " + BattleManager.Instance.Phase + (InputManager.Instance == null ? "" : ", input " + InputManager.Instance.Context)
 			+ (CameraManager.Instance == null ? "" : ", camera " + CameraManager.Instance.ActiveMode + (CameraManager.Instance.Target == null ? "" : " on " + CameraManager.Instance.Target.name))
@@ -126,6 +129,7 @@ public static class Commands {
 			bool orders = s.Faction == 0 && s.IsAlive && s.MovementAgent != null && BattleManager.Instance.Phase == BattlePhase.Planning;
 			Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "  ship {0} \"{1}\" faction {2} at {3} health {4:0.#}/{5}{6}",
 				s.name, s.ShipName, s.Faction, Place(s.transform.position, s.transform.eulerAngles.y), s.LifePoints, s.MaxLifePoints, s.IsAlive ? "" : " hulk")
+				+ (s.Hits + s.Misses == 0 ? "" : ", shots " + (s.Hits + s.Misses) + " (" + s.Hits + " hits)")
 				+ (!orders ? "" : (s.MovementAgent.HasPath ? ", path to " + Place(s.MovementAgent.Path.EndPoint, s.MovementAgent.Path.EndOrientation().eulerAngles.y) : "")
 					+ ", " + s.PendingWeaponMode + (s.PendingWeaponTarget == null ? "" : " at " + s.PendingWeaponTarget.name)));
 		}

@@ -2,6 +2,7 @@
 // in the hub, and, since no scene of the game loads them, a scene named after each of WeaponTest, CaptureWeaponImages
 // and TeaserController (open one with the host command `load NAME`).
 using System;
+using System.Collections;
 using FluffyUnderware.Curvy;
 using FluffyUnderware.Curvy.Examples;
 using UnityEngine;
@@ -22,24 +23,29 @@ public static partial class Scenes {
 		Make<HubDeveloperHelper>("HubDeveloperHelper").hubUI = hub;
 	}
 
-	// the flagship firing its weapons at a target kept at full health (circling it at 20 units)
+	// the flagship firing its weapons at a target kept at full health (circling it at 20 units), in a battle whose
+	// BattleManager holds the ships that autofire chooses from; the test starts once the battle has placed them
 	static void WeaponTestScene() {
-		MainCamera().transform.position = new Vector3(0, 60, -60);
-		StaticDataObject();
-		Make<SkillsAgent>("SkillsAgent");
-		Resources.Register("HighlightLineMaterial", Material("HighlightLine"));
-		ShipFactory factory = ShipFactoryObject();
+		Manager<GlobalData>.Instance.State.GameType = GameType.Skirmish;
+		Manager<GlobalData>.Instance.SkirmishData = new SkirmishData { LocationId = "skirmish_open", GridSize = 500,
+			PlayerShips = new[] { StartingPosition(ShipType.Victory, 0) }, EnemyShips = new[] { StartingPosition(ShipType.NautilidWarrior, 20) },
+			MissionObjectives = new[] { new MissionObjective { missionType = MissionObjectiveType.DestroyAllAIImmediate } } };
+		BattleScene();
 		WeaponTest test = Make<WeaponTest>("WeaponTest");
-		test.flagship = DeveloperShip(factory, ShipType.Victory, Vector3.zero);
-		test.targetShip = DeveloperShip(factory, ShipType.NautilidWarrior, new Vector3(0, 0, 20));
 		test.circle = true;
+		test.gameObject.SetActive(false);
+		UnityEngine.Object.FindObjectOfType<BattleManager>().StartCoroutine(StartWeaponTest(test));
 	}
 
-	// placed as in the editor (ShipFactory.CreateShip publishes to a PubSub not yet awake)
-	static ShipInfo DeveloperShip(ShipFactory factory, ShipType type, Vector3 at) {
-		GameObject ship = (GameObject)UnityEngine.Object.Instantiate(Array.Find(factory.prototype, p => p.shipType == type).prefab, at, Quaternion.identity);
-		ship.name = type.ToString();
-		return ship.GetComponent<ShipInfo>();
+	static ShipStartingPosition StartingPosition(ShipType type, float z) {
+		return new ShipStartingPosition { enemyTypeId = type, position = new Vector3(0, 20, z) };
+	}
+
+	static IEnumerator StartWeaponTest(WeaponTest test) {
+		while (BattleManager.Instance == null || BattleManager.Instance.Phase != BattlePhase.Planning) yield return null;
+		test.flagship = GameObject.Find("Victory0000").GetComponent<ShipInfo>();
+		test.targetShip = GameObject.Find("NautilidWarrior0001").GetComponent<ShipInfo>();
+		test.gameObject.SetActive(true);
 	}
 
 	// a picture of each weapon type, taken as the developer would ask for it once the scene runs
