@@ -82,12 +82,6 @@ public static partial class Scenes {
 	static void MainMenuScene() {
 		Camera camera = MainCamera();
 		Audio();
-		MusicMixer music = new GameObject("MusicMixer", typeof(AudioListener), typeof(AudioSource)).AddComponent<MusicMixer>();
-		music.mixer = mixer;
-		music.themeMusic = Clip("theme");
-		music.hubMusic = Clip("hub");
-		music.victoryMusic = Clip("victory");
-		music.defeatMusic = Clip("defeat");
 
 		Transform planet = new GameObject("Planet").transform;
 		RotateAroundFocalPoint orbit = Make<RotateAroundFocalPoint>("CameraOrbit");

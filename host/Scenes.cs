@@ -55,7 +55,7 @@ public static partial class Scenes {
 
 	static void StartUpScene() {
 		StartUp startUp = Make<StartUp>("StartUp");
-		startUp.mixer = new AudioMixer { name = "MasterMixer" };
+		startUp.mixer = mixer;
 		startUp.calriVikLogo = Placeholder("calriVikLogo");
 		startUp.torletroLogo = Placeholder("torletroLogo");
 		startUp.soldaLixLogo = Placeholder("soldaLixLogo");
@@ -73,5 +73,12 @@ public static partial class Scenes {
 		Make<FPS>("FPS");
 		Make<Version>("Version").style = new GUIStyle();
 		Make<UnityAnalyticsIntegration>("UnityAnalytics");
+		// the music lives on from here (DontDestroyOnLoad); the main menu finds it by name
+		MusicMixer music = new GameObject("MusicMixer", typeof(AudioListener), typeof(AudioSource)).AddComponent<MusicMixer>();
+		music.mixer = mixer;
+		music.themeMusic = Clip("theme");
+		music.hubMusic = Clip("hub");
+		music.victoryMusic = Clip("victory");
+		music.defeatMusic = Clip("defeat");
 	}
 }
