@@ -202,7 +202,8 @@ namespace UnityEngine {
 		}
 
 		// -- Instantiate: copies the hierarchy and the serialized fields, pointing references inside it at the copies
-		internal static GameObject Clone(GameObject original) {
+		// placed where it is asked for before it awakes, as Unity's Instantiate(original, position, rotation)
+		internal static GameObject Clone(GameObject original, Vector3? position = null, Quaternion? rotation = null) {
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>();
 			List<Behaviour> awake = new List<Behaviour>();
 			List<Behaviour> outer = pendingAwake;
@@ -210,6 +211,7 @@ namespace UnityEngine {
 			GameObject copy;
 			try {
 				copy = CloneTree(original, null, map);
+				if (position != null) { copy.transform.position = position.Value; copy.transform.rotation = rotation.Value; }
 				foreach (var pair in map.ToArray())
 					if (pair.Key is Component && !(pair.Key is Transform)) CopyFields(pair.Key, pair.Value, map, 0);
 			} finally { pendingAwake = outer; }

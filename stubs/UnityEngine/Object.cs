@@ -46,7 +46,9 @@ namespace UnityEngine {
 		}
 
 		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
-		public static Object Instantiate(Object original) {
+		public static Object Instantiate(Object original) { return Instantiate(original, null, null); }
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Instantiate(original, (Vector3?)position, rotation); }
+		static Object Instantiate(Object original, Vector3? position, Quaternion? rotation) {
 			if (!(original is GameObject) && !(original is Component)) {
 				// an asset (material, mesh, ...): a copy of its own
 				Object asset = original is Material m ? new Material(m) : (Object)original.MemberwiseClone();
@@ -54,16 +56,9 @@ namespace UnityEngine {
 				return asset;
 			}
 			GameObject go = original as GameObject ?? ((Component)original).gameObject;
-			GameObject copy = Engine.Clone(go);
+			GameObject copy = Engine.Clone(go, position, rotation);
 			if (original is GameObject) return copy;
 			return copy.GetComponent(original.GetType());
-		}
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) {
-			Object o = Instantiate(original);
-			Transform t = (o as GameObject ?? ((Component)o).gameObject).transform;
-			t.position = position;
-			t.rotation = rotation;
-			return o;
 		}
 
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
