@@ -81,6 +81,17 @@ public class OrdnanceTests : Game {
 	}
 
 	[Fact]
+	public void AMissileBlastFallsOffWithDistanceAndIsTakenByTheArmour() {
+		Skirmish(new[] { At(ShipType.Heavy, 100, -250, 90) }, At(ShipType.NautilidWarrior, 400, -400, 0));
+		ShipInfo warrior = Ship("NautilidWarrior0001");
+		// 15 astern of the warrior (rear armour 1.2), half of the torpedo's 30 range: half of its 60 damage, times 1.2
+		Missile torpedo = ShipFactory.Instance.CreateMissile(MissileType.Torpedo, new Vector3(400, 20, -400 - 9 - 15), Quaternion.identity).GetComponent<Missile>();
+		Engine.Frame();
+		torpedo.Detonate(false);
+		Assert.Equal(warrior.MaxLifePoints - 36, warrior.LifePoints, 2);
+	}
+
+	[Fact]
 	public void ANautilidMineDriftsOntoAShipAndDamagesItByDistance() {
 		BattleManager battle = Skirmish(new[] { At(ShipType.Light, 100, -250, 90) }, At(ShipType.NautilidScout, 450, -450, 0));
 		ShipInfo light = Ship("Light0000");

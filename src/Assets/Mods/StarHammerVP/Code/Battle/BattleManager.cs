@@ -1358,7 +1358,7 @@ public class BattleManager : EventReceiverBehaviour
                     }
 
                     float finalDamageInflicted = otherShipInfo.ApplyDamageModifier(damage, shipPosition, false);
-                    otherShipInfo.Damage(damage, finalDamageInflicted, shipPosition, missile);
+                    otherShipInfo.Damage(finalDamageInflicted, damage, shipPosition, missile);
                     
                     if (shipLauncher != null && shipLauncher.IsAlive)
                     {
