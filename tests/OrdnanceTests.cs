@@ -56,16 +56,19 @@ public class OrdnanceTests : Game {
 	}
 
 	[Fact]
-	public void AMineIsLaidAstern() {
-		BattleManager battle = Skirmish(new[] { At(ShipType.Victory, 100, -250, 90) }, At(ShipType.NautilidScout, 450, -450, 0));
-		ShipInfo victory = Ship("Victory0000");
+	public void AMineLaidAsternDetonatesOnTheNearestEnemy() {
+		BattleManager battle = Skirmish(new[] { At(ShipType.Victory, 100, -250, 90) }, At(ShipType.RemnantFrigate, 50, -250, 0));
+		ShipInfo victory = Ship("Victory0000"), frigate = Ship("RemnantFrigate0001");
 		battle.CreateHoldFireCommand(victory);
 		battle.CreateDropMineCommand(victory);
 		Manager<PubSub>.Instance.Publish(GameEvent.OnRequestEndTurn, null);
 		RunUntil(() => Find<NautilidMine>() != null);
-		Vector3 astern = Find<NautilidMine>().transform.position - victory.transform.position;
-		// laid at the ship's exclusion radius astern (26), it drifts towards the nearest non-Nautilid ship at once
-		Assert.InRange(Vector3.Dot(astern, -victory.transform.forward), 20, victory.CollisionExclusionZoneRadius + 0.1f);
+		NautilidMine mine = Find<NautilidMine>();
+		Vector3 astern = mine.transform.position - victory.transform.position;
+		// laid at the ship's exclusion radius astern (26), it drifts at once towards the nearest non-Nautilid ship: the frigate
+		Assert.InRange(Vector3.Dot(astern, -victory.transform.forward), victory.CollisionExclusionZoneRadius, 30);
+		RunUntil(() => mine.GetComponentInChildren<Detonator>(true).exploded, 20);
+		Assert.True(frigate.LifePoints < frigate.MaxLifePoints);
 	}
 
 	[Fact]
