@@ -179,15 +179,20 @@ public class OrdnanceTests : Game {
 	}
 
 	[Fact]
-	public void ARepairbotRepairsTheDamagedShip() {
+	public void RepairbotsMendADamagedWeaponFiveTimesFasterThanALightlyDamagedHull() {
 		BattleManager battle = Skirmish(new[] { At(ShipType.Victory, 100, -250, 90) }, At(ShipType.NautilidScout, 450, -450, 0));
 		ShipInfo victory = Ship("Victory0000");
-		victory.SetLifePoints(300);
+		Health weapon = victory.Weapons[0].Health;
+		weapon.CurrentHealth = weapon.MaxHealth / 2;
+		victory.SetLifePoints(victory.MaxLifePoints - 10);
 		battle.CreateHoldFireCommand(victory);
 		Assert.True(Command<RepairCommand>(victory).DoCommand());
 		EndTurn(battle);
 		Assert.NotNull(Find<Repairbot>());
 		EndTurn(battle);
-		Assert.True(victory.LifePoints > 300);
+		// each repair a bot makes: 0.05 x 10 on the first damaged weapon, and on the hull 0.8% of its damage but at least 0.1
+		float hull = victory.LifePoints - (victory.MaxLifePoints - 10);
+		Assert.True(hull > 0);
+		Assert.Equal(5 * hull, weapon.CurrentHealth - weapon.MaxHealth / 2, 2);
 	}
 }
