@@ -22,6 +22,7 @@ public static partial class Scenes {
 		Make<PathIntersectionAgent>("PathIntersectionAgent");
 		Make<MineAgent>("MineAgent");
 		Make<CountermeasureAgent>("CountermeasureAgent");
+		Make<UnexplodedOrdinanceAgent>("UnexplodedOrdinanceAgent");
 		Make<CollisionResolutionAgent>("CollisionResolutionAgent");
 		Make<MistController>("MistController").MistParticlesPrefab = Engine.Prefab(() => Make<ParticleSystem>("Mist").gameObject.AddComponent<Mist>().gameObject);
 		Serialized(Inspector(Make<NautilidHealingAgent>("NautilidHealingAgent"))).HealingCloudParticlesPrefab = Particles("HealingCloud");

@@ -143,11 +143,43 @@ public static partial class Scenes {
 			GameObject p = Part((string)part["name"], go.transform, part["at"]?.ToObject<Vector3>() ?? Vector3.zero, (float?)part["yaw"] ?? 0);
 			Components(p, part);
 		}
+		Effects(go, info, hull, Size(entry));
 		Disruptor disruptor = go.GetComponent<Disruptor>();
 		if (disruptor != null) disruptor.disruptEffect = Effect("DisruptorEffect", typeof(EffectSettings), typeof(DisruptorEffect));
 		info.DroneLaunchPoint = go.transform.Cast<Transform>().Where(t => t.name.StartsWith("DroneBay")).ToArray();
 		if (info.MaxSquadrons > 0) info.DronePrefab = drone;
 		return go;
+	}
+
+	// what a ship shows (data/ships.json "effects"): a Nautilid its tentacles and, when dormant, its dormant skin; any other ship
+	// its engine (a trail and a flare) and smoke from a damaged hull; a missile bay its opening doors
+	static void Effects(GameObject go, ShipInfo info, MeshFilter hull, Vector3 size) {
+		JObject effects = ShipData("effects");
+		if (info.Faction == ShipInfo.SHIPFACTION_NAUTILID) {
+			go.AddComponent<TentacleAnimation>().tentacleAnimation = go.AddComponent<Animation>();
+			DormancyController dormancy = Serialized(go.AddComponent<DormancyController>());
+			dormancy.MeshRenderer = hull.GetComponent<MeshRenderer>();
+			dormancy.Flare = hull.gameObject.AddComponent<LensFlare>();
+		} else {
+			GameObject engine = Part("Engine", go.transform, new Vector3(0, 0, -size.z / 2));
+			engine.AddComponent<LineRenderer>().sharedMaterial = Material("EngineTrail");
+			engine.AddComponent<Trail>();
+			engine.AddComponent<LensFlare>();
+			Components(go, effects, t => t == typeof(EngineFlareController));
+			go.GetComponent<EngineFlareController>().sizeCurve = new AnimationCurve(new Keyframe(0, 1), new Keyframe(1, 0.2f));
+			if (!info.IsChild) {
+				Components(go, effects, t => t == typeof(SmokeController));
+				SmokeController smoke = go.GetComponent<SmokeController>();
+				smoke.smokePrefabs = new[] { Particles("Smoke") };
+				smoke.meshFilter = hull;
+			}
+		}
+		Transform bay = go.transform.Find("MissileBay");
+		if (bay != null) {
+			bay.gameObject.AddComponent<Animation>();
+			bay.gameObject.AddComponent<AudioSource>();
+			Components(bay.gameObject, effects, t => t == typeof(MissileBayAnimation));
+		}
 	}
 
 	// the ship's destination marker: its outline where the planned path ends
@@ -181,6 +213,7 @@ public static partial class Scenes {
 		missile.AddComponent<Lifetime>();
 		Components(missile, entry);
 		missile.GetComponent<Missile>().detonationExplosion = Engine.Prefab(() => Make<Detonator>(name + "Explosion").gameObject);
+		Part("Trail", missile.transform, Vector3.zero).AddComponent<LineRenderer>().gameObject.AddComponent<Trail>();
 		return missile;
 	}
 
