@@ -56,16 +56,19 @@ public class OrdnanceTests : Game {
 	}
 
 	[Fact]
-	public void AMineIsLaidAstern() {
-		BattleManager battle = Skirmish(new[] { At(ShipType.Victory, 100, -250, 90) }, At(ShipType.NautilidScout, 450, -450, 0));
-		ShipInfo victory = Ship("Victory0000");
+	public void AMineLaidAsternDetonatesOnTheNearestEnemy() {
+		BattleManager battle = Skirmish(new[] { At(ShipType.Victory, 100, -250, 90) }, At(ShipType.RemnantFrigate, 50, -250, 0));
+		ShipInfo victory = Ship("Victory0000"), frigate = Ship("RemnantFrigate0001");
 		battle.CreateHoldFireCommand(victory);
 		battle.CreateDropMineCommand(victory);
 		Manager<PubSub>.Instance.Publish(GameEvent.OnRequestEndTurn, null);
 		RunUntil(() => Find<NautilidMine>() != null);
-		Vector3 astern = Find<NautilidMine>().transform.position - victory.transform.position;
-		// laid at the ship's exclusion radius astern (26), it drifts towards the nearest non-Nautilid ship at once
-		Assert.InRange(Vector3.Dot(astern, -victory.transform.forward), 20, victory.CollisionExclusionZoneRadius + 0.1f);
+		NautilidMine mine = Find<NautilidMine>();
+		Vector3 astern = mine.transform.position - victory.transform.position;
+		// laid at the ship's exclusion radius astern (26), it drifts at once towards the nearest non-Nautilid ship: the frigate
+		Assert.InRange(Vector3.Dot(astern, -victory.transform.forward), victory.CollisionExclusionZoneRadius, 30);
+		RunUntil(() => mine.GetComponentInChildren<Detonator>(true).exploded, 20);
+		Assert.True(frigate.LifePoints < frigate.MaxLifePoints);
 	}
 
 	[Fact]
@@ -78,6 +81,17 @@ public class OrdnanceTests : Game {
 		mine.Explode();
 		Assert.Equal(scout.MaxLifePoints - 40, scout.LifePoints, 2);
 		Assert.Equal(Ship("Heavy0000").MaxLifePoints, Ship("Heavy0000").LifePoints);
+	}
+
+	[Fact]
+	public void AMissileBlastFallsOffWithDistanceAndIsTakenByTheArmour() {
+		Skirmish(new[] { At(ShipType.Heavy, 100, -250, 90) }, At(ShipType.NautilidWarrior, 400, -400, 0));
+		ShipInfo warrior = Ship("NautilidWarrior0001");
+		// 15 astern of the warrior (rear armour 1.2), half of the torpedo's 30 range: half of its 60 damage, times 1.2
+		Missile torpedo = ShipFactory.Instance.CreateMissile(MissileType.Torpedo, new Vector3(400, 20, -400 - 9 - 15), Quaternion.identity).GetComponent<Missile>();
+		Engine.Frame();
+		torpedo.Detonate(false);
+		Assert.Equal(warrior.MaxLifePoints - 36, warrior.LifePoints, 2);
 	}
 
 	[Fact]
@@ -165,15 +179,20 @@ public class OrdnanceTests : Game {
 	}
 
 	[Fact]
-	public void ARepairbotRepairsTheDamagedShip() {
+	public void RepairbotsMendADamagedWeaponFiveTimesFasterThanALightlyDamagedHull() {
 		BattleManager battle = Skirmish(new[] { At(ShipType.Victory, 100, -250, 90) }, At(ShipType.NautilidScout, 450, -450, 0));
 		ShipInfo victory = Ship("Victory0000");
-		victory.SetLifePoints(300);
+		Health weapon = victory.Weapons[0].Health;
+		weapon.CurrentHealth = weapon.MaxHealth / 2;
+		victory.SetLifePoints(victory.MaxLifePoints - 10);
 		battle.CreateHoldFireCommand(victory);
 		Assert.True(Command<RepairCommand>(victory).DoCommand());
 		EndTurn(battle);
 		Assert.NotNull(Find<Repairbot>());
 		EndTurn(battle);
-		Assert.True(victory.LifePoints > 300);
+		// each repair a bot makes: 0.05 x 10 on the first damaged weapon, and on the hull 0.8% of its damage but at least 0.1
+		float hull = victory.LifePoints - (victory.MaxLifePoints - 10);
+		Assert.True(hull > 0);
+		Assert.Equal(5 * hull, weapon.CurrentHealth - weapon.MaxHealth / 2, 2);
 	}
 }
