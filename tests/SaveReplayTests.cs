@@ -7,20 +7,29 @@ public class SaveReplayTests : Game {
 	static GlobalData Data { get { return Manager<GlobalData>.Instance; } }
 	static InputContext Context { get { return InputManager.Instance.Context; } }
 	static void Do(string command) { Commands.Run(command); }
-	static string State(BattleManager battle) {
-		return string.Join("; ", battle.AllShips.Select(s => s.GetComponent<ShipInfo>()).OrderBy(s => s.name)
-			.Select(s => s.name + " " + s.transform.position + " " + s.LifePoints.ToString("F1")));
+	// the ships (drones too) with their place and health, and the missiles with their place and whether they have blown up
+	static string State() {
+		return string.Join("; ", Object.FindObjectsOfType<ShipInfo>().Select(s => s.name + " " + s.transform.position + " " + s.LifePoints.ToString("F1"))
+			.Concat(Object.FindObjectsOfType<Missile>().Select(m => m.name + " " + m.transform.position + (m.Detonated ? " detonated" : ""))).OrderBy(s => s));
 	}
 
 	[Fact]
-	public void ASavedBattleResumesFromTheMainMenuWithItsShipsHealthAndRound() {
-		MissionTests.Campaign("H1M1");
+	public void ASavedBattleResumesFromTheMainMenuWithItsShipsHealthRoundMissilesAndDronesAndPlaysOn() {
+		FleetShipInfo flagship = MissionTests.Campaign("H1M1").PlayerFleet[0];
+		flagship.missilesRemaining = 8;   // as the hub stocks them at a campaign's start
+		flagship.dronesRemaining = 6;
 		BattleManager battle = MissionTests.Battle("H1M1");
 		BattleTests.EndTurn(battle);
+		RunUntil(() => InputManager.AllowInput && Context == InputContext.ChooseAction, 30);
+		Do("button [dronesButton]");   // the flagship's drones, and its missiles at the nearest scout
+		Do("button [missileButton]");
+		Do("ngui TargetOK");
 		BattleTests.EndTurn(battle);   // round 2 brings two more scouts
 		Assert.Equal(2, battle.Rounds);
 		RunUntil(() => InputManager.AllowInput && Context == InputContext.ChooseAction, 30);
-		string before = State(battle);
+		Assert.Equal(3, Object.FindObjectsOfType<DroneMovementAgent>().Length);
+		Assert.Equal(2, Object.FindObjectsOfType<Missile>().Count(m => !m.Detonated));   // still in flight
+		string before = State();
 		int round = battle.Rounds;
 
 		Do("key Escape");
@@ -41,7 +50,22 @@ public class SaveReplayTests : Game {
 		battle = BattleManager.Instance;
 		RunUntil(() => battle.Phase == BattlePhase.Planning && battle.CanEndPlanning, 20);
 		Assert.Equal(round, battle.Rounds);
-		Assert.Equal(before, State(battle));
+		Assert.Equal(before, State());
+
+		// it plays on: the missiles fly on and blow up, the drones fly on
+		Missile[] missiles = Object.FindObjectsOfType<Missile>();
+		Vector3[] drones = Object.FindObjectsOfType<DroneMovementAgent>().Select(d => d.transform.position).ToArray();
+		BattleTests.EndTurn(battle);
+		Assert.Equal(round + 1, battle.Rounds);
+		Assert.All(missiles, m => Assert.True(m.Detonated));
+		Assert.NotEqual(drones, Object.FindObjectsOfType<DroneMovementAgent>().Select(d => d.transform.position).ToArray());
+
+		// a resumed battle aborted from the pause menu goes back to the main menu
+		RunUntil(() => InputManager.AllowInput && Context == InputContext.ChooseAction, 30);
+		Do("key Escape");
+		Press("Abort Battle");
+		Press("Yes");
+		RunUntil(() => Engine.LoadedScene == "main_menu", 10);
 	}
 }
 public class ReplayTests : Game {
@@ -68,7 +92,8 @@ public class ReplayTests : Game {
 		RunUntil(() => !ReplayAgent.Instance.IsBusy, 60);
 		Assert.Equal(end.x, heavy.transform.position.x, 1);
 		Assert.Equal(end.z, heavy.transform.position.z, 1);
-		Object.FindObjectOfType<ReplayControlsUI>().OnContinue();   // the continue button
+		Engine.Frame();   // the replay state enables the continue button in its next frame
+		Click("continueButton");
 		Assert.Equal(InputContext.ChooseAction, InputManager.Instance.Context);
 		Assert.Equal(1, Time.timeScale);
 	}
