@@ -56,19 +56,25 @@ public class OrdnanceTests : Game {
 	}
 
 	[Fact]
-	public void AMineLaidAsternDetonatesOnTheNearestEnemy() {
-		BattleManager battle = Skirmish(new[] { At(ShipType.Victory, 100, -250, 90) }, At(ShipType.RemnantFrigate, 50, -250, 0));
-		ShipInfo victory = Ship("Victory0000"), frigate = Ship("RemnantFrigate0001");
-		battle.CreateHoldFireCommand(victory);
-		battle.CreateDropMineCommand(victory);
+	public void AHiveMotherLaysAMineAsternThatDetonatesOnTheNearestEnemy() {
+		BattleManager battle = Skirmish(new[] { At(ShipType.Light, 150, -330, 90) }, At(ShipType.NautilidHiveMother, 200, -300, 0));
+		ShipInfo light = Ship("Light0000"), mother = Ship("NautilidHiveMother0001");
 		Manager<PubSub>.Instance.Publish(GameEvent.OnRequestEndTurn, null);
 		RunUntil(() => Find<NautilidMine>() != null);
 		NautilidMine mine = Find<NautilidMine>();
-		Vector3 astern = mine.transform.position - victory.transform.position;
-		// laid at the ship's exclusion radius astern (26), it drifts at once towards the nearest non-Nautilid ship: the frigate
-		Assert.InRange(Vector3.Dot(astern, -victory.transform.forward), victory.CollisionExclusionZoneRadius, 30);
-		RunUntil(() => mine.GetComponentInChildren<Detonator>(true).exploded, 20);
-		Assert.True(frigate.LifePoints < frigate.MaxLifePoints);
+		Vector3 astern = mine.transform.position - mother.transform.position;
+		// laid at the mother's exclusion radius astern (28), it drifts towards the nearest non-Nautilid ship, the light cruiser,
+		// and blows up on it (the cruiser's damage taken in that frame)
+		Assert.InRange(Vector3.Dot(astern, -mother.transform.forward), mother.CollisionExclusionZoneRadius - 2, mother.CollisionExclusionZoneRadius + 2);
+		Detonator detonator = mine.GetComponentInChildren<Detonator>(true);
+		float before = light.LifePoints;
+		RunUntil(() => {
+			if (detonator.exploded) return true;
+			before = light.LifePoints;
+			if (battle.Phase == BattlePhase.Planning && battle.CanEndPlanning) Manager<PubSub>.Instance.Publish(GameEvent.OnRequestEndTurn, null);
+			return false;
+		}, 60);
+		Assert.True(light.LifePoints < before);
 	}
 
 	[Fact]
