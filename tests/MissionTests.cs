@@ -11,18 +11,9 @@ public class MissionTests : Game {
 	// a new campaign (MainMenu.InitialiseCampaign) in hub 1 with the given missions open, autosaved as the hub leaves it
 	// when a mission is chosen, the hints of the first battle and the hub read; the general strings as StartUp loads them
 	internal static CampaignData Campaign(params string[] available) {
-		LoadGeneralStrings();
-		Data.LoadConfig();
+		CampaignData campaign = TutorialTests.NewCampaign();
 		Data.TutorialStatus.Completed.AddRange("rounds movement camera command_buttons power replay hub".Split(' '));
-		CampaignData campaign = new CampaignData { CurrentHub = 1, HubTier = 1 };
-		campaign.PlayerFleet = FleetUtils.CreateStartingFleet(campaign);
-		campaign.CharacterList.Add(new CharacterInstance("valeron"));
-		campaign.CharacterList.Add(new CharacterInstance("haven"));
-		campaign.ActiveCrew[0] = "valeron";
-		campaign.StrikeGroup.AddRange(new[] { new StrikeGroupInfo(0, true, new Vector3(50f, 20f, -50f)),
-			new StrikeGroupInfo(1, false, new Vector3(40f, 20f, -60f)), new StrikeGroupInfo(2, false, new Vector3(60f, 20f, -60f)) });
 		campaign.AvailableScenarios.AddRange(available);
-		Data.ActiveCampaign = campaign;
 		Data.AutoSaveCampaign();
 		Data.State.CurrentHubScope = HubScope.MissionSelect;
 		SteamUserStats.Achievements.Clear();

@@ -7,7 +7,7 @@ public class TutorialTests : Game {
 	static GlobalData Data { get { return Manager<GlobalData>.Instance; } }
 
 	// a new campaign as MainMenu.InitialiseCampaign sets it up, with the general strings that StartUp loads
-	static CampaignData NewCampaign() {
+	internal static CampaignData NewCampaign() {
 		LoadGeneralStrings();
 		Data.LoadConfig();
 		CampaignData campaign = new CampaignData { CurrentHub = 1, HubTier = 1 };

@@ -14,10 +14,10 @@ public class AdjustEnergyCommand : MonoBehaviour, IUICommand {
 	}
 
 	public bool DoCommand() {
-		ShipInfo ship = GetComponentInParent<ShipInfo>();
+		ShipInfo ship = UICommand.PlanningShip(this);
 		BattleManager battleManager = BattleManager.Instance;
 		InputManager inputManager = InputManager.Instance;
-		if (ship == null || !ship.IsAlive || !ship.UseEnergyDistribution || battleManager == null || battleManager.Phase != BattlePhase.Planning) {
+		if (ship == null || !ship.UseEnergyDistribution) {
 			return false;
 		}
 		if (inputManager == null || AdjustEnergyUI.Instance == null || inputManager.Context != InputContext.ChooseAction) {

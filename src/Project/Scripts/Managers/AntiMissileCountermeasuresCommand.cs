@@ -15,9 +15,9 @@ public class AntiMissileCountermeasuresCommand : MonoBehaviour, IUICommand, I3DL
 	}
 
 	public bool DoCommand() {
-		ShipInfo ship = GetComponentInParent<ShipInfo>();
+		ShipInfo ship = UICommand.PlanningShip(this);
 		BattleManager battleManager = BattleManager.Instance;
-		if (ship == null || !ship.IsAlive || battleManager == null || battleManager.Phase != BattlePhase.Planning || InputManager.Instance == null) {
+		if (ship == null || InputManager.Instance == null) {
 			return false;
 		}
 		if (!ship.CanFireCountermeasures) {

@@ -11,8 +11,8 @@ public class AutoFireCommand : MonoBehaviour, IUICommand {
 	}
 
 	public bool DoCommand() {
-		ShipInfo ship = GetComponentInParent<ShipInfo>();
-		if (ship == null || !ship.IsAlive || BattleManager.Instance == null || BattleManager.Instance.Phase != BattlePhase.Planning) {
+		ShipInfo ship = UICommand.PlanningShip(this);
+		if (ship == null) {
 			return false;
 		}
 		if (ship.PendingWeaponMode == WeaponMode.AutoFire) {

@@ -13,9 +13,9 @@ public class FireMissileCommand : MonoBehaviour, IUICommand, ITargetSelectedCall
 	}
 
 	public bool DoCommand() {
-		ShipInfo ship = GetComponentInParent<ShipInfo>();
+		ShipInfo ship = UICommand.PlanningShip(this);
 		BattleManager battleManager = BattleManager.Instance;
-		if (ship == null || !ship.IsAlive || battleManager == null || battleManager.Phase != BattlePhase.Planning || battleManager.ActiveShip != ship) {
+		if (ship == null || battleManager.ActiveShip != ship) {
 			return false;
 		}
 		if (!ship.CanFireMissile || ship.IsRepairing) {

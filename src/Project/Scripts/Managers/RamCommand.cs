@@ -13,9 +13,9 @@ public class RamCommand : MonoBehaviour, IUICommand, ITargetSelectedCallback {
 	}
 
 	public bool DoCommand() {
-		ShipInfo ship = GetComponentInParent<ShipInfo>();
+		ShipInfo ship = UICommand.PlanningShip(this);
 		BattleManager battleManager = BattleManager.Instance;
-		if (ship == null || !ship.IsAlive || battleManager == null || battleManager.Phase != BattlePhase.Planning || battleManager.ActiveShip != ship) {
+		if (ship == null || battleManager.ActiveShip != ship) {
 			return false;
 		}
 		if (ship.IsProxy || ship.IsNavigationOffline || ship.IsRepairing || ship.MissilesLaunched > 0 || ship.EngineDamage >= 1f) {

@@ -12,9 +12,9 @@ public class RepairCommand : MonoBehaviour, IUICommand {
 	}
 
 	public bool DoCommand() {
-		ShipInfo ship = GetComponentInParent<ShipInfo>();
+		ShipInfo ship = UICommand.PlanningShip(this);
 		BattleManager battleManager = BattleManager.Instance;
-		if (ship == null || !ship.IsAlive || battleManager == null || battleManager.Phase != BattlePhase.Planning) {
+		if (ship == null) {
 			return false;
 		}
 

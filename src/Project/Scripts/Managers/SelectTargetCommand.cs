@@ -11,9 +11,9 @@ public class SelectTargetCommand : MonoBehaviour, IUICommand, ITargetSelectedCal
 	}
 
 	public bool DoCommand() {
-		ShipInfo ship = GetComponentInParent<ShipInfo>();
+		ShipInfo ship = UICommand.PlanningShip(this);
 		BattleManager battleManager = BattleManager.Instance;
-		if (ship == null || !ship.IsAlive || battleManager == null || battleManager.Phase != BattlePhase.Planning || battleManager.ActiveShip != ship) {
+		if (ship == null || battleManager.ActiveShip != ship) {
 			return false;
 		}
 		if (battleManager.GetAllNonAllyShips(ship.Faction).Length == 0) {
