@@ -82,7 +82,6 @@ public static partial class Scenes {
 		hub.newReinforcementsUI = arrivals;
 		RequestReinforcementUI request = Make<RequestReinforcementUI>("RequestReinforcements");
 		Make<UIPanel>("RequestPanel", request.transform);
-		Widgets(Make<ReinforcementWeaponWidget>("Weapon", request.transform));
 
 		// scenery shown by tier and warscale
 		Dressing("FrontierBeacons", When(HubConditionType.TierEqualOrGreater, 2));

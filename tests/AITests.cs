@@ -62,13 +62,14 @@ public class AITests : Game {
 		Ship("Light0001").SetLifePoints(30);
 		AIOverlord overlord = Overlord(1);
 		ShipInfo warrior = Ship("NautilidWarrior0003");
-		// the skirmish drew Defend (the seed's draw): the Light off by itself
-		Assert.Equal(AIStrategy.AIStrategyDefend, overlord.Strategy);
+		// the campaign factions' strategies: Remnant the Light off by itself, Alien the weakest, Pirate the nearest ahead
+		overlord.Strategy = AIStrategy.Remnant;
+		Think(overlord);
 		Assert.Equal("Light0002", warrior.Brain.AssignedTarget.name);
-		overlord.Strategy = AIStrategy.AIStrategyStrike;
+		overlord.Strategy = AIStrategy.Alien;
 		Think(overlord);
 		Assert.Equal("Light0001", warrior.Brain.AssignedTarget.name);
-		overlord.Strategy = AIStrategy.AIStrategyLinear;
+		overlord.Strategy = AIStrategy.Pirate;
 		Think(overlord);
 		Assert.Equal("Light0000", warrior.Brain.AssignedTarget.name);
 	}

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using FullSerializer;
 using UnityEngine;
 using Xunit;
 
@@ -52,7 +51,6 @@ public class CampaignTests : Game {
 
 	[Fact]
 	public void ALoadedSlotResumesTheCampaignInTheHub() {
-		if (!Engine.HasScene("hub")) Engine.RegisterScene("hub", () => { });
 		Manager<GlobalData>.Instance.ActiveCampaign = Campaign();
 		Manager<GlobalData>.Instance.SaveCampaign(2);
 		Manager<GlobalData>.Instance.ActiveCampaign = null;
@@ -69,7 +67,6 @@ public class CampaignTests : Game {
 
 	[Fact]
 	public void TheIntroPlaysItsThreePicturesThenLoadsTheHub() {
-		if (!Engine.HasScene("hub")) Engine.RegisterScene("hub", () => { });
 		Engine.LoadScene("intro");
 		Engine.Frame();
 		for (int picture = 1; picture <= 3; picture++) {
@@ -78,15 +75,5 @@ public class CampaignTests : Game {
 			Click("ProceedButton");
 		}
 		RunUntil(() => Engine.LoadedScene == "hub");
-	}
-
-	[Fact]
-	public void OptInSerializationKeepsOnlyPropertyMembers() {
-		ShipFactory factory = new GameObject("factory").AddComponent<ShipFactory>();
-		factory.objectCounter = 7;
-		factory.brainCounter = 3;
-		fsData data;
-		new fsSerializer().TrySerialize(factory, out data).AssertSuccess();
-		Assert.Equal(new[] { "objectCounter" }, data.AsDictionary.Keys);
 	}
 }

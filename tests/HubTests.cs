@@ -41,7 +41,7 @@ public class HubTests : Game {
 		Engine.Frame();
 	}
 
-	static void ClickAt(float x, float y) {
+	internal static void ClickAt(float x, float y) {
 		MouseAt(x, y);
 		Input.SetMouseButton(0, true);
 		Engine.Frame();
@@ -164,7 +164,6 @@ public class HubTests : Game {
 
 	[Fact]
 	public void AcceptingAMissionLoadsTheFleetLoadout() {
-		if (!Engine.HasScene("fleet_loadout")) Engine.RegisterScene("fleet_loadout", () => { });
 		Resume(Campaign("H1M1"));
 		ClickAt(-16, 0);
 		Click("AcceptMissionButton");
@@ -184,7 +183,6 @@ public class HubTests : Game {
 
 	[Fact]
 	public void TheLastTiersHubCompletedEndsTheCampaign() {
-		if (!Engine.HasScene("endgame")) Engine.RegisterScene("endgame", () => { });
 		CampaignData campaign = Campaign("H4M1");
 		campaign.CurrentHub = 4;
 		campaign.HubTier = 2;

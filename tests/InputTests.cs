@@ -2,6 +2,7 @@ using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static BattleTests;
 
 // Battle planning by keys and mouse, through the host's commands on the real battle scene.
 public class InputTests : Game {
@@ -27,11 +28,6 @@ public class InputTests : Game {
 		warrior = Ship("NautilidWarrior0003"); scout = Ship("NautilidScout0004");
 	}
 
-	static ShipStartingPosition At(ShipType type, float x, float z, float heading) {
-		return new ShipStartingPosition { enemyTypeId = type, position = new Vector3(x, 20, z), eulerStartingRotation = new Vector3(0, heading, 0) };
-	}
-
-	static ShipInfo Ship(string name) { return GameObject.Find(name).GetComponent<ShipInfo>(); }
 	static InputContext Context { get { return InputManager.Instance.Context; } }
 
 	// a host command, as typed

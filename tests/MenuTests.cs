@@ -10,7 +10,6 @@ public class MenuTests : Game {
 
 	[Fact]
 	public void SkirmishNeedsACampaignAndLoadsTheSkirmishSetUp() {
-		if (!Engine.HasScene("config_skirmish")) Engine.RegisterScene("config_skirmish", () => { });
 		OpenMainMenu();
 		Assert.True(Shows("button: Skirmish (disabled)"));
 
@@ -25,7 +24,6 @@ public class MenuTests : Game {
 
 	[Fact]
 	public void NewCampaignSavesTheStartingFleetAndLoadsTheIntro() {
-		if (!Engine.HasScene("intro")) Engine.RegisterScene("intro", () => { });
 		OpenMainMenu();
 		Press("New Campaign");
 		RunUntil(() => Shows("button: Hard"));

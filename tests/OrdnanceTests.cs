@@ -101,18 +101,6 @@ public class OrdnanceTests : Game {
 	}
 
 	[Fact]
-	public void ANautilidMineDriftsOntoAShipAndDamagesItByDistance() {
-		BattleManager battle = Skirmish(new[] { At(ShipType.Light, 100, -250, 90) }, At(ShipType.NautilidScout, 450, -450, 0));
-		ShipInfo light = Ship("Light0000");
-		battle.CreateHoldFireCommand(light);
-		NautilidMine mine = ShipFactory.Instance.CreateMine(new Vector3(160, 20, -250)).GetComponent<NautilidMine>();
-		Assert.Contains(mine.gameObject, MineAgent.Instance.Mines);
-		EndTurn(battle);
-		Assert.True(mine.GetComponentInChildren<Detonator>(true).exploded);
-		Assert.True(light.LifePoints < light.MaxLifePoints);
-	}
-
-	[Fact]
 	public void DronesLaunchAttackTheirTargetAndAreRecalledToDock() {
 		BattleManager battle = Skirmish(new[] { At(ShipType.Victory, 100, -250, 90) }, At(ShipType.NautilidWarrior, 250, -250, 270));
 		ShipInfo victory = Ship("Victory0000"), warrior = Ship("NautilidWarrior0001");

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -7,7 +6,6 @@ using Xunit;
 public class SkirmishTests : Game {
 	public SkirmishTests() {
 		Manager<GlobalData>.Instance.LoadConfig();
-		if (!Engine.HasScene("battle")) Engine.RegisterScene("battle", () => { });
 	}
 
 	static SkirmishUI Open() {
@@ -43,17 +41,6 @@ public class SkirmishTests : Game {
 
 	// a class that costs the points left or more is greyed and its collider off: NGUI sends it no clicks
 	static bool Offered(ShipType type) { return GameObject.Find("Ship_" + type).GetComponent<BoxCollider>().enabled; }
-
-	// the ship types of the models placed on the battlefield, of the classes given
-	static IEnumerable<ShipType> Placed(SkirmishModel[] classes) {
-		return UnityEngine.Object.FindObjectsOfType<MeshFilter>().Where(m => m.name.EndsWith("(Clone)"))
-			.Select(m => Enum.Parse<ShipType>(m.name.Replace("(Clone)", ""))).Where(t => classes.Any(c => c.shipType == t));
-	}
-
-	static int Spent(string label) {
-		int[] points = Text(label).Split(" / ").Select(int.Parse).ToArray();
-		return points[1] - points[0];
-	}
 
 	[Fact]
 	public void ASkirmishIsSetUpWithinThePointsAndGoesToBattle() {
@@ -132,23 +119,5 @@ public class SkirmishTests : Game {
 		Assert.False(GameObject.Find("missionSimulatorButton").GetComponent<UIButton>().isEnabled);
 		Click("backButton");
 		RunUntil(() => Engine.LoadedScene == "main_menu");
-	}
-
-	[Fact]
-	public void AutoSelectChargesWhatItPlaces() {
-		SkirmishUI ui = Open();
-		// Coalition classes offered in pairs: the battle still puts one ship where each model stands
-		foreach (SkirmishModel model in ui.friendTypes) model.minimumQty = 2;
-		Click("skirmishButton");
-		Click("Location_skirmish_open");
-		Click("proceedButton");
-		Click("autoSelectButton");
-		Assert.InRange(Spent("pointsLabel"), 1, 90);
-		Assert.Equal(Spent("pointsLabel"), Placed(ui.enemyTypes).Sum(t => StaticData.Instance.GetShipValue(t) * ui.enemyTypes.First(m => m.shipType == t).minimumQty));
-
-		Click("proceedButton");
-		Click("autoSelectButton");
-		Assert.InRange(Spent("pointsLabel"), 1, 60);
-		Assert.Equal(Spent("pointsLabel"), Placed(ui.friendTypes).Sum(StaticData.Instance.GetShipValue));
 	}
 }

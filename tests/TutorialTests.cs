@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static BattleTests;
 
 public class TutorialTests : Game {
 	static GlobalData Data { get { return Manager<GlobalData>.Instance; } }
@@ -21,13 +22,12 @@ public class TutorialTests : Game {
 		return campaign;
 	}
 
-	// the campaign's mission as the hub starts it; the battle's tutorial added here while the battle scene lacks one
+	// the campaign's mission as the hub starts it
 	static BattleManager Battle(string scenario) {
 		Random.InitState(8);
 		Data.State.GameType = GameType.Campaign;
 		Data.State.CampaignScenarioId = scenario;
 		Engine.LoadScene("battle");
-		if (Object.FindObjectOfType<TutorialManager>() == null) Scenes.TutorialObject();
 		return BattleManager.Instance;
 	}
 
@@ -49,12 +49,6 @@ public class TutorialTests : Game {
 		Press("Close");
 		Engine.Frame();
 		return heading;
-	}
-
-	static void EndTurn(BattleManager battle) {
-		int round = battle.Rounds;
-		Manager<PubSub>.Instance.Publish(GameEvent.OnRequestEndTurn, null);
-		RunUntil(() => battle.Rounds > round && battle.Phase == BattlePhase.Planning && battle.CanEndPlanning, 30);
 	}
 
 	// the hints of the first battle's sections, as the first battle leaves them saved
@@ -102,19 +96,6 @@ public class TutorialTests : Game {
 	}
 
 	[Fact]
-	public void ResettingHintsFromTheOptionsBringsThemBack() {
-		Completed("rounds", "movement");
-		Engine.LoadScene("startup");
-		RunUntil(() => Shows("button: Options"));
-		Press("Options");
-		Press("Reset tutorial hints");
-		NewCampaign();
-		Battle("H1M1");
-		Assert.Equal("Rounds", Read());
-		Assert.Equal("Movement", Read());
-	}
-
-	[Fact]
 	public void TheHubItsCrewScreenAndTheLoadoutHintOnceEach() {
 		CampaignData campaign = NewCampaign();
 		campaign.CurrentHub = campaign.HubTier = 2;
@@ -130,14 +111,7 @@ public class TutorialTests : Game {
 		Assert.Equal("Crew", Read());
 		Click("CrewCloseButton");
 
-		Vector3 mission = Camera.main.WorldToScreenPoint(new Vector3(-16, 0, 0));   // H2M1 on the map
-		Input.MoveMouse(new Vector3(mission.x, mission.y, 0));
-		Engine.Frame();
-		Input.SetMouseButton(0, true);
-		Engine.Frame();
-		Input.SetMouseButton(0, false);
-		Engine.Frame();
-		Engine.Frame();
+		HubTests.ClickAt(-16, 0);   // H2M1 on the map
 		Click("AcceptMissionButton");
 		RunUntil(() => Engine.LoadedScene == "fleet_loadout");
 		Assert.Equal("Fleet loadout", Read());

@@ -457,7 +457,7 @@ public class SkirmishUI : MonoBehaviour {
 
 			//for now add only 1 of each boat
 			if(data.value < playerPointsAvailable ){
-				playerPointsAvailable -= data.value;
+				playerPointsAvailable -= (data.value * model.minimumQty);
 				
 				ShipStartingPosition position = new ShipStartingPosition();
 				position.enemyId = counter;

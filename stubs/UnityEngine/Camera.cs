@@ -13,7 +13,7 @@ namespace UnityEngine {
 		public float orthographicSize = 5;
 
 		// the first enabled camera tagged "MainCamera"
-		public static Camera main { get { return allCameras.FirstOrDefault(c => c.CompareTag("MainCamera")); } }
+		public static Camera main { get { return allCameras.FirstOrDefault(c => c.tag == "MainCamera"); } }
 		// every camera made, in order; the destroyed ones are dropped as they are found
 		static readonly System.Collections.Generic.List<Camera> made = new System.Collections.Generic.List<Camera>();
 		public Camera() { made.Add(this); }
@@ -47,7 +47,6 @@ namespace UnityEngine {
 			Vector3 l = new Vector3((position.x * 2 - 1) * half.x, (position.y * 2 - 1) * half.y, position.z);
 			return transform.position + transform.rotation * l;
 		}
-		public Vector3 ScreenToWorldPoint(Vector3 position) { return ViewportToWorldPoint(ScreenToViewportPoint(position)); }
 		public Vector3 ViewportToScreenPoint(Vector3 position) { return new Vector3(position.x * pixelWidth, position.y * pixelHeight, position.z); }
 		public Vector3 ScreenToViewportPoint(Vector3 position) { return new Vector3(position.x / pixelWidth, position.y / pixelHeight, position.z); }
 

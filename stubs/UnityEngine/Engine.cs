@@ -46,14 +46,12 @@ namespace UnityEngine {
 			if (!scenes.ContainsKey(name)) { Debug.LogError("Level '" + name + "' couldn't be loaded because it has not been added to the build settings."); return; }
 			pendingScene = name;
 		}
-		public static bool HasScene(string name) { return scenes.ContainsKey(name); }
 
 		public static void LoadScene(string name) {
 			pendingScene = null;
 			foreach (GameObject go in objects.ToArray())
 				if (!go.destroyed && go.transform.parent == null && !go.keep) DestroyNow(go);
 			LoadedScene = name;
-			Time.levelLoadTime = Time.time;
 			List<Behaviour> awake = pendingAwake = new List<Behaviour>();
 			try { scenes[name](); } finally { pendingAwake = null; }
 			foreach (Behaviour b in awake) if (!b.destroyed && !b.awoken && b.gameObject.activeInHierarchy) Awake(b);
@@ -278,14 +276,8 @@ namespace UnityEngine {
 	}
 	[AttributeUsage(AttributeTargets.Method)] public sealed class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
 	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menu) { } }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute(float height = 8) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class MultilineAttribute : Attribute { public MultilineAttribute(int lines = 3) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute(int min = 3, int max = 3) { } }
 
 	public class YieldInstruction { }
 	public sealed class WaitForSeconds : YieldInstruction {
@@ -302,15 +294,12 @@ namespace UnityEngine {
 	}
 	public class AsyncOperation : YieldInstruction {
 		public bool isDone { get; internal set; }
-		public float progress { get { return isDone ? 1 : 0; } }
-		public bool allowSceneActivation { get; set; } = true;
 	}
 
 	public sealed class Coroutine : YieldInstruction {
 		internal enum Wait { Frame, Fixed, EndOfFrame }
 		internal readonly MonoBehaviour owner;
 		internal readonly IEnumerator routine;
-		internal string method;
 		internal bool done;
 		Wait wait;
 		int frame;

@@ -12,7 +12,6 @@ namespace UnityEngine {
 
 		public static Color color = Color.white;
 		public static Color backgroundColor = Color.white;
-		public static Color contentColor = Color.white;
 		public static bool enabled = true;
 		public static int depth;
 		public static string tooltip = "";

@@ -1,6 +1,6 @@
-// Stand-in for Unity's math value types (Vector2/3/4, Quaternion, Matrix4x4, Mathf, Color, Rect, Bounds, Ray, Plane, Random, AnimationCurve): written from the game's calls, real results.
+// Stand-in for Unity's math value types (Vector2/3, Quaternion, Matrix4x4, Mathf, Color, Rect, Bounds, Ray, Plane, Random, AnimationCurve): written from the game's calls, real results.
 // Unity conventions: left-handed, Y up, angles in degrees; Quaternion.Euler applies Z, then X, then Y.
-// Vector4 is left out (nothing uses it); Matrix4x4 has only the basics the stand-in GUI.matrix needs.
+// Matrix4x4 has only the basics the stand-in GUI.matrix needs.
 using System;
 using System.Globalization;
 
@@ -69,7 +69,6 @@ namespace UnityEngine {
 
 		public static Vector3 Normalize(Vector3 v) { float m = v.magnitude; return m > 1e-5f ? v / m : zero; }
 		public static float SqrMagnitude(Vector3 v) { return v.sqrMagnitude; }
-		public static float Magnitude(Vector3 v) { return v.magnitude; }
 		public static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
 		public static Vector3 Cross(Vector3 a, Vector3 b) {
 			return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
@@ -308,15 +307,6 @@ namespace UnityEngine {
 		}
 
 		public static Matrix4x4 Scale(Vector3 v) { return new Matrix4x4 { m00 = v.x, m11 = v.y, m22 = v.z, m33 = 1 }; }
-		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s) {
-			Vector3 c0 = q * new Vector3(s.x, 0, 0), c1 = q * new Vector3(0, s.y, 0), c2 = q * new Vector3(0, 0, s.z);
-			return new Matrix4x4 {
-				m00 = c0.x, m01 = c1.x, m02 = c2.x, m03 = pos.x,
-				m10 = c0.y, m11 = c1.y, m12 = c2.y, m13 = pos.y,
-				m20 = c0.z, m21 = c1.z, m22 = c2.z, m23 = pos.z,
-				m33 = 1
-			};
-		}
 		public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b) {
 			Matrix4x4 r = new Matrix4x4();
 			for (int i = 0; i < 4; i++)
@@ -330,9 +320,6 @@ namespace UnityEngine {
 		}
 		public Vector3 MultiplyPoint3x4(Vector3 p) {
 			return new Vector3(m00 * p.x + m01 * p.y + m02 * p.z + m03, m10 * p.x + m11 * p.y + m12 * p.z + m13, m20 * p.x + m21 * p.y + m22 * p.z + m23);
-		}
-		public Vector3 MultiplyVector(Vector3 v) {
-			return new Vector3(m00 * v.x + m01 * v.y + m02 * v.z, m10 * v.x + m11 * v.y + m12 * v.z, m20 * v.x + m21 * v.y + m22 * v.z);
 		}
 
 		public static bool operator ==(Matrix4x4 a, Matrix4x4 b) { return a.Equals(b); }
@@ -376,14 +363,12 @@ namespace UnityEngine {
 		public static int RoundToInt(float f) { return (int)MathF.Round(f); }
 		public static float Floor(float f) { return MathF.Floor(f); }
 		public static int FloorToInt(float f) { return (int)MathF.Floor(f); }
-		public static float Ceil(float f) { return MathF.Ceiling(f); }
 		public static int CeilToInt(float f) { return (int)MathF.Ceiling(f); }
 		public static float Clamp(float v, float min, float max) { return v < min ? min : v > max ? max : v; }
 		public static int Clamp(int v, int min, int max) { return v < min ? min : v > max ? max : v; }
 		public static float Clamp01(float v) { return v < 0f ? 0f : v > 1f ? 1f : v; }
 		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
 		public static float InverseLerp(float a, float b, float value) { return a != b ? Clamp01((value - a) / (b - a)) : 0f; }
-		public static float LerpAngle(float a, float b, float t) { return a + DeltaAngle(a, b) * Clamp01(t); }
 		public static float MoveTowards(float current, float target, float maxDelta) {
 			if (Abs(target - current) <= maxDelta) return target;
 			return current + Sign(target - current) * maxDelta;
@@ -575,14 +560,6 @@ namespace UnityEngine {
 		public static float RandomRange(float min, float max) { return Range(min, max); }
 		public static int RandomRange(int min, int max) { return Range(min, max); }
 
-		public static Vector3 insideUnitSphere {
-			get {
-				while (true) {
-					Vector3 v = new Vector3(Signed(), Signed(), Signed());
-					if (v.sqrMagnitude <= 1f) return v;
-				}
-			}
-		}
 		public static Vector3 onUnitSphere {
 			get {
 				while (true) {

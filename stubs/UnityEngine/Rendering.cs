@@ -44,7 +44,6 @@ namespace UnityEngine {
 	public class Mesh : Object {
 		Vector3[] _vertices = new Vector3[0];
 		public Vector3[] normals = new Vector3[0];
-		public int[] triangles = new int[0];
 		public Bounds bounds;
 
 		// setting the vertices recalculates the bounds, as Unity does
@@ -67,7 +66,7 @@ namespace UnityEngine {
 			get {
 				if (!instanced && meshValue != null) {
 					Mesh m = meshValue;
-					meshValue = new Mesh { name = m.name + " Instance", vertices = m.vertices, normals = (Vector3[])m.normals.Clone(), triangles = (int[])m.triangles.Clone(), bounds = m.bounds };
+					meshValue = new Mesh { name = m.name + " Instance", vertices = m.vertices, normals = (Vector3[])m.normals.Clone(), bounds = m.bounds };
 				}
 				instanced = true;
 				return meshValue;
@@ -132,10 +131,9 @@ namespace UnityEngine {
 
 	public class SkinnedMeshRenderer : Renderer { }
 
-	// the points of the line are kept (Positions); nothing is drawn
+	// the points of the line are kept; nothing is drawn
 	public class LineRenderer : Renderer {
 		[SerializeField] Vector3[] positions = new Vector3[0];
-		public Vector3[] Positions { get { return (Vector3[])positions.Clone(); } }
 		public void SetVertexCount(int count) { Array.Resize(ref positions, Math.Max(0, count)); }
 		public void SetPosition(int index, Vector3 position) {
 			if (index < 0 || index >= positions.Length) { Debug.LogError("LineRenderer.SetPosition index out of bounds!"); return; }

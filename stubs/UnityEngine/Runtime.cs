@@ -17,8 +17,6 @@ namespace UnityEngine {
 		public static float timeScale { get; set; } = 1;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static int frameCount { get; private set; }
-		internal static float levelLoadTime;
-		public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
 
 		internal static void Advance(float dt) {
 			frameCount++;
@@ -28,7 +26,7 @@ namespace UnityEngine {
 			time += deltaTime;
 		}
 		internal static void Reset() {
-			time = deltaTime = unscaledDeltaTime = realtimeSinceStartup = levelLoadTime = 0;
+			time = deltaTime = unscaledDeltaTime = realtimeSinceStartup = 0;
 			timeScale = 1; fixedDeltaTime = 0.02f; frameCount = 0;
 		}
 	}
@@ -45,8 +43,6 @@ namespace UnityEngine {
 		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 		public static float GetAxis(string axisName) { return axes.TryGetValue(axisName, out float v) ? v : 0; }
-		public static bool anyKeyDown { get { return down.Count > 0; } }
-		public static bool anyKey { get { return held.Count > 0; } }
 
 		// the host's side: what the user does before the next frame
 		public static void SetKey(KeyCode key, bool pressed) {
@@ -106,7 +102,8 @@ namespace UnityEngine {
 	public enum LogType { Error, Assert, Warning, Log, Exception }
 
 	public static class Debug {
-		public static bool isDebugBuild { get { return true; } }
+		// a development build: the DEVELOPER_TOOLS setting is set
+		public static bool isDebugBuild { get { return !string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DEVELOPER_TOOLS")); } }
 
 		public static void Log(object message) { Write(LogType.Log, message); }
 		public static void Log(object message, Object context) { Write(LogType.Log, message); }
@@ -117,7 +114,6 @@ namespace UnityEngine {
 		public static void LogWarningFormat(Object context, string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
 		public static void LogError(object message) { Write(LogType.Error, message); }
 		public static void LogError(object message, Object context) { Write(LogType.Error, message); }
-		public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
 		public static void LogException(Exception exception) { Write(LogType.Exception, exception); }
 		public static void LogException(Exception exception, Object context) { Write(LogType.Exception, exception); }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0) { }
@@ -145,7 +141,6 @@ namespace UnityEngine {
 			Engine.AfterLoad(() => op.isDone = true);
 			return op;
 		}
-		public static string loadedLevelName { get { return Engine.LoadedScene; } }
 		public static void Quit() { Console.WriteLine("Application.Quit"); Engine.QuitRequested = true; }
 		public static bool isPlaying { get { return true; } }
 		public static bool isEditor { get { return false; } }
@@ -157,7 +152,6 @@ namespace UnityEngine {
 				return path;
 			}
 		}
-		public static string dataPath { get { return AppContext.BaseDirectory; } }
 
 		// the report server is on this machine: the network counts as reachable
 		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
@@ -218,17 +212,12 @@ namespace UnityEngine {
 			all[key] = JsonSerializer.SerializeToElement(value);
 			System.IO.File.WriteAllText(File, JsonSerializer.Serialize(all));
 		}
-		public static bool HasKey(string key) { return Read().ContainsKey(key); }
 		public static int GetInt(string key, int defaultValue = 0) { return Read().TryGetValue(key, out JsonElement e) ? e.GetInt32() : defaultValue; }
 		public static float GetFloat(string key, float defaultValue = 0) { return Read().TryGetValue(key, out JsonElement e) ? e.GetSingle() : defaultValue; }
 		public static string GetString(string key, string defaultValue = "") { return Read().TryGetValue(key, out JsonElement e) ? e.GetString() : defaultValue; }
 		public static void SetInt(string key, int value) { Write(key, value); }
 		public static void SetFloat(string key, float value) { Write(key, value); }
 		public static void SetString(string key, string value) { Write(key, value); }
-		public static void DeleteKey(string key) {
-			Dictionary<string, JsonElement> all = Read();
-			if (all.Remove(key)) System.IO.File.WriteAllText(File, JsonSerializer.Serialize(all));
-		}
 		public static void Save() { }
 	}
 
@@ -256,6 +245,5 @@ namespace UnityEngine {
 	public class TextAsset : Object {
 		public TextAsset(string text) { this.text = text; }
 		public string text { get; private set; }
-		public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(text); } }
 	}
 }

@@ -40,10 +40,8 @@ namespace UnityEngine {
 
 		public string url { get; private set; }
 		public bool isDone { get { return done; } }
-		public float progress { get { return done ? 1 : 0; } }
 		// null when the request succeeded (or is not done)
 		public string error { get { return done ? failure : null; } }
-		public byte[] bytes { get { return done ? data : new byte[0]; } }
 		public string text { get { return done ? System.Text.Encoding.UTF8.GetString(data) : ""; } }
 		public override bool keepWaiting { get { return !done; } }
 	}

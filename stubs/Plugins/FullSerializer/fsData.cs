@@ -79,7 +79,6 @@ namespace FullSerializer {
 		public IEnumerable<string> RawMessages { get { return _messages ?? Enumerable.Empty<string>(); } }
 		public string FormattedMessages { get { return string.Join(",\n", RawMessages); } }
 
-		public void AddMessage(string message) { _messages = new List<string>(RawMessages) { message }; }
 		public fsResult Merge(fsResult other) {
 			return new fsResult { _failed = _failed || other._failed, _messages = RawMessages.Concat(other.RawMessages).ToList() };
 		}
@@ -89,7 +88,6 @@ namespace FullSerializer {
 			get { return new Exception(Failed ? "fsResult failed: " + FormattedMessages : "fsResult has warnings: " + FormattedMessages); }
 		}
 		public fsResult AssertSuccess() { if (Failed) throw AsException; return this; }
-		public fsResult AssertSuccessWithoutWarnings() { if (Failed || HasWarnings) throw AsException; return this; }
 		public override string ToString() { return (Failed ? "Failed" : "Succeeded") + (HasWarnings ? ": " + FormattedMessages : ""); }
 	}
 

@@ -73,10 +73,8 @@ public class UIInput : MonoBehaviour {
 	public bool isSelected;
 }
 
-// keeps its active children in order; Reposition lays them out in cells, maxPerLine to a row (0: one row)
+// keeps its active children in order; nothing is laid out
 public class UIGrid : MonoBehaviour {
-	public float cellWidth = 200, cellHeight = 200;
-	public int maxPerLine;
 	public bool repositionNow;
 
 	public List<Transform> GetChildList() {
@@ -87,18 +85,9 @@ public class UIGrid : MonoBehaviour {
 	public bool RemoveChild(Transform t) {
 		if (t == null || t.parent != transform) return false;
 		t.SetParent(null, true);
-		Reposition();
 		return true;
 	}
-	public void Reposition() {
-		repositionNow = false;
-		List<Transform> list = GetChildList();
-		for (int i = 0; i < list.Count; i++) {
-			int x = maxPerLine > 0 ? i % maxPerLine : i, y = maxPerLine > 0 ? i / maxPerLine : 0;
-			list[i].localPosition = new Vector3(x * cellWidth, -y * cellHeight, list[i].localPosition.z);
-		}
-	}
-	void Update() { if (repositionNow) Reposition(); }
+	public void Reposition() { repositionNow = false; }
 }
 
 // keeps its active children in order; repositioning stacks them top down by their widgets' heights

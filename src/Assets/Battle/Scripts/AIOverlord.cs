@@ -345,13 +345,13 @@ public class AIOverlord : EventReceiverBehaviour {
             float angle = Vector3.Angle(vec, brain.transform.forward);
             calcPoints += angle * PointsPerDegree;
 
-            if (Strategy == AIStrategy.Pirate || Strategy == AIStrategy.AIStrategyLinear) {
+            if (Strategy == AIStrategy.Pirate) {
                 if (ship.IsFlagShip) {
                     calcPoints *= PointsForFlagship;
                 }
-            } else if (Strategy == AIStrategy.Alien || Strategy == AIStrategy.AIStrategyStrike) {
+            } else if (Strategy == AIStrategy.Alien) {
                 calcPoints -= CalculateWeaknessFactor(ship, minLife, maxLife);
-            } else if (Strategy == AIStrategy.Remnant || Strategy == AIStrategy.AIStrategyDefend) {
+            } else if (Strategy == AIStrategy.Remnant) {
                 calcPoints -= CalculateSpatialTightness(ship);
             }
             points[index++] = calcPoints;

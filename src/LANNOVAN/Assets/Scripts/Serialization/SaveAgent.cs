@@ -11,16 +11,13 @@ using UnityEngine;
 /// during the battle carry what is needed to create them again (LoadAgent). Also names objects by their path.
 /// </summary>
 /// <remarks>
-/// The document: { "version": 1, "scenario": id, "objects": [ { "path": "Root/Child", "create": "ship" | "missile"
+/// The document: { "scenario": id, "objects": [ { "path": "Root/Child", "create": "ship" | "missile"
 /// | "mine" | "repairbot" (roots only), "type": ship or missile type, "ai": bool, "gameObject": GameObjectConverter
 /// data, "components": [ { "type": full type name, "index": n-th of that type on the object, "data": ... } ] } ] },
 /// parents before children.
 /// </remarks>
 public class SaveAgent
 {
-	public const int VERSION = 1;
-
-	internal const string VERSION_KEY = "version";
 	internal const string SCENARIO_KEY = "scenario";
 	internal const string OBJECTS_KEY = "objects";
 	internal const string PATH_KEY = "path";
@@ -147,7 +144,6 @@ public class SaveAgent
 		}
 
 		Dictionary<string, fsData> document = new Dictionary<string, fsData>();
-		document[VERSION_KEY] = new fsData((long)VERSION);
 		document[SCENARIO_KEY] = new fsData(scenarioId ?? string.Empty);
 		document[OBJECTS_KEY] = new fsData(entries);
 		return fsJsonPrinter.CompressedJson(new fsData(document));
