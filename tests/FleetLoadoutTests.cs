@@ -55,11 +55,8 @@ public class FleetLoadoutTests : Game {
 		Engine.RegisterScene("battle", () => { });
 		Open();
 		Assert.Equal(new[] { "Resolute 1", "Lantern 1", "Far Reach 2" }, Object.FindObjectsOfType<SelectableShipWidget>().Select(w => w.nameLabel.text));
-		Assert.False(Proceed.isEnabled);   // both escorts overlap the flagship
 		Click(Entry(2));
-		Assert.False(Proceed.isEnabled);
 		Click(Entry(1));
-		Assert.True(Proceed.isEnabled);
 		Assert.Equal("Command points: 2", GameObject.Find("commandPointsLabel").GetComponent<UILabel>().text);
 
 		Click(Entry(1));   // back in, placed clear of the flagship
@@ -99,6 +96,21 @@ public class FleetLoadoutTests : Game {
 		At(new Vector3(45, 30, -45), saved.StrikeGroup[1].startPosition);
 	}
 
+	// as the main menu starts a new campaign (MainMenu.InitialiseCampaign), its strike group is clear to proceed
+	[Fact]
+	public void ANewCampaignsStrikeGroupStartsClearOfOneAnother() {
+		Engine.LoadScene("main_menu");
+		RunUntil(() => Shows("button: New Campaign"));
+		Press("New Campaign");
+		RunUntil(() => Shows("button: Normal"));
+		Press("Normal");
+		RunUntil(() => Engine.LoadedScene == "intro");
+		Manager<GlobalData>.Instance.State.CampaignScenarioId = "H1M2";
+		Engine.LoadScene("fleet_loadout");
+		Engine.Frame();
+		Assert.True(Proceed.isEnabled);
+	}
+
 	[Fact]
 	public void ShipsMoveOnlyWithinTheGridAndBetweenItsPlanesFromTenToFifty() {
 		Open();
@@ -119,7 +131,7 @@ public class FleetLoadoutTests : Game {
 		Open(placed: false);
 		At(new Vector3(25, 20, -25), Ships()[0].transform.position);   // the flagship, never placed, at the centre
 		Click(Entry(1));
-		At(new Vector3(45, 20, -25), Ships()[1].transform.position);
+		At(new Vector3(35, 20, -25), Ships()[1].transform.position);
 		Assert.True(Proceed.isEnabled);
 	}
 

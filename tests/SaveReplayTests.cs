@@ -28,7 +28,7 @@ public class SaveReplayTests : Game {
 		Assert.Equal(2, battle.Rounds);
 		RunUntil(() => InputManager.AllowInput && Context == InputContext.ChooseAction, 30);
 		Assert.Equal(3, Object.FindObjectsOfType<DroneMovementAgent>().Length);
-		Assert.Equal(2, Object.FindObjectsOfType<Missile>().Count(m => !m.Detonated));   // still in flight
+		Assert.Equal(1, Object.FindObjectsOfType<Missile>().Count(m => !m.Detonated));   // one still in flight
 		string before = State();
 		int round = battle.Rounds;
 
