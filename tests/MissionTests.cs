@@ -95,6 +95,7 @@ public class MissionTests : Game {
 		RunUntil(() => Engine.LoadedScene == "endgame");
 		Assert.Equal(new[] { 1, 4 }, Active.CompletedHubs);
 		Assert.Contains("ACH_COMPLETE_HUB4", SteamUserStats.Stored);
+		Assert.Contains("ACH_COMPLETE_CAMPAIGN", SteamUserStats.Stored);
 
 		foreach (string text in new[] { "The Corvane Belt was", "The moons of Merrow Deep held.", "The swarm has withdrawn" }) {
 			RunUntil(() => GameObject.Find("ProceedButton") != null, 5);

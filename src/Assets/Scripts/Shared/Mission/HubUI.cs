@@ -560,6 +560,10 @@ public class HubUI : MonoBehaviour, IMainMenuOptionValidateInvokeCallback {
 
         ReplenishMunitions(campaign.PlayerFleet);
         if (campaign.HubTier == StaticData.Instance.MaxTier) {
+            AchievementAgent agent = FindObjectOfType<AchievementAgent>();
+            if (agent != null) {
+                agent.MarkCampaignComplete(campaign);
+            }
             Manager<GlobalData>.Instance.AutoSaveCampaign();
             Application.LoadLevel("endgame");  // that was the end of the campaign
         } else {
