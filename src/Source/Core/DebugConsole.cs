@@ -34,7 +34,7 @@ public class DebugConsole : MonoBehaviour {
 	}
 
 	public void Log(Exception ex) {
-		Log(ex.GetType().Name + ": " + ex.Message + "\n" + ex.StackTrace, LogType.Exception);
+		Log(ex.GetType().Name + ": " + ex.Message + "\n" + ex.StackTrace, LogType.Error);
 	}
 
 	public void Show() {
