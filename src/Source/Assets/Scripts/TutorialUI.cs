@@ -24,6 +24,11 @@ public class TutorialUI : MonoBehaviour
     void Awake()
     {
         tutorialStrings = RepositoryManager<TextRepository>.Instance.GetRepository("Tutorial");
+        if (tutorialStrings == null) {
+            tutorialStrings = new TextRepository();
+            tutorialStrings.LoadFromResource("Tutorial");
+            RepositoryManager<TextRepository>.Instance.RegisterRepository("Tutorial", tutorialStrings);
+        }
         generalStrings = RepositoryManager<TextRepository>.Instance.GetRepository("generalStrings");
     }
 
