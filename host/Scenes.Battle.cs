@@ -68,7 +68,7 @@ public static partial class Scenes {
 		dialogue.lineLeftObject = CommsLine("LineLeft");   // the comms log's entries, as in the hub
 		dialogue.lineRightObject = CommsLine("LineRight");
 		dialogue.endTransmissionObject = Engine.Prefab(() => Make<UIWidget>("EndTransmission").gameObject);
-		Widgets(dialogue);
+		Widgets(dialogue).dialogueTable.transform.SetParent(dialogue.extendedDialogue.transform, false);   // the log's lines, in the log
 		Button("OpenLog", dialogue.commsLogButtons.transform, dialogue, "OnOpenLog");
 		Button("CloseLog", dialogue.extendedDialogue.transform, dialogue, "OnCloseLog");
 		MissionEvents events = Make<MissionEvents>("MissionEvents");
@@ -191,7 +191,8 @@ public static partial class Scenes {
 		camera.tag = "MainCamera";
 		camera.gameObject.SetActive(mode == CameraMode.Default);
 		camera.farClipPlane = 5000;
-		camera.orthographic = mode == CameraMode.Overhead || mode == CameraMode.Map;
+		camera.orthographic = mode == CameraMode.Overhead;   // the map camera looks from a distance, as a perspective camera
+		if (mode == CameraMode.Overhead) camera.transform.rotation = Quaternion.Euler(90, 0, 0);   // straight down: OverheadCamera sets only its position
 		camera.gameObject.AddComponent<Lines>();
 		Serialized(Inspector(camera.gameObject.AddComponent<Grid>()));
 		if (mode == CameraMode.Default) Inspector(camera.gameObject.AddComponent<OrbitCamera>());
