@@ -54,6 +54,13 @@ public static class Commands {
 				GUI.Press(rest);
 				Engine.Frame();
 				Engine.Frame();
+				if (GUI.Missed()) throw new ArgumentException("no enabled button " + rest + " on screen");
+				break;
+			case "type":
+				GUI.Type(rest);
+				Engine.Frame();
+				Engine.Frame();
+				if (GUI.Missed()) throw new ArgumentException("no text field on screen");
 				break;
 			case "wait":
 				Engine.Run(float.Parse(rest, CultureInfo.InvariantCulture));
@@ -116,6 +123,7 @@ public static class Commands {
 			if (label.enabled && label.text != "") Console.WriteLine("  label " + label.name + ": " + label.text.TrimEnd('\n').Replace("\n", " / "));
 		foreach (UIButton b in UnityEngine.Object.FindObjectsOfType<UIButton>())
 			Console.WriteLine("  ngui button " + b.name + (b.isEnabled ? "" : " (disabled)"));
+		if (UITooltip.Text != null) Console.WriteLine("  tooltip: " + UITooltip.Text.TrimEnd('\n').Replace("\n", " / "));
 		if (BattleManager.Instance == null) {
 			if (Camera.main != null) Console.WriteLine("  camera at " + Place(Camera.main.transform.position, Camera.main.transform.eulerAngles.y));
 			return;

@@ -39,10 +39,15 @@ public class DeveloperTests : Game {
 			Assert.True(Shows("toggle: Succeed [x]"));
 			HubUI hub = UnityEngine.Object.FindObjectOfType<HubUI>();
 
+			// a warscale that is not a number leaves OK disabled; a number is the mission's warscale, within the tier's limit
+			Commands.Run("type abc");
+			Assert.True(Shows("button: OK (disabled)"));
+			Commands.Run("type 12");
 			Press("OK");
 			RunUntil(() => Data.HubStartAction == null && UnityEngine.Object.FindObjectOfType<HubUI>() != hub);
 			Assert.Equal("hub", Engine.LoadedScene);
 			Assert.Contains("H1M1", Data.CompletedScenarios);
+			Assert.Equal(10, Data.ActiveCampaign.Warscale);   // 12 held to tier 1's limit
 			// the hub went on as after a battle won: the mission is done and the next ones open
 			Assert.DoesNotContain("H1M1", Data.ActiveCampaign.AvailableScenarios);
 			Assert.NotEmpty(Data.ActiveCampaign.AvailableScenarios);

@@ -35,6 +35,7 @@ public abstract class Game : IDisposable {
 		GUI.Press(caption);
 		Engine.Frame();
 		Engine.Frame();
+		Assert.False(GUI.Missed(), "no enabled button " + caption + " on screen");
 	}
 
 	protected static void Click(string objectName) {

@@ -17,6 +17,7 @@ public class MenuTests : Game {
 		Manager<GlobalData>.Instance.ActiveCampaign = new CampaignData();
 		Manager<GlobalData>.Instance.AutoSaveCampaign();
 		OpenMainMenu();
+		RunUntil(() => Shows("button: Skirmish"));
 		Press("Skirmish");
 
 		RunUntil(() => Engine.LoadedScene == "config_skirmish");

@@ -1,13 +1,13 @@
 // Stand-in for Unity's immediate-mode GUI (GUI, GUIStyle, GUIContent, GUISkin) and textures.
 // Nothing is drawn: each frame's draw calls are recorded as text, and GUI.Button returns true for the
-// caption that the host pressed.
+// caption that the host pressed, and GUI.TextField the text that it typed.
 using System.Collections.Generic;
 
 namespace UnityEngine {
 
 	public static class GUI {
 		static List<string> frame = new List<string>();
-		static string pressed;
+		static string pressed, typed;
 		public static IList<string> LastFrame { get; private set; } = new List<string>();
 
 		public static Color color = Color.white;
@@ -23,11 +23,14 @@ namespace UnityEngine {
 		public static Matrix4x4 matrix = Matrix4x4.identity;
 		static Vector2 origin; // a window's controls are placed in it
 
-		// the host presses a button by its caption; it answers true in the next OnGUI pass
+		// the host presses a button by its caption, or types text into a text field; the next OnGUI pass that draws one
+		// enabled takes it, and after the host's frames Missed tells whether none did (the press is forgotten then)
 		public static void Press(string caption) { pressed = caption; }
+		public static void Type(string text) { typed = text; }
+		public static bool Missed() { bool missed = pressed != null || typed != null; pressed = typed = null; return missed; }
 		internal static void BeginFrame() { frame = new List<string>(); enabled = true; color = Color.white; }
 		internal static void EndFrame() { LastFrame = frame; }
-		internal static void Reset() { pressed = null; LastFrame = new List<string>(); }
+		internal static void Reset() { pressed = typed = null; LastFrame = new List<string>(); }
 
 		static string Text(GUIContent c) { return c == null ? "" : (c.text ?? "") + (c.image != null ? "[" + c.image.name + "]" : ""); }
 
@@ -74,6 +77,7 @@ namespace UnityEngine {
 			return !value;
 		}
 		public static string TextField(Rect position, string text) {
+			if (enabled && typed != null) { text = typed; typed = null; }
 			frame.Add("textfield: " + text);
 			return text;
 		}
