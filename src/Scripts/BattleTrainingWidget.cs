@@ -4,9 +4,11 @@ using UnityEngine;
 /// The battle training panel of the skirmish set-up screen. SkirmishUI only ever hides it: no step of the
 /// set-up leads to it.
 /// </summary>
-public class BattleTrainingWidget : MonoBehaviour {
+public class BattleTrainingWidget : MonoBehaviour
+{
 
-	public void Hide(){
+	public void Hide()
+	{
 		gameObject.SetActive(false);
 	}
 }

@@ -4,7 +4,8 @@ using UnityEngine;
 /// Skirmish set-up step: place the Nautilid fleet. Shows the points left, picks a fleet automatically, and can
 /// hide the enemy fleet (the fleet is then picked automatically and kept a surprise).
 /// </summary>
-public class ConfigureShipsNautilidWidget : MonoBehaviour {
+public class ConfigureShipsNautilidWidget : MonoBehaviour
+{
 
 	public UILabel pointsLabel;
 	public UIButton autoSelectButton;
@@ -14,42 +15,50 @@ public class ConfigureShipsNautilidWidget : MonoBehaviour {
 	bool showEnemies = true;
 	bool initialised;
 
-	public void Show(SkirmishUI ui){
+	public void Show(SkirmishUI ui)
+	{
 		skirmishUI = ui;
 		Initialise();
 		gameObject.SetActive(true);
 		showEnemiesToggle.value = showEnemies;
 	}
 
-	public void Hide(){
+	public void Hide()
+	{
 		gameObject.SetActive(false);
 	}
 
 	/// <summary>
 	/// Shows the points left to spend on the enemy fleet.
 	/// </summary>
-	public void UpdatePoints(int available, int max){
+	public void UpdatePoints(int available, int max)
+	{
 		pointsLabel.text = string.Format("{0} / {1}", available, max);
 	}
 
-	public void OnClickAutoSelect(){
+	public void OnClickAutoSelect()
+	{
 		AudioManager.Instance.Play(AudioEffectType.MenuSelectOption);
 		skirmishUI.AutoSelectEnemies();
 	}
 
-	public void OnClickShowEnemies(){
+	public void OnClickShowEnemies()
+	{
 		showEnemies = !showEnemies;
 		showEnemiesToggle.value = showEnemies;
 		AudioManager.Instance.Play(AudioEffectType.MenuSelectOption);
 		skirmishUI.ChangeEnemyVisibility(showEnemies);
 	}
 
-	void OnClickToggle(GameObject go){
+	void OnClickToggle(GameObject go)
+	{
 		OnClickShowEnemies();
 	}
 
-	void Initialise(){
-		if(initialised){
+	void Initialise()
+	{
+		if (initialised)
+		{
 			return;
 		}
 		initialised = true;

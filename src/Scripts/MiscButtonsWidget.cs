@@ -4,7 +4,8 @@ using UnityEngine;
 /// The buttons shown while placing fleets on the skirmish set-up screen: proceed (when every ship is well
 /// placed), raise or lower the selected ship, and quit to the main menu.
 /// </summary>
-public class MiscButtonsWidget : MonoBehaviour {
+public class MiscButtonsWidget : MonoBehaviour
+{
 
 	public UIButton proceedButton;
 	public UIButton raiseButton;
@@ -18,46 +19,57 @@ public class MiscButtonsWidget : MonoBehaviour {
 	/// <summary>
 	/// Whether the set-up may go on; SkirmishUI sets it from the ships' positions.
 	/// </summary>
-	public bool AllowProceed {
+	public bool AllowProceed
+	{
 		get { return allowProceed; }
-		set {
+		set
+		{
 			allowProceed = value;
 			proceedButton.isEnabled = value;
 		}
 	}
 
-	public void Show(){
+	public void Show()
+	{
 		Initialise();
 		gameObject.SetActive(true);
 		proceedButton.isEnabled = allowProceed;
 	}
 
-	public void Hide(){
+	public void Hide()
+	{
 		gameObject.SetActive(false);
 	}
 
-	public void OnClickProceed(){
-		if(!allowProceed){
+	public void OnClickProceed()
+	{
+		if (!allowProceed)
+		{
 			return;
 		}
 		skirmishUI.OnProceed();
 	}
 
-	public void OnClickRaise(){
+	public void OnClickRaise()
+	{
 		skirmishUI.OnClickUp();
 	}
 
-	public void OnClickLower(){
+	public void OnClickLower()
+	{
 		skirmishUI.OnClickDown();
 	}
 
-	public void OnClickQuit(){
+	public void OnClickQuit()
+	{
 		AudioManager.Instance.Play(AudioEffectType.MenuCancelOption);
 		skirmishUI.ReturnToMenu();
 	}
 
-	void Initialise(){
-		if(initialised){
+	void Initialise()
+	{
+		if (initialised)
+		{
 			return;
 		}
 		initialised = true;

@@ -5,7 +5,8 @@ using System.Collections.Generic;
 /// Mission simulator step of the skirmish set-up: choose a completed campaign mission (SkirmishUI.CompletedMissions)
 /// to replay; its scenario is loaded with its own starting pad, then the player places a strike group.
 /// </summary>
-public class MissionSimulatorWidget : MonoBehaviour {
+public class MissionSimulatorWidget : MonoBehaviour
+{
 
 	public UIGrid missionGrid;
 	public GameObject missionButtonPrefab;
@@ -22,7 +23,8 @@ public class MissionSimulatorWidget : MonoBehaviour {
 	List<HubScenarioInfo> missions = new List<HubScenarioInfo>();
 	bool initialised;
 
-	public void Show(SkirmishUI ui){
+	public void Show(SkirmishUI ui)
+	{
 		skirmishUI = ui;
 		Initialise();
 		gameObject.SetActive(true);
@@ -32,14 +34,16 @@ public class MissionSimulatorWidget : MonoBehaviour {
 		Highlight(selected);
 	}
 
-	public void Hide(){
+	public void Hide()
+	{
 		gameObject.SetActive(false);
 	}
 
 	/// <summary>
 	/// Chooses the mission to replay and loads its battlefield.
 	/// </summary>
-	public void SelectMission(int index){
+	public void SelectMission(int index)
+	{
 		HubScenarioInfo mission = missions[index];
 		skirmishUI.GameType = GameType.ReplayCampaign;
 		skirmishUI.ReplayScenarioId = mission.scenarioId;
@@ -51,51 +55,64 @@ public class MissionSimulatorWidget : MonoBehaviour {
 		Highlight(index);
 	}
 
-	public void OnClickProceed(){
-		if(string.IsNullOrEmpty(skirmishUI.ReplayScenarioId)){
+	public void OnClickProceed()
+	{
+		if (string.IsNullOrEmpty(skirmishUI.ReplayScenarioId))
+		{
 			return;
 		}
 		AudioManager.Instance.Play(AudioEffectType.MenuSelectOption);
 		skirmishUI.ChangeState(SkirmishUIState.ConfigStrikeGroup);
 	}
 
-	public void OnClickBack(){
+	public void OnClickBack()
+	{
 		AudioManager.Instance.Play(AudioEffectType.MenuCancelOption);
 		skirmishUI.ChangeState(SkirmishUIState.SelectGameType);
 	}
 
-	void OnClickMission(GameObject button){
+	void OnClickMission(GameObject button)
+	{
 		int index = missionButtons.IndexOf(button);
-		if(index != -1){
+		if (index != -1)
+		{
 			AudioManager.Instance.Play(AudioEffectType.MenuSelectOption);
 			SelectMission(index);
 		}
 	}
 
-	void Highlight(int index){
-		for(int i = 0; i < missionButtons.Count; i++){
+	void Highlight(int index)
+	{
+		for (int i = 0; i < missionButtons.Count; i++)
+		{
 			UILabel label = missionButtons[i].GetComponentInChildren<UILabel>();
-			if(label != null){
+			if (label != null)
+			{
 				label.color = i == index ? selectedColor : unselectedColor;
 			}
 		}
 	}
 
-	void Initialise(){
-		if(initialised){
+	void Initialise()
+	{
+		if (initialised)
+		{
 			return;
 		}
 		initialised = true;
 
 		hubStrings = RepositoryManager<TextRepository>.Instance.GetRepository("HubStrings");
-		if(skirmishUI.CompletedMissions != null){
+		if (skirmishUI.CompletedMissions != null)
+		{
 			missions.AddRange(skirmishUI.CompletedMissions);
 		}
-		foreach(HubScenarioInfo mission in missions){
+		foreach (HubScenarioInfo mission in missions)
+		{
 			GameObject button = NGUITools.AddChild(missionGrid.gameObject, missionButtonPrefab);
 			button.name = "Mission_" + mission.scenarioId;
 			UILabel label = button.GetComponentInChildren<UILabel>();
-			if(label != null){
+			if (label != null)
+			{
 				label.text = hubStrings.GetString(mission.nameId);
 			}
 			UIEventListener.Get(button).onClick += OnClickMission;

@@ -6,7 +6,8 @@ using System.Collections.Generic;
 /// loads its props and shows the starting pad) and the fleet size (an index into SkirmishUI.points), then go on
 /// to place the enemy fleet.
 /// </summary>
-public class SelectSkirmishLocationWidget : MonoBehaviour {
+public class SelectSkirmishLocationWidget : MonoBehaviour
+{
 
 	public UIGrid locationGrid;
 	public GameObject locationButtonPrefab;
@@ -23,7 +24,8 @@ public class SelectSkirmishLocationWidget : MonoBehaviour {
 	int fleetSize;
 	bool initialised;
 
-	public void Show(SkirmishUI ui){
+	public void Show(SkirmishUI ui)
+	{
 		skirmishUI = ui;
 		Initialise();
 		gameObject.SetActive(true);
@@ -33,20 +35,23 @@ public class SelectSkirmishLocationWidget : MonoBehaviour {
 		HighlightLocation(skirmishUI.LocationIndex);
 	}
 
-	public void Hide(){
+	public void Hide()
+	{
 		gameObject.SetActive(false);
 	}
 
 	/// <summary>
 	/// Chooses a battlefield: loads its scenery and points the camera at it.
 	/// </summary>
-	public void SelectLocation(int index){
+	public void SelectLocation(int index)
+	{
 		SkirmishLocation location = skirmishUI.skirmishLocations[index];
 		skirmishUI.LocationIndex = index;
 		skirmishUI.LoadLocation(location.scenarioId, false);
 
 		OrbitCamera cam = FindObjectOfType<OrbitCamera>();
-		if(cam != null){
+		if (cam != null)
+		{
 			cam.Initialise(new Vector3(skirmishUI.grid.Size / 2, 100, -skirmishUI.grid.Size / 2), 135, 20);
 		}
 
@@ -58,19 +63,24 @@ public class SelectSkirmishLocationWidget : MonoBehaviour {
 	/// <summary>
 	/// Chooses the fleet size, an index into SkirmishUI.points.
 	/// </summary>
-	public void SelectFleetSize(int size){
+	public void SelectFleetSize(int size)
+	{
 		fleetSize = Mathf.Clamp(size, 0, skirmishUI.points.Length - 1);
 		fleetPointsLabel.text = skirmishUI.points[fleetSize].ToString();
-		for(int i = 0; i < fleetSizeButtons.Length; i++){
+		for (int i = 0; i < fleetSizeButtons.Length; i++)
+		{
 			UILabel label = fleetSizeButtons[i].GetComponentInChildren<UILabel>();
-			if(label != null){
+			if (label != null)
+			{
 				label.color = i == fleetSize ? selectedColor : unselectedColor;
 			}
 		}
 	}
 
-	public void OnClickProceed(){
-		if(skirmishUI.LocationIndex < 0){
+	public void OnClickProceed()
+	{
+		if (skirmishUI.LocationIndex < 0)
+		{
 			return;
 		}
 		AudioManager.Instance.Play(AudioEffectType.MenuSelectOption);
@@ -78,49 +88,62 @@ public class SelectSkirmishLocationWidget : MonoBehaviour {
 		skirmishUI.ChangeState(SkirmishUIState.ConfigEnemy);
 	}
 
-	public void OnClickBack(){
+	public void OnClickBack()
+	{
 		AudioManager.Instance.Play(AudioEffectType.MenuCancelOption);
 		skirmishUI.ChangeState(SkirmishUIState.SelectGameType);
 	}
 
-	void OnClickLocation(GameObject button){
+	void OnClickLocation(GameObject button)
+	{
 		int index = locationButtons.IndexOf(button);
-		if(index != -1){
+		if (index != -1)
+		{
 			AudioManager.Instance.Play(AudioEffectType.MenuSelectOption);
 			SelectLocation(index);
 		}
 	}
 
-	void OnClickFleetSize(GameObject button){
-		for(int i = 0; i < fleetSizeButtons.Length; i++){
-			if(fleetSizeButtons[i].gameObject == button){
+	void OnClickFleetSize(GameObject button)
+	{
+		for (int i = 0; i < fleetSizeButtons.Length; i++)
+		{
+			if (fleetSizeButtons[i].gameObject == button)
+			{
 				AudioManager.Instance.Play(AudioEffectType.MenuSelectOption);
 				SelectFleetSize(i);
 			}
 		}
 	}
 
-	void HighlightLocation(int index){
-		for(int i = 0; i < locationButtons.Count; i++){
+	void HighlightLocation(int index)
+	{
+		for (int i = 0; i < locationButtons.Count; i++)
+		{
 			UILabel label = locationButtons[i].GetComponentInChildren<UILabel>();
-			if(label != null){
+			if (label != null)
+			{
 				label.color = i == index ? selectedColor : unselectedColor;
 			}
 		}
 	}
 
-	void Initialise(){
-		if(initialised){
+	void Initialise()
+	{
+		if (initialised)
+		{
 			return;
 		}
 		initialised = true;
 
-		for(int i = 0; i < skirmishUI.skirmishLocations.Length; i++){
+		for (int i = 0; i < skirmishUI.skirmishLocations.Length; i++)
+		{
 			SkirmishLocation location = skirmishUI.skirmishLocations[i];
 			GameObject button = NGUITools.AddChild(locationGrid.gameObject, locationButtonPrefab);
 			button.name = "Location_" + location.scenarioId;
 			UILabel label = button.GetComponentInChildren<UILabel>();
-			if(label != null){
+			if (label != null)
+			{
 				label.text = location.name;
 			}
 			UIEventListener.Get(button).onClick += OnClickLocation;
@@ -128,7 +151,8 @@ public class SelectSkirmishLocationWidget : MonoBehaviour {
 		}
 		locationGrid.repositionNow = true;
 
-		foreach(UIButton b in fleetSizeButtons){
+		foreach (UIButton b in fleetSizeButtons)
+		{
 			UIEventListener.Get(b.gameObject).onClick += OnClickFleetSize;
 		}
 		proceedButton.onClick.Add(new EventDelegate(OnClickProceed));

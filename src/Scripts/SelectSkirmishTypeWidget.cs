@@ -5,7 +5,8 @@ using System.Collections.Generic;
 /// First step of the skirmish set-up: choose a skirmish, the mission simulator (open once a campaign mission
 /// has been completed), a quick battle, or go back to the main menu.
 /// </summary>
-public class SelectSkirmishTypeWidget : MonoBehaviour {
+public class SelectSkirmishTypeWidget : MonoBehaviour
+{
 
 	public UIButton skirmishButton;
 	public UIButton missionSimulatorButton;
@@ -15,7 +16,8 @@ public class SelectSkirmishTypeWidget : MonoBehaviour {
 	SkirmishUI skirmishUI;
 	bool initialised;
 
-	public void Show(SkirmishUI ui){
+	public void Show(SkirmishUI ui)
+	{
 		skirmishUI = ui;
 		Initialise();
 		gameObject.SetActive(true);
@@ -24,18 +26,22 @@ public class SelectSkirmishTypeWidget : MonoBehaviour {
 		missionSimulatorButton.isEnabled = completed != null && completed.Count > 0;
 	}
 
-	public void Hide(){
+	public void Hide()
+	{
 		gameObject.SetActive(false);
 	}
 
-	public void OnClickSkirmish(){
+	public void OnClickSkirmish()
+	{
 		AudioManager.Instance.Play(AudioEffectType.MenuSelectOption);
 		skirmishUI.GameType = GameType.Skirmish;
 		skirmishUI.ChangeState(SkirmishUIState.SelectTerrain);
 	}
 
-	public void OnClickMissionSimulator(){
-		if(!missionSimulatorButton.isEnabled){
+	public void OnClickMissionSimulator()
+	{
+		if (!missionSimulatorButton.isEnabled)
+		{
 			return;
 		}
 		AudioManager.Instance.Play(AudioEffectType.MenuSelectOption);
@@ -43,18 +49,22 @@ public class SelectSkirmishTypeWidget : MonoBehaviour {
 		skirmishUI.ChangeState(SkirmishUIState.SelectBattle);
 	}
 
-	public void OnClickQuickBattle(){
+	public void OnClickQuickBattle()
+	{
 		AudioManager.Instance.Play(AudioEffectType.MenuSelectOption);
 		skirmishUI.ChangeState(SkirmishUIState.QuickBattle);
 	}
 
-	public void OnClickBack(){
+	public void OnClickBack()
+	{
 		AudioManager.Instance.Play(AudioEffectType.MenuCancelOption);
 		skirmishUI.ReturnToMenu();
 	}
 
-	void Initialise(){
-		if(initialised){
+	void Initialise()
+	{
+		if (initialised)
+		{
 			return;
 		}
 		initialised = true;

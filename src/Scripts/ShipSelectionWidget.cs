@@ -5,7 +5,8 @@ using UnityEngine;
 /// or click it and then click the battlefield, to place a group of that class there (SkirmishUI.AddShip).
 /// SkirmishUI greys it out when the class costs more than the points left.
 /// </summary>
-public class ShipSelectionWidget : MonoBehaviour {
+public class ShipSelectionWidget : MonoBehaviour
+{
 
 	public UITexture texture;
 	public UILabel shipTypeLabel;
@@ -15,9 +16,11 @@ public class ShipSelectionWidget : MonoBehaviour {
 	bool pressed;
 	bool armed;
 
-	public ShipType ShipType {
+	public ShipType ShipType
+	{
 		get { return shipType; }
-		set {
+		set
+		{
 			shipType = value;
 			gameObject.name = "Ship_" + value;
 			texture.mainTexture = ShipFactory.Instance.GetIcon(value);
@@ -26,37 +29,48 @@ public class ShipSelectionWidget : MonoBehaviour {
 		}
 	}
 
-	SkirmishUI Skirmish {
-		get {
-			if(skirmishUI == null){
+	SkirmishUI Skirmish
+	{
+		get
+		{
+			if (skirmishUI == null)
+			{
 				skirmishUI = FindObjectOfType<SkirmishUI>();
 			}
 			return skirmishUI;
 		}
 	}
 
-	void Update(){
+	void Update()
+	{
 		// click-to-place: the next press on the battlefield (not on the UI) places the ship
-		if(armed && Input.GetMouseButtonDown(0) && UICamera.hoveredObject == null){
+		if (armed && Input.GetMouseButtonDown(0) && UICamera.hoveredObject == null)
+		{
 			armed = false;
 			Skirmish.AddShip(shipType);
 		}
 	}
 
-	void OnDisable(){
+	void OnDisable()
+	{
 		armed = false;
 		pressed = false;
 	}
 
 	// NGUI: pressed on this button, released anywhere
-	void OnPress(bool isPressed){
-		if(isPressed){
+	void OnPress(bool isPressed)
+	{
+		if (isPressed)
+		{
 			pressed = true;
 			Skirmish.IsDragging = true;
-		}else if(pressed){
+		}
+		else if (pressed)
+		{
 			pressed = false;
 			Skirmish.IsDragging = false;
-			if(UICamera.hoveredObject != gameObject){
+			if (UICamera.hoveredObject != gameObject)
+			{
 				// dragged off the button and dropped on the battlefield
 				Skirmish.AddShip(shipType);
 			}
@@ -64,7 +78,8 @@ public class ShipSelectionWidget : MonoBehaviour {
 	}
 
 	// NGUI: pressed and released on this button
-	void OnClick(){
+	void OnClick()
+	{
 		armed = !armed;
 		AudioManager.Instance.Play(AudioEffectType.MenuSelectOption);
 	}

@@ -6,7 +6,8 @@ using UnityEngine;
 /// starting pad, and the name shown on the location list. Set in the inspector of SkirmishUI.
 /// </summary>
 [Serializable]
-public class SkirmishLocation {
+public class SkirmishLocation
+{
 	public string name;
 	public string scenarioId;
 	public Vector3 startLocation;

@@ -6,7 +6,8 @@ using UnityEngine;
 /// for) and the model shown while positioning it. Set in the inspector of SkirmishUI.
 /// </summary>
 [Serializable]
-public class SkirmishModel {
+public class SkirmishModel
+{
 	public ShipType shipType;
 	public int minimumQty = 1;
 	public GameObject model;

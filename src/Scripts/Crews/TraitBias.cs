@@ -1,9 +1,10 @@
 /// <summary>
 /// The leaning of a crew member at a level, and of the flagship's crew as a whole.
 /// </summary>
-public enum TraitBias {
-	None,
-	Neutral,
-	Defensive,
-	Offensive
+public enum TraitBias
+{
+    None,
+    Neutral,
+    Defensive,
+    Offensive
 }

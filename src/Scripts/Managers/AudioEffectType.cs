@@ -1,14 +1,15 @@
 /// <summary>
 /// The sound effects that AudioManager plays.
 /// </summary>
-public enum AudioEffectType {
-	MenuSelectOption,
-	MenuCancelOption,
-	BattleCommand,
-	SelectTarget,
-	CancelSelectTarget,
-	AdjustEnergyStart,
-	AdjustEnergyExit,
-	DialogTextStart,
-	DialogTextNext
+public enum AudioEffectType
+{
+    MenuSelectOption,
+    MenuCancelOption,
+    BattleCommand,
+    SelectTarget,
+    CancelSelectTarget,
+    AdjustEnergyStart,
+    AdjustEnergyExit,
+    DialogTextStart,
+    DialogTextNext
 }

@@ -1,9 +1,10 @@
 /// <summary>
 /// What kind of game is being played.
 /// </summary>
-public enum GameType {
-	Unknown,
-	Campaign,
-	Skirmish,
-	ReplayCampaign
+public enum GameType
+{
+    Unknown,
+    Campaign,
+    Skirmish,
+    ReplayCampaign
 }

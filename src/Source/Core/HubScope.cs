@@ -1,9 +1,10 @@
 /// <summary>
 /// The view of the campaign hub to show.
 /// </summary>
-public enum HubScope {
-	None,
-	GlobalMap,
-	MissionSelect,
-	CrewLoadout
+public enum HubScope
+{
+    None,
+    GlobalMap,
+    MissionSelect,
+    CrewLoadout
 }

@@ -1,7 +1,8 @@
 /// <summary>
 /// What a drone is doing (DroneMovementAgent).
 /// </summary>
-public enum DroneAction {
+public enum DroneAction
+{
 	Launch,
 	Circle,
 	Attack,

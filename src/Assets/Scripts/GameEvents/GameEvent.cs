@@ -1,7 +1,8 @@
 /// <summary>
 /// The events that PubSub carries to EventReceiverBehaviour subscribers.
 /// </summary>
-public enum GameEvent {
+public enum GameEvent
+{
 	OnWeaponFired,
 	OnScenarioStarting,
 	OnScenarioEnded,

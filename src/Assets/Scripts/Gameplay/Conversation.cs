@@ -6,18 +6,20 @@ using System;
 /// that may follow: the first of them whose character is in the crew, none or -1 to end.
 /// </summary>
 [Serializable]
-public class Conversation {
-	public DialogueTrigger trigger;
-	public int triggerInfo;
-	public Line[] dialogue;
+public class Conversation
+{
+    public DialogueTrigger trigger;
+    public int triggerInfo;
+    public Line[] dialogue;
 
-	/// <summary>
-	/// One line of a conversation.
-	/// </summary>
-	[Serializable]
-	public class Line {
-		public int dialogueId;
-		public string characterId;
-		public int[] nextLine = new int[0];
-	}
+    /// <summary>
+    /// One line of a conversation.
+    /// </summary>
+    [Serializable]
+    public class Line
+    {
+        public int dialogueId;
+        public string characterId;
+        public int[] nextLine = new int[0];
+    }
 }

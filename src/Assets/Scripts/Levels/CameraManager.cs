@@ -6,9 +6,11 @@ using UnityEngine;
 /// time. Keeps the camera target (a ship) for all of them, and reads the camera controls from the input: scrolling
 /// with the arrow keys, zoom with the mouse wheel, turning by dragging with the right mouse button.
 /// </summary>
-public class CameraManager : MonoBehaviour {
+public class CameraManager : MonoBehaviour
+{
 	[Serializable]
-	public class CameraConfig {
+	public class CameraConfig
+	{
 		public CameraMode mode;
 		public KeyCode shortcutKey;
 		public GameObject camera;
@@ -31,35 +33,45 @@ public class CameraManager : MonoBehaviour {
 	/// <summary>
 	/// What the cameras look at; setting it points every camera that follows a target at it.
 	/// </summary>
-	public Transform Target {
+	public Transform Target
+	{
 		get { return target; }
-		set {
+		set
+		{
 			target = value;
-			if (config != null) {
-				foreach (CameraConfig cfg in config) {
+			if (config != null)
+			{
+				foreach (CameraConfig cfg in config)
+				{
 					SetTarget(cfg.camera, value);
 				}
 			}
 		}
 	}
 
-	void Awake() {
+	void Awake()
+	{
 		Instance = this;
 		CameraConfig orbit = FindConfig(CameraMode.Default);
-		if (orbit != null && orbit.camera != null) {
+		if (orbit != null && orbit.camera != null)
+		{
 			Orbit = orbit.camera.GetComponent<OrbitCamera>();
 		}
-		if (Orbit == null) {
+		if (Orbit == null)
+		{
 			Orbit = FindObjectOfType<OrbitCamera>();
 		}
 	}
 
-	void Start() {
+	void Start()
+	{
 		ChangeCamera(ActiveMode);
 	}
 
-	void OnDestroy() {
-		if (Instance == this) {
+	void OnDestroy()
+	{
+		if (Instance == this)
+		{
 			Instance = null;
 		}
 	}
@@ -67,19 +79,24 @@ public class CameraManager : MonoBehaviour {
 	/// <summary>
 	/// Makes the camera of mode the active one.
 	/// </summary>
-	public void ChangeCamera(CameraMode mode) {
-		if (started && mode == ActiveMode) {
+	public void ChangeCamera(CameraMode mode)
+	{
+		if (started && mode == ActiveMode)
+		{
 			return;
 		}
 
 		CameraConfig chosen = FindConfig(mode);
-		if (chosen == null || chosen.camera == null) {
+		if (chosen == null || chosen.camera == null)
+		{
 			Debug.LogWarning("CameraManager: no camera configured for " + mode);
 			return;
 		}
 
-		foreach (CameraConfig cfg in config) {
-			if (cfg != chosen && cfg.camera != null && cfg.camera != chosen.camera) {
+		foreach (CameraConfig cfg in config)
+		{
+			if (cfg != chosen && cfg.camera != null && cfg.camera != chosen.camera)
+			{
 				cfg.camera.SetActive(false);
 			}
 		}
@@ -88,7 +105,8 @@ public class CameraManager : MonoBehaviour {
 		chosen.camera.SetActive(true);
 		SetTarget(chosen.camera, target);
 		Grid grid = chosen.camera.GetComponent<Grid>();
-		if (grid != null) {
+		if (grid != null)
+		{
 			grid.Activate();
 		}
 
@@ -99,18 +117,23 @@ public class CameraManager : MonoBehaviour {
 	/// <summary>
 	/// The scroll directions asked for (ScrollDirection flags).
 	/// </summary>
-	public static int GetScrollDirection() {
+	public static int GetScrollDirection()
+	{
 		int direction = ScrollDirection.None;
-		if (Input.GetKey(KeyCode.LeftArrow)) {
+		if (Input.GetKey(KeyCode.LeftArrow))
+		{
 			direction |= ScrollDirection.Left;
 		}
-		if (Input.GetKey(KeyCode.RightArrow)) {
+		if (Input.GetKey(KeyCode.RightArrow))
+		{
 			direction |= ScrollDirection.Right;
 		}
-		if (Input.GetKey(KeyCode.UpArrow)) {
+		if (Input.GetKey(KeyCode.UpArrow))
+		{
 			direction |= ScrollDirection.Up;
 		}
-		if (Input.GetKey(KeyCode.DownArrow)) {
+		if (Input.GetKey(KeyCode.DownArrow))
+		{
 			direction |= ScrollDirection.Down;
 		}
 		return direction;
@@ -119,7 +142,8 @@ public class CameraManager : MonoBehaviour {
 	/// <summary>
 	/// Zoom asked for this frame: positive zooms in.
 	/// </summary>
-	public static float GetZoom() {
+	public static float GetZoom()
+	{
 		return Input.GetAxis("Mouse ScrollWheel");
 	}
 
@@ -127,40 +151,51 @@ public class CameraManager : MonoBehaviour {
 	/// Turn about the vertical axis asked for this frame: the horizontal mouse movement while the right button is
 	/// held.
 	/// </summary>
-	public static float GetYRotation() {
-		if (Input.GetMouseButton(1)) {
+	public static float GetYRotation()
+	{
+		if (Input.GetMouseButton(1))
+		{
 			return Input.GetAxis("Mouse X");
 		}
 		return 0f;
 	}
 
-	private CameraConfig FindConfig(CameraMode mode) {
-		if (config == null) {
+	private CameraConfig FindConfig(CameraMode mode)
+	{
+		if (config == null)
+		{
 			return null;
 		}
-		foreach (CameraConfig cfg in config) {
-			if (cfg.mode == mode) {
+		foreach (CameraConfig cfg in config)
+		{
+			if (cfg.mode == mode)
+			{
 				return cfg;
 			}
 		}
 		return null;
 	}
 
-	private static void SetTarget(GameObject cameraObject, Transform target) {
-		if (cameraObject == null) {
+	private static void SetTarget(GameObject cameraObject, Transform target)
+	{
+		if (cameraObject == null)
+		{
 			return;
 		}
 
 		OrbitCamera orbit = cameraObject.GetComponent<OrbitCamera>();
-		if (orbit != null) {
+		if (orbit != null)
+		{
 			orbit.Target = target;
 		}
 		OverheadCamera overhead = cameraObject.GetComponent<OverheadCamera>();
-		if (overhead != null) {
+		if (overhead != null)
+		{
 			overhead.Target = target;
 		}
 		FixedCamera fixedCamera = cameraObject.GetComponent<FixedCamera>();
-		if (fixedCamera != null) {
+		if (fixedCamera != null)
+		{
 			fixedCamera.Target = target;
 		}
 	}

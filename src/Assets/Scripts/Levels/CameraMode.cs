@@ -1,7 +1,8 @@
 /// <summary>
 /// The battle cameras that CameraManager switches between.
 /// </summary>
-public enum CameraMode {
+public enum CameraMode
+{
 	Default,
 	Overhead,
 	FixedAngle,

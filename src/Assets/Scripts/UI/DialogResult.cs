@@ -1,9 +1,10 @@
 /// <summary>
 /// The answer of a ConfirmDialog; None until the user answers.
 /// </summary>
-public enum DialogResult {
-	None,
-	Yes,
-	No,
-	OK
+public enum DialogResult
+{
+    None,
+    Yes,
+    No,
+    OK
 }

@@ -1,4 +1,5 @@
 // The namespace of the data repository's transfer objects, named by TempDTOClases; the DTO classes of this
 // project (WeaponDTO, FighterDTO, SquadronDTO, SKUDTO) live in the global namespace.
-namespace Repository.DataTransferObjects {
+namespace Repository.DataTransferObjects
+{
 }

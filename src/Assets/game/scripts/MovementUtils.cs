@@ -1,5 +1,6 @@
 /// <summary>
 /// Movement helper held by AntiCollisionAgent.
 /// </summary>
-public class MovementUtils {
+public class MovementUtils
+{
 }

@@ -2,7 +2,8 @@
 /// Side of a ship. The six sides index the shield sections and damage modifiers (Shields, DamageModifier);
 /// None means no side.
 /// </summary>
-public enum Quadrant {
+public enum Quadrant
+{
 	Top = 0,
 	Bottom = 1,
 	Port = 2,

@@ -3,7 +3,8 @@ using UnityEngine;
 /// <summary>
 /// One live particle of a particle system as saved with the battle (ParticleSystemConverter).
 /// </summary>
-public class SavedParticle {
+public class SavedParticle
+{
 	public Vector3 pos;
 	public Color32 color;
 	public float lifetime;

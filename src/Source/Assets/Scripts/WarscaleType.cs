@@ -2,6 +2,6 @@
 /// The two sides of the warscale: offensive (positive) and defensive (negative).
 /// </summary>
 public enum WarscaleType {
-	Offensive,
-	Defensive
+    Offensive,
+    Defensive
 }

@@ -1,7 +1,8 @@
 /// <summary>
 /// The orders a ship can be given for a simulation timeslice (BattleCommandInfo.Command).
 /// </summary>
-public enum BattleCommand {
+public enum BattleCommand
+{
 	ChangeOrientation,
 	HoldFire,
 	AutoFire,

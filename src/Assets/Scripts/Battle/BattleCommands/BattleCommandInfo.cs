@@ -4,7 +4,8 @@ using UnityEngine;
 /// One order queued for a ship during planning (BattleManager's Create*Command) and carried out by BattleSimulation
 /// in the next timeslice. Which of the values are set depends on the command.
 /// </summary>
-public class BattleCommandInfo {
+public class BattleCommandInfo
+{
 	public BattleCommand Command { get; private set; }
 
 	public ShipInfo Ship { get; set; }
@@ -38,7 +39,8 @@ public class BattleCommandInfo {
 
 	public MissileLaunchSettings MissileLaunchSettings { get; set; }
 
-	public BattleCommandInfo(BattleCommand command) {
+	public BattleCommandInfo(BattleCommand command)
+	{
 		Command = command;
 	}
 }

@@ -2,7 +2,8 @@
 /// Something that BattleSimulation ticks during a simulation timeslice: the executor of a ship's battle command,
 /// a weapon, a ship, or an auxiliary system.
 /// </summary>
-public interface IBattleCommandExecutor {
+public interface IBattleCommandExecutor
+{
 	/// <summary>
 	/// The ship that the executor acts for.
 	/// </summary>

@@ -1,8 +1,9 @@
 /// <summary>
 /// Mouse buttons by their Input.GetMouseButton number.
 /// </summary>
-public enum MouseButton {
-	Left,
-	Right,
-	Middle
+public enum MouseButton
+{
+    Left,
+    Right,
+    Middle
 }

@@ -1,7 +1,8 @@
 /// <summary>
 /// Obstacles that ObstacleFactory can place on the battle grid.
 /// </summary>
-public enum ObstacleType {
+public enum ObstacleType
+{
 	SmallAsteroid,
 	LargeAsteroid,
 	NautilidMine

@@ -4,7 +4,8 @@ using UnityEngine;
 /// A collision between two ships that CollisionResolutionAgent is resolving: the two ships, whether the impact
 /// damage has been dealt, the push that separates them each tick, and the round at which resolution ends.
 /// </summary>
-public class ManagedCollisionInfo {
+public class ManagedCollisionInfo
+{
 	public GameObject collider1;
 	public GameObject collider2;
 	public ShipInfo shipInfo1;
@@ -22,10 +23,12 @@ public class ManagedCollisionInfo {
 	public Vector3 bounce;
 	public bool stopManagement;
 
-	public ManagedCollisionInfo() {
+	public ManagedCollisionInfo()
+	{
 	}
 
-	public ManagedCollisionInfo(GameObject collider1, GameObject collider2) {
+	public ManagedCollisionInfo(GameObject collider1, GameObject collider2)
+	{
 		this.collider1 = collider1;
 		this.collider2 = collider2;
 		shipInfo1 = collider1.GetComponent<ShipInfo>();
@@ -34,12 +37,14 @@ public class ManagedCollisionInfo {
 		Id2 = collider2.GetInstanceID();
 	}
 
-	public bool Involves(GameObject go) {
+	public bool Involves(GameObject go)
+	{
 		int id = go.GetInstanceID();
 		return id == Id1 || id == Id2;
 	}
 
-	public bool IsPair(GameObject a, GameObject b) {
+	public bool IsPair(GameObject a, GameObject b)
+	{
 		int idA = a.GetInstanceID();
 		int idB = b.GetInstanceID();
 		return (idA == Id1 && idB == Id2) || (idA == Id2 && idB == Id1);

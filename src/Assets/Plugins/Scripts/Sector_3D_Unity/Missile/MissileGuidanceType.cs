@@ -2,9 +2,10 @@
 /// How a missile type finds its target: no guidance, homing on a target ship, fired straight at it, or not known
 /// (no prototype for the missile type).
 /// </summary>
-public enum MissileGuidanceType {
-	None,
-	Target,
-	Unguided,
-	Undefined
+public enum MissileGuidanceType
+{
+    None,
+    Target,
+    Unguided,
+    Undefined
 }
