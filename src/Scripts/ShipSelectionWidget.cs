@@ -69,7 +69,7 @@ public class ShipSelectionWidget : MonoBehaviour
 		{
 			pressed = false;
 			Skirmish.IsDragging = false;
-			if (UICamera.hoveredObject != gameObject)
+			if (UICamera.hoveredObject == null)
 			{
 				// dragged off the button and dropped on the battlefield
 				Skirmish.AddShip(shipType);

@@ -182,5 +182,8 @@ namespace UnityEngine {
 	// missing art: a blank texture of the given size
 	public class Texture2D : Texture {
 		public Texture2D(int width, int height) { this.width = width; this.height = height; }
+		// nothing is drawn: the pixels are not kept
+		public void SetPixel(int x, int y, Color color) { }
+		public void Apply() { }
 	}
 }

@@ -133,6 +133,9 @@ public class ShipSelector : EventReceiverBehaviour
     /// 
     public void NextShip()
     {
+        if (!ships.Exists(s => s.IsAlive))
+            return;
+
         int indx = selectedShipIndx;
         do
         {
@@ -151,6 +154,9 @@ public class ShipSelector : EventReceiverBehaviour
     /// 
     public void PreviousShip()
     {
+        if (!ships.Exists(s => s.IsAlive))
+            return;
+
         int indx = selectedShipIndx;
 
         do
@@ -165,7 +171,7 @@ public class ShipSelector : EventReceiverBehaviour
     }
 
     /// <summary>
-    /// Determines if the cooridnate is inside the control's buttons.
+    /// Determines if the cooridnate is inside the control's buttons, as OnGUI draws them.
     /// </summary>
     /// <param name="pos">2d position in screen space coordinates.</param>
     /// <returns>True if it is inside.</returns>
@@ -174,20 +180,24 @@ public class ShipSelector : EventReceiverBehaviour
     {
         int i = 0;
 
-        float width = (ships.Count - 1) * (shipButtonSize.x + 10);
-        float start = (Screen.width - width) / 2;
+        if (!visible || ships.Count == 0)
+            return false;
+
+        // OnGUI's bar in 1920 x 1080: the ships' buttons side by side along the bottom, previous and next at its ends
+        pos = new Vector2(pos.x * 1920 / Screen.width, pos.y * 1080 / Screen.height);
+        int width = Mathf.Min(1840 / ships.Count, 240);
+        float start = (1920 - (width * ships.Count)) / 2;
 
         foreach (ShipInfo ship in ships)
         {
-            Rect rect = ButtonRect(start, ship, i);
+            Rect rect = ButtonRect(start, width, i);
             if (rect.Contains(pos))
                 return true;
 
-            if (!ship.IsFlagShip)
-                i++;
+            i++;
         }
 
-        return false;
+        return ButtonRect(0, 40, 0).Contains(pos) || ButtonRect(1920 - 40, 40, 0).Contains(pos);
     }
 
     public void Show() { visible = true; }
@@ -364,21 +374,11 @@ public class ShipSelector : EventReceiverBehaviour
         }
     }
 
-    private Rect ButtonRect(float left, ShipInfo ship, int idx)
+    private Rect ButtonRect(float left, int width, int idx)
     {
         Rect rect = new Rect();
 
-        if (ship.IsFlagShip)
-        {
-            rect.Set((Screen.width - flagshipButtonSize.x) / 2, Screen.height - (shipButtonSize.y + flagshipButtonSize.y + 20),
-                    flagshipButtonSize.x, flagshipButtonSize.y);
-        }
-        else
-        {
-            rect.Set(left + (idx * (shipButtonSize.x + 10)),
-                Screen.height - (shipButtonSize.y + 10),
-                shipButtonSize.x, shipButtonSize.y);
-        }
+        rect.Set(left + (idx * width), 1080 - 40, width, 40);
 
         return rect;
     }

@@ -112,7 +112,8 @@ public class DroneSquadronUI : MonoBehaviour, ITargetSelectedCallback
 
     public void OnFocusOnTarget()
     {
-        CameraManager.Instance.Target = ship.PendingWeaponTarget.transform;
+        if (ship.PendingWeaponTarget != null)
+            CameraManager.Instance.Target = ship.PendingWeaponTarget.transform;
     }
 
     void SetCountLabel()

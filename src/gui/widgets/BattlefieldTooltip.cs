@@ -32,7 +32,7 @@ public class BattlefieldTooltip : MonoBehaviour
 	{
 		GUIStyle style = GUI.skin.GetStyle("BattleTooltipLabel");
 		GUI.enabled = true;
-        string desc = descriptionId != -1 ? generalStrings.GetString(descriptionId) : ship.Description;
+        string desc = descriptionId != -1 ? generalStrings.GetString(descriptionId) : ship != null ? ship.Description : string.Empty;
 		GUI.Box(new Rect(pos.x, pos.y, size.x, size.y), desc);
 		float y = 22;
 		if (ship != null) {

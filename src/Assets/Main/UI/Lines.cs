@@ -36,8 +36,8 @@ public class Lines : MonoBehaviour
 		foreach(Material m in lineInfo.Keys)
 		{
         // Draw the lines
-		    GL.Begin(GL.LINES);
 			m.SetPass(0);
+		    GL.Begin(GL.LINES);
 			
 			foreach(Vector3 v in lineInfo[m])
 			{

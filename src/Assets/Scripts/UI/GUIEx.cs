@@ -19,6 +19,8 @@ public static class GUIEx
             {
                 white = new Texture2D(1, 1);
                 white.name = "white";
+                white.SetPixel(0, 0, Color.white);
+                white.Apply();
             }
             return white;
         }

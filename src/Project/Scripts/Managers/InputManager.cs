@@ -387,7 +387,8 @@ public class InputManager : EventReceiverBehaviour
                 {
                     if (cfg.mode == CameraMode.Map)
                     {
-                        ShowMap();
+                        if (context != InputContext.Simulation) // as the map button, not during the simulation
+                            ShowMap();
                     }
                     else
                     {

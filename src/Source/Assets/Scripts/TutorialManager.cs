@@ -23,13 +23,13 @@ public class TutorialManager : EventReceiverBehaviour
     public TutorialSequence missiles;
 
     private TutorialStatus tutorialStatus;
-    private bool isBusy;
+    private int busy; // the _ShowInfo runs under way: each sets IsBusy at its start and clears it at its end
     private InputManager inputManager;
 
     public bool IsBusy
     {
-        get { return isBusy || tutorialUI.Showing; }
-        set { isBusy = value; }
+        get { return busy > 0 || tutorialUI.Showing; }
+        set { busy += value ? 1 : -1; }
     }
 
     private void Start()

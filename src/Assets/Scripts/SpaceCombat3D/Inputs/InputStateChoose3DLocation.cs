@@ -69,6 +69,8 @@ public class InputStateChoose3DLocation : InputState, I3DLocationSelectedCallbac
         cancelRect = new Rect(x - 250, y, 150, 50);
         if (GUI.Button(cancelRect,"Cancel"))
         {
+            if (marker != null)
+                marker.transform.position = initalMarkerLocation; // a moved marker goes back where it was
             done = true;
         }
 
@@ -96,7 +98,11 @@ public class InputStateChoose3DLocation : InputState, I3DLocationSelectedCallbac
  
         // keyboard input
         if (Input.GetKeyUp(KeyCode.Escape))
+        {
+            if (marker != null)
+                marker.transform.position = initalMarkerLocation;
             done = true;
+        }
 
         if (done)
         {
@@ -161,6 +167,6 @@ public class InputStateChoose3DLocation : InputState, I3DLocationSelectedCallbac
         if (pos.y > Grid.ActiveGrid.height)
             pos.y = Grid.ActiveGrid.height;
         Cursor.transform.position = pos;
-        Callback.LocationChanged(pos);
+        Cursor.Valid = Callback.LocationChanged(pos);
     }
 }

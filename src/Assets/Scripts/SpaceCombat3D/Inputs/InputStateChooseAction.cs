@@ -54,7 +54,7 @@ public class InputStateChooseAction : InputState {
             Manager<PubSub>.Instance.Publish(GameEvent.OnRequestEndTurn, null);
             return;
         }
-        if (Input.GetKeyUp(KeyCode.F)) {
+        if (Input.GetKeyUp(KeyCode.F) && battleManager.ActiveShip != null) {
             // focus
             CameraManager.Instance.Target = battleManager.ActiveShip.transform;
         }

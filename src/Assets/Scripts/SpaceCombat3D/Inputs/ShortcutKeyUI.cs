@@ -66,6 +66,7 @@ public class ShortcutKeyUI : MonoBehaviour
 
         foreach (Transform row in grid.GetChildList())
         {
+            row.parent = null; // out of the grid now: Destroy waits for the frame's end, Reposition below does not
             Destroy(row.gameObject);
         }
         for (int i = 0; i < keys.Count; i++)

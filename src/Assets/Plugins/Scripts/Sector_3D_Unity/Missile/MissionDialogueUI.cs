@@ -168,9 +168,9 @@ public class MissionDialogueUI : MonoBehaviour
         }
         else
         {
-            if (tutorialManager != null)
+            if (tutorialManager == null || !tutorialManager.IsBusy)
             {
-                if (!tutorialManager.IsBusy && queue.Count > 0)
+                if (queue.Count > 0)
                 {
                     StartCoroutine(_Start(queue[0]));
                     queue.RemoveAt(0);
@@ -266,7 +266,7 @@ public class MissionDialogueUI : MonoBehaviour
 
                     GameObject prefab = null;
 
-                    if (deliveredLines[i].character == null)
+                    if (deliveredLines[i].text == null)
                     {
                         prefab = endTransmissionObject;
                         endTransmission = true;
