@@ -247,6 +247,29 @@ public class InputTests : Game {
 	}
 
 	[Fact]
+	public void ACountermeasuresPointRaisedOutOfRangeCannotBeChosen() {
+		// 98.5 from the Heavy escort on its plane, within the range of 100; two planes up it is 100.5 away
+		Do("key Alpha3");
+		Do("key C");
+		Do("drag " + OnScreen(Object.FindObjectOfType<Cursor3D>().transform.position) + " " + OnScreen(new Vector3(150, 20, -260)));
+		Assert.Contains("button: OK", GUI.LastFrame);
+		Do("button [upButton]");
+		Do("button [upButton]");
+		Assert.Equal(new Vector3(150, 40, -260), Object.FindObjectOfType<Cursor3D>().transform.position);
+		Assert.Contains("button: OK (disabled)", GUI.LastFrame);
+	}
+
+	// the ship selector's bar along the bottom (1280 x 720 here): three buttons 160 wide from x 400, the arrows at the ends
+	[Fact]
+	public void TheShipSelectorFindsItsButtonsWhereItDrawsThem() {
+		ShipSelector selector = InputManager.Instance.shipSelector;
+		Assert.True(selector.ButtonAtPoint(new Vector2(640, 710)));
+		Assert.True(selector.ButtonAtPoint(new Vector2(10, 710)));
+		Assert.False(selector.ButtonAtPoint(new Vector2(300, 710)));
+		Assert.False(selector.ButtonAtPoint(new Vector2(640, 680)));
+	}
+
+	[Fact]
 	public void TheCommsLogAndTheSimulationHoldPlanningInputBack() {
 		Do("ngui OpenLog");
 		Assert.Equal(InputContext.ExtendedDialogue, Context);
@@ -258,6 +281,7 @@ public class InputTests : Game {
 		Do("key Return");
 		Assert.Equal(InputContext.Simulation, Context);
 		Do("key T");
+		Do("key F5");   // the map, whose button is off in the simulation
 		Assert.Equal(InputContext.Simulation, Context);
 		Do("key Space");
 		Assert.Equal(0, Time.timeScale);
