@@ -63,7 +63,7 @@ public static partial class Scenes {
 
 		// the battle's screens
 		Transform ui = new GameObject("UI Root").transform;
-		TutorialObject();   // the hints; MissionDialogueUI holds its conversations back while one is on
+		TutorialObject();   // the hints; MissionDialogueUI holds its conversations back while one shows
 		MissionDialogueUI dialogue = Make<MissionDialogueUI>("MissionDialogue", ui);
 		dialogue.lineLeftObject = CommsLine("LineLeft");   // the comms log's entries, as in the hub
 		dialogue.lineRightObject = CommsLine("LineRight");
