@@ -7,8 +7,8 @@ using UnityEngine;
 
 public static class Program {
 	public static int Main(string[] args) {
-		Directory.SetCurrentDirectory(AppContext.BaseDirectory);
 		TextReader input = args.Length > 0 ? new StringReader(File.ReadAllText(args[0])) : Console.In;
+		Directory.SetCurrentDirectory(AppContext.BaseDirectory);
 		Scenes.Register();
 		Engine.LoadScene("startup");
 		string line;

@@ -57,9 +57,14 @@ public class CampaignTests : Game {
 		Engine.LoadScene("main_menu");
 		RunUntil(() => Shows("button: Load Campaign"));
 		Press("Load Campaign");
+		Click("CancelButton");   // the dialog opened again asks once
+		Press("Load Campaign");
+		int requests = 0;
+		Object.FindObjectOfType<SaveGameUI>().OnLoadRequest += slot => requests++;
 		Assert.Equal("Hub 2  Tier 2", GameObject.Find("SaveSlot2").GetComponent<SaveSlotWidget>().descriptionLabel.text);
 		Click("SaveSlot2");
 		Click("LoadSaveButton");
+		Assert.Equal(1, requests);
 		RunUntil(() => Engine.LoadedScene == "hub");
 		Assert.Equal(2, Manager<GlobalData>.Instance.LoadCampaign(0).HubTier);
 		Assert.Equal(HubStartAction.ResumeCampaign, Manager<GlobalData>.Instance.HubStartAction.Action);

@@ -1,4 +1,5 @@
 using System.Linq;
+using FullSerializer;
 using UnityEngine;
 using Xunit;
 
@@ -67,6 +68,36 @@ public class SaveReplayTests : Game {
 		Press("Yes");
 		RunUntil(() => Engine.LoadedScene == "main_menu", 10);
 	}
+
+	[Fact]
+	public void ObjectsInactiveOrGoneAtLoadDoNotStopTheConverters() {
+		GameObject ship1 = new GameObject("Ship1"), ship2 = new GameObject("Ship2");
+		ship1.transform.position = new Vector3(10, 20, 30);
+		fsSerializer serializer = new fsSerializer();
+		serializer.AddConverter(new GameObjectConverter());
+		serializer.AddConverter(new ManagedCollisionInfoConverter());
+		fsData shipData, collisionData;
+		serializer.TrySerialize(typeof(GameObject), ship1, out shipData);
+		serializer.TrySerialize(typeof(ManagedCollisionInfo), new ManagedCollisionInfo(ship1, ship2), out collisionData);
+
+		// an object inactive at load is found by its name and gets its saved place and state back
+		ship1.SetActive(false);
+		ship1.transform.position = Vector3.zero;
+		object model = null;
+		Assert.True(serializer.TryDeserialize(shipData, typeof(GameObject), ref model).Succeeded);
+		Assert.Same(ship1, model);
+		Assert.True(ship1.activeSelf);
+		Assert.Equal(new Vector3(10, 20, 30), ship1.transform.position);
+
+		// a collision with a ship gone at load is read with that side empty (the resolution then drops it)
+		Object.Destroy(ship2);
+		Engine.Frame();
+		model = null;
+		Assert.True(serializer.TryDeserialize(collisionData, typeof(ManagedCollisionInfo), ref model).Succeeded);
+		ManagedCollisionInfo info = (ManagedCollisionInfo)model;
+		Assert.Same(ship1, info.collider1);
+		Assert.Null(info.collider2);
+	}
 }
 public class ReplayTests : Game {
 	[Fact]
@@ -96,5 +127,19 @@ public class ReplayTests : Game {
 		Click("continueButton");
 		Assert.Equal(InputContext.ChooseAction, InputManager.Instance.Context);
 		Assert.Equal(1, Time.timeScale);
+	}
+
+	[Fact]
+	public void WithNoRecorderALifetimeStillHidesAndDisablesItsObject() {
+		RecorderAgent.Instance = null;   // as before any battle
+		GameObject flare = new GameObject("Flare");
+		MeshRenderer renderer = flare.AddComponent<MeshRenderer>();
+		Lifetime lifetime = flare.AddComponent<Lifetime>();
+		lifetime.manageRenderer = true;
+		lifetime.renderer = renderer;
+		Engine.Frame();
+		lifetime.Disable(0);
+		Assert.False(renderer.enabled);
+		Assert.False(flare.activeSelf);
 	}
 }

@@ -23,6 +23,14 @@ public class StartUpTests : Game {
 	}
 
 	[Fact]
+	public void TheHostReadsACommandFileNamedFromTheDirectoryItIsStartedIn() {
+		File.WriteAllText(Path.Combine(DataPath, "commands.txt"), "wait 1\nquit\n");
+		Directory.SetCurrentDirectory(DataPath);
+		Assert.Equal(0, Program.Main(new[] { "commands.txt" }));
+		Assert.True(Engine.QuitRequested);
+	}
+
+	[Fact]
 	public void TheFirstRunEventIsSentOnce() {
 		Engine.LoadScene("startup");
 		RunUntil(() => Engine.LoadedScene == "main_menu");

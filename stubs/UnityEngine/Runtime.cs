@@ -228,6 +228,10 @@ namespace UnityEngine {
 		public static void Register(string path, Object asset) { registered[path] = asset; }
 
 		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true }; }
+		// the objects of the type, active or not (here those of the scene; Unity's also lists loaded assets)
+		public static T[] FindObjectsOfTypeAll<T>() where T : Object {
+			return Engine.objects.Where(go => !go.destroyed).SelectMany(go => new Object[] { go }.Concat(go.components)).OfType<T>().ToArray();
+		}
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
 		public static Object Load(string path, Type type) {

@@ -12,7 +12,7 @@ namespace UnityEngine {
 		public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
 	}
 
-	public class WWW : CustomYieldInstruction {
+	public class WWW : CustomYieldInstruction, IDisposable {
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 		volatile bool done;
 		byte[] data = new byte[0];
@@ -44,5 +44,7 @@ namespace UnityEngine {
 		public string error { get { return done ? failure : null; } }
 		public string text { get { return done ? System.Text.Encoding.UTF8.GetString(data) : ""; } }
 		public override bool keepWaiting { get { return !done; } }
+		// nothing native to release here: the request disposes its response itself
+		public void Dispose() { }
 	}
 }

@@ -76,8 +76,9 @@ public class ExceptionLogger : MonoBehaviour
 
     IEnumerator _PostData(WWWForm form)
     {
-        WWW www = new WWW(url + productId, form);
-
-        yield return www;
+        using (WWW www = new WWW(url + productId, form))
+        {
+            yield return www;
+        }
     }
 }

@@ -32,7 +32,10 @@ public class Lifetime : EventReceiverBehaviour
         if (manageRenderer && renderer != null)
         {
             renderer.enabled = false;
-            RecorderAgent.Instance.RecordGameObjectLifetimeEvent(this, LifetimeManagegementEvent.DisableRenderer);
+            if (RecorderAgent.Instance != null)
+            {
+                RecorderAgent.Instance.RecordGameObjectLifetimeEvent(this, LifetimeManagegementEvent.DisableRenderer);
+            }
         }
 
         if (ticks > 0)
@@ -43,7 +46,10 @@ public class Lifetime : EventReceiverBehaviour
         else
         {
             gameObject.SetActive(false);
-            RecorderAgent.Instance.RecordGameObjectLifetimeEvent(this, LifetimeManagegementEvent.Disable);
+            if (RecorderAgent.Instance != null)
+            {
+                RecorderAgent.Instance.RecordGameObjectLifetimeEvent(this, LifetimeManagegementEvent.Disable);
+            }
         }
     }
 

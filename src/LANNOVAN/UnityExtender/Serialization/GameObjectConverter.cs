@@ -22,6 +22,10 @@ public class GameObjectConverter : fsDirectConverter<GameObject>
 		}
 
 		GameObject go = GameObject.Find(objectpath);
+		if (go == null)
+		{
+			go = Array.Find(Resources.FindObjectsOfTypeAll<GameObject>(), x => x.name == objectpath);
+		}
 		return go;
 	}
 
@@ -46,6 +50,11 @@ public class GameObjectConverter : fsDirectConverter<GameObject>
 
 	protected override fsResult DoDeserialize(Dictionary<string, fsData> data, ref GameObject model)
 	{
+		if (model == null)
+		{
+			return fsResult.Fail("GameObject not found");
+		}
+
 		Vector3 localScale = Vector3.zero;
 		DeserializeMember (data, "localScale.x", out localScale.x);
 		DeserializeMember (data, "localScale.y", out localScale.y);

@@ -61,6 +61,7 @@ public class SaveGameUI : MonoBehaviour
 		loadsaveButtonLabel.text = generalStrings.GetString(317);
 		
 		slotIndex = -1;
+		loadsaveButton.onClick.Clear();
 		loadsaveButton.onClick.Add(new EventDelegate(OnSave));		
 		
 		Visible = true;
@@ -75,6 +76,7 @@ public class SaveGameUI : MonoBehaviour
 		loadsaveButtonLabel.text = generalStrings.GetString(318);
 		
 		slotIndex = -1;
+		loadsaveButton.onClick.Clear();
 		loadsaveButton.onClick.Add(new EventDelegate(OnLoad));
 		
 		Visible = true;

@@ -56,6 +56,9 @@ public class ReplayAgent : MonoBehaviour {
     }
 
     public void Restart(float initialSpeed) {
+        if (restart) {
+            return;
+        }
         Time.timeScale = 1; // RESET
         restart = true;
         StartCoroutine(_Restart(initialSpeed));
@@ -233,7 +236,10 @@ public class ReplayAgent : MonoBehaviour {
         var evList = from x in round.Events where x.EventType == ReplayEventType.ChangeMaterial select x;
         foreach (ChangeMaterialEvent e in evList.Cast<ChangeMaterialEvent>())
         {
-            e.MeshRenderer.material = e.OldMaterial;
+            if (e.MeshRenderer != null)
+            {
+                e.MeshRenderer.material = e.OldMaterial;
+            }
         }
     }
 

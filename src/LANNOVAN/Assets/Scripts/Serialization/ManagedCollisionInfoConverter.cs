@@ -35,15 +35,21 @@ public class ManagedCollisionInfoConverter : fsDirectConverter<ManagedCollisionI
 		DeserializeMember (data, "collider2", out collider2);
 		GameObject col2 = GameObject.Find (collider2);
 		model.collider2 = col2;
-		model.shipInfo2 = col2.GetComponent<ShipInfo> ();
-		model.Id2 = col2.GetInstanceID ();
+		if (col2 != null)
+		{
+			model.shipInfo2 = col2.GetComponent<ShipInfo> ();
+			model.Id2 = col2.GetInstanceID ();
+		}
 
 		string collider1 = string.Empty;
 		DeserializeMember (data, "collider1", out collider1);
 		GameObject col1 = GameObject.Find (collider1);
 		model.collider1 = col1;
-		model.shipInfo1 = col1.GetComponent<ShipInfo> ();
-		model.Id1 = col1.GetInstanceID ();
+		if (col1 != null)
+		{
+			model.shipInfo1 = col1.GetComponent<ShipInfo> ();
+			model.Id1 = col1.GetInstanceID ();
+		}
 		return fsResult.Success;
 	}
 }

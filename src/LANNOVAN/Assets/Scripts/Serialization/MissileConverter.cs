@@ -12,13 +12,17 @@ public class MissileConverter : fsDirectConverter<Missile>
 		fsData modelData;
 		fsResult result = Serializer.TrySerialize(msd, out modelData);
 		serialized.Add("savedata", modelData);
-		return fsResult.Success;
+		return result;
 	}
 
 	protected override fsResult DoDeserialize(Dictionary<string, fsData> data, ref Missile model)
 	{
 		MissileSaveData msd = new MissileSaveData();
-		Serializer.TryDeserialize (data ["savedata"], ref msd);
+		fsResult result = Serializer.TryDeserialize (data ["savedata"], ref msd);
+		if (result.Failed)
+		{
+			return result;
+		}
 		model.Resume (msd);
 		return fsResult.Success;
 	}
