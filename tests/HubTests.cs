@@ -69,6 +69,8 @@ public class HubTests : Game {
 		Assert.False(hub.hubDescriptionUI.Visible);
 		ClickAt(0, 0);
 		Assert.Equal("Ostrow Yards", hub.hubDescriptionUI.hubNameLabel.text);
+		ClickAt(-16, 0);   // an open hub's place, under the open description
+		Assert.Equal("Ostrow Yards", hub.hubDescriptionUI.hubNameLabel.text);
 		Click("AcceptHubButton");
 		RunUntil(() => Data.State.CurrentHubScope == HubScope.MissionSelect);
 		Assert.True(Shows("texture: hubMission"));
@@ -89,6 +91,18 @@ public class HubTests : Game {
 		Assert.Equal("Miners' Convoy", hub.hubEventUI.headingLabel.text);
 		Click("EventOkButton");
 		Assert.False(hub.hubEventUI.Visible);
+	}
+
+	[Fact]
+	public void AClickOnTheMapUnderAnOpenBriefingChoosesNoOtherMission() {
+		CampaignData campaign = Campaign("H1M2", "H1M3", "H1E1");
+		campaign.CompletedScenarios.Add("H1M1");
+		HubUI hub = Resume(campaign);
+		ClickAt(0, 16);
+		ClickAt(16, 0);   // the event's place, under the open briefing
+		Assert.False(hub.hubEventUI.Visible);
+		Click("AcceptMissionButton");
+		Assert.Equal("H1M2", Data.State.CampaignScenarioId);
 	}
 
 	[Fact]
@@ -118,6 +132,23 @@ public class HubTests : Game {
 		CampaignData saved = Data.LoadCampaign(0);
 		Assert.Equal(new[] { "valeron", "haven" }, saved.ActiveCrew.Take(2));
 		Assert.Equal(TraitBias.Neutral, saved.FlagshipCrewBias);
+	}
+
+	[Fact]
+	public void AMemberPlacedInTheChosenSeatShowsTheirBonusesAndIsSavedFromAShortCrewList() {
+		CampaignData campaign = Campaign("H1M1");
+		campaign.CharacterList.Add(new CharacterInstance("marcy"));
+		campaign.ActiveCrew = new[] { "valeron", "haven" };   // a crew list shorter than the four seats
+		Resume(campaign);
+		Press("Crew");
+		Click("Crew1");
+		UILabel bonus = GameObject.Find("SkillBonus0").GetComponent<UILabel>();
+		Assert.Equal("Flagship speed +5%", bonus.text);
+		UICamera.DragDrop(Object.FindObjectOfType<AvailableCrewDragDrop>().gameObject, GameObject.Find("Crew1"));
+		Assert.Equal("Missile and mine damage +5%", bonus.text);
+
+		Click("CrewCloseButton");
+		Assert.Equal(new[] { "valeron", "marcy" }, Data.LoadCampaign(0).ActiveCrew.Take(2));
 	}
 
 	[Fact]

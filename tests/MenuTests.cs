@@ -1,4 +1,6 @@
+using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -118,5 +120,38 @@ public class MenuTests : Game {
 			Assert.NotEqual("lore", line[0].ToLower());
 			Assert.Equal("0", line[2]);
 		}
+	}
+
+	[Fact]
+	public void WithNoHintForTheTierNoneIsGiven() {
+		// a hint file with lore only, and the skirmish's fader asks for a hint without lore
+		Directory.CreateDirectory(Path.Combine(DataPath, "data"));
+		File.WriteAllText(Path.Combine(DataPath, "data/loading_screen_hints.txt"), "lore\t13\t0\tThe Coalition fleet was built to guard the trade lanes.\n");
+		Directory.SetCurrentDirectory(DataPath);
+		HintAgent hints = new GameObject("HintAgent").AddComponent<HintAgent>();
+		Engine.Frame();
+		Task<string> hint = Task.Run(() => hints.GetHint(0, false));
+		Assert.True(hint.Wait(2000), "GetHint did not return");
+		Assert.Null(hint.Result);
+	}
+
+	[Fact]
+	public void AnUnreadableAutosaveLeavesTheMenuUsableOnResume() {
+		File.WriteAllText(Path.Combine(DataPath, "campaign0.sav"), "not a save");
+		OpenMainMenu();
+		Press("Resume Campaign");
+		Engine.Run(3);
+		Assert.Equal("main_menu", Engine.LoadedScene);
+		Assert.True(Shows("button: New Campaign"));
+	}
+
+	[Fact]
+	public void GraphicsOptionsOpenedAgainListEachResolutionOnce() {
+		OpenMainMenu();
+		GraphicsOptionsUI graphics = Object.FindObjectOfType<MainMenu>().graphicsOptionsUI;
+		graphics.Show();
+		Engine.Frame();
+		graphics.Show();   // it lays the grid out at once: the grid must not hold the old entries, destroyed only at frame end
+		Assert.Equal(Screen.resolutions.Length, graphics.resolutionGrid.GetChildList().Count);
 	}
 }

@@ -78,6 +78,26 @@ public class SkirmishTests : Game {
 	}
 
 	[Fact]
+	public void AnEnemyChosenWhileTheStrikeGroupIsPlacedIsRaisedInItsOwnRecord() {
+		Open();
+		Click("skirmishButton");
+		Click("Location_skirmish_asteroids");
+		Click("FleetSize1");
+		Click("proceedButton");
+		Place(ShipType.NautilidWarrior, 400, -400);
+		Click("proceedButton");
+		Place(ShipType.Heavy, 100, -400);
+		Drag(400, -400, 400, -400);   // chooses the warrior
+		Click("raiseButton");
+		Click("proceedButton");
+
+		RunUntil(() => Engine.LoadedScene == "battle");
+		SkirmishData data = Manager<GlobalData>.Instance.SkirmishData;
+		Assert.Equal(20, data.PlayerShips.Single().position.y, 2);
+		Assert.Equal(30, data.EnemyShips.Single().position.y, 2);
+	}
+
+	[Fact]
 	public void QuickBattlePicksASetUpByItself() {
 		HashSet<string> locations = new HashSet<string>();
 		for (int seed = 1; seed <= 8 && locations.Count < 2; seed++) {

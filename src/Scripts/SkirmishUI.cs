@@ -311,11 +311,7 @@ public class SkirmishUI : MonoBehaviour {
 			Vector3 unitPos = activeUnit.transform.position;
 			unitPos.y = Mathf.Clamp(unitPos.y + 10, 0, 100);
 			activeUnit.transform.position = unitPos;
-			if(state == SkirmishUIState.ConfigStrikeGroup){
-				friendlyStartingPosition[activeUnitIdx].position = unitPos;
-			}else if(state == SkirmishUIState.ConfigEnemy){
-				enemyStartingPosition[activeUnitIdx].position = unitPos;
-			}
+			UpdateEntityStartPosition(activeUnit);
 			AudioManager.Instance.Play(AudioEffectType.BattleCommand);
 		}
 	}
@@ -326,11 +322,7 @@ public class SkirmishUI : MonoBehaviour {
 			Vector3 unitPos = activeUnit.transform.position;
 			unitPos.y = Mathf.Clamp(unitPos.y - 10, 0, 100);
 			activeUnit.transform.position = unitPos;
-			if(state == SkirmishUIState.ConfigStrikeGroup){
-				friendlyStartingPosition[activeUnitIdx].position = unitPos;
-			}else if(state == SkirmishUIState.ConfigEnemy){
-				enemyStartingPosition[activeUnitIdx].position = unitPos;
-			}
+			UpdateEntityStartPosition(activeUnit);
 			AudioManager.Instance.Play(AudioEffectType.BattleCommand);
 		}
 	}
@@ -456,7 +448,7 @@ public class SkirmishUI : MonoBehaviour {
 			ShipStaticInfo data =  StaticData.Instance.ShipData.Where(x=>x.shipType == friendTypes[idx].shipType).Single();
 
 			//for now add only 1 of each boat
-			if(data.value < playerPointsAvailable ){
+			if(model.minimumQty * data.value < playerPointsAvailable ){
 				playerPointsAvailable -= (data.value * model.minimumQty);
 				
 				ShipStartingPosition position = new ShipStartingPosition();

@@ -195,7 +195,9 @@ public class MainMenu : MonoBehaviour {
 			break;
 		case MenuOption.ResumeCampaign:
 			ResumeCampaign();
-			StartCoroutine(StartFade(loadingFadePrefab,true));
+			if (GlobalData.Instance.ActiveCampaign!=null){
+				StartCoroutine(StartFade(loadingFadePrefab,true));
+			}
 			break;
 		case MenuOption.LoadCampaign:
 			saveGameUI.Load ();
@@ -330,7 +332,7 @@ public class MainMenu : MonoBehaviour {
 			yield return new WaitForSeconds(0.05f);
 		}
 		view=MainMenuView.Loading;
-		GameObject instance=Instantiate(loadingFadePrefab) as GameObject;
+		GameObject instance=Instantiate(fader) as GameObject;
 		CameraFader f=instance.GetComponent<CameraFader>();
 
 		if (showMessage){

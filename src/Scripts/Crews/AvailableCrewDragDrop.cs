@@ -17,7 +17,10 @@ public class AvailableCrewDragDrop : UIDragDropItem
             {
                 int crewIndex = -1;
 
-                int.TryParse(surface.name.Substring( 4 ), out crewIndex);
+                if( !int.TryParse(surface.name.Substring( 4 ), out crewIndex) )
+                {
+                    crewIndex = -1;
+                }
 
                 if( crewIndex != -1 )
                 {

@@ -27,6 +27,12 @@ public class HintAgent : MonoBehaviour
         bool valid = false;
         int hintNum = -1;
 
+        // No hint of this tier (or only lore when lore is left out): there is none to show
+        if (!hints.Exists(h => h.MinTier <= minTier && (allowLore || !h.IsLore)))
+        {
+            return null;
+        }
+
         while(!valid)
         {
             hintNum = UnityEngine.Random.Range(0, hints.Count);

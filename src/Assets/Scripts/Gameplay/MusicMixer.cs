@@ -119,6 +119,7 @@ public class MusicMixer : EventReceiverBehaviour
                 {
                     if (fadeIn)
                     {
+                        vol = 0f;
                         for (int i = 0; i < 20; ++i)
                         {
                             audio.volume = vol;

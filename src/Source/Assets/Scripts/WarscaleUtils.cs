@@ -8,8 +8,8 @@ public class WarscaleUtils
         float defensive_score = teamEnergyLevel.Shields * 10;
 
         float total_damage = weaponDamage + missileDamage;
-        float percentage_turret_damage = weaponDamage / total_damage;
-        float percentage_missile_damage = missileDamage / total_damage;
+        float percentage_turret_damage = total_damage > 0 ? weaponDamage / total_damage : 0;
+        float percentage_missile_damage = total_damage > 0 ? missileDamage / total_damage : 0;
 
         if (percentage_turret_damage > 0.85f) {
             offensive_score += percentage_turret_damage * 2.0f;

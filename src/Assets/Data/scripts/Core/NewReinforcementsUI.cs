@@ -47,6 +47,7 @@ public class NewReinforcementsUI : MonoBehaviour
 	
 	public void Update() {
 		if (configRequired && gameObject.activeSelf) {
+			StopAllCoroutines();
 			StartCoroutine(_Configure());
 			configRequired = false;
 		}

@@ -22,6 +22,7 @@ public class GraphicsOptionsUI : MonoBehaviour
         Visible = true;
         foreach (Transform child in resolutionGrid.GetChildList())
         {
+            resolutionGrid.RemoveChild(child);
             Destroy(child.gameObject);
         }
         Resolution[] resolutions = Screen.resolutions;

@@ -219,7 +219,7 @@ public class HubUI : MonoBehaviour, IMainMenuOptionValidateInvokeCallback {
                     hcenter.z = 0;
                     float dist = Vector3.Distance(hcenter, Input.mousePosition);
                     if (dist <= (HubClickRange * SwingFactor)) {
-                        if (Input.GetMouseButtonUp(0) && hubAccessable[h]) {
+                        if (Input.GetMouseButtonUp(0) && hubAccessable[h] && !hubDescriptionUI.Visible) {
                             selectedHubIdx = h;
 
                             // show desc
@@ -239,7 +239,7 @@ public class HubUI : MonoBehaviour, IMainMenuOptionValidateInvokeCallback {
                     Vector3 hcenter = Camera.main.WorldToScreenPoint(availableHubScenarios[h].globalMapLocation);
                     hcenter.z = 0;
                     float dist = Vector3.Distance(hcenter, Input.mousePosition);
-                    if (Input.GetMouseButtonUp(0) && dist <= (HubClickRange * SwingFactor)) {
+                    if (Input.GetMouseButtonUp(0) && dist <= (HubClickRange * SwingFactor) && selectedScenario == null) {
                         selectedScenario = availableHubScenarios[h];
                         AudioManager.Instance.Play(AudioEffectType.MenuSelectOption);
                         Debug.Log("Click on " + selectedScenario.scenarioId);
@@ -494,13 +494,13 @@ public class HubUI : MonoBehaviour, IMainMenuOptionValidateInvokeCallback {
             Manager<GlobalData>.Instance.ActiveCampaign.HubTier = tier.Tier;
         }
 
-        ShipType flagShipType = hubReinforcements.flagshipUnlock[tier.Tier - 1];        
+        ShipType flagShipType = hubReinforcements.flagshipUnlock[globalData.ActiveCampaign.HubTier - 1];        
         globalData.ActiveCampaign.PlayerFleet[0].shipType = flagShipType;   // set our capital ship type to the max for this mission
 
         globalData.ActiveCampaign.StrikeGroup.Clear();
         int currentValue = hubReinforcements.CalculateFleetValue(globalData.ActiveCampaign.PlayerFleet);
 
-        var maxFleetValue = hubReinforcements.reinforcementPoints[tier.Tier - 1];
+        var maxFleetValue = hubReinforcements.reinforcementPoints[globalData.ActiveCampaign.HubTier - 1];
         for (var type = (int)flagShipType - 1; type >= 1; type--) {
             var cost = StaticData.Instance.ShipData.Where(x => (int)x.shipType == type).First().value;
             

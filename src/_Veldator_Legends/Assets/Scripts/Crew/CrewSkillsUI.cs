@@ -132,6 +132,7 @@ public class CrewSkillsUI : MonoBehaviour
 			if (activeCrew.Length != 4)
 			{
 				System.Array.Resize(ref activeCrew, 4);
+				globalData.ActiveCampaign.ActiveCrew = activeCrew;
 			}
 			
 			for (int i=crewSeats; i<4; i++)
@@ -164,11 +165,10 @@ public class CrewSkillsUI : MonoBehaviour
 
 			UpdateRelationships();
 			
-			storedRelationships = CalculateCharacterRelationships(characterList);
-			
 			LoadConversations();
 		}
 		
+		storedRelationships = CalculateCharacterRelationships(characterList);
 		initialised = true;
         Manager<PubSub>.Instance.Publish(GameEvent.OnStartCrewSkills, null);
 
@@ -252,11 +252,9 @@ public class CrewSkillsUI : MonoBehaviour
 		if (relationshipMatrixWidget.slotToggle[slot].value)
 		{
 			CharacterInstance character = characterList.Where(x => x.characterId == newCharacterId).FirstOrDefault();
-			if (character != null)
-			{
-				selectedActiveCrew = character;
-				selectedCrewWidget.ShowCharacter(character);
-			}
+			selectedActiveCrew = character;
+			selectedCrewWidget.ShowCharacter(character);
+			UpdateSkillAffects(character);
 		}
 		else
 		{
@@ -751,11 +749,11 @@ public class CrewSkillsUI : MonoBehaviour
 			}
 			else
 			{
-				if (r2.deltaMood == -1)
+				if (r2.deltaMood == -1 && r1.deltaMood != -1)
 				{
 					return -1;
 				}
-				else if (r1.deltaMood == -1)
+				else if (r1.deltaMood == -1 && r2.deltaMood != -1)
 				{
 					return 1;
 				}

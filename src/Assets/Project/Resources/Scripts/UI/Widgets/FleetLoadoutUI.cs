@@ -196,7 +196,8 @@ public class FleetLoadoutUI : EventReceiverBehaviour {
 		UIButton[] buttons = FindObjectsOfType<UIButton>();
 		foreach (UIButton button in buttons) {
 			Debug.Log(button.name + " -> " + allow);
-			button.isEnabled = allow;
+			SelectableShipWidget ship = button.GetComponent<SelectableShipWidget>();
+			button.isEnabled = allow && (ship == null || ship.ShipId != fleet[0].shipId);   // the flagship's list entry stays disabled
 		}
 		ChangeSelectedShipInfo(selectedShip);
 	}
@@ -364,13 +365,15 @@ public class FleetLoadoutUI : EventReceiverBehaviour {
 
 	private bool CheckForOverlap() {
 		anyCollision = false;
+		bool[] overlaps = new bool[strikeGroup.Count];
 		for (int i=0; i < strikeGroup.Count-1; i++) {
-			bool overlap = false;
+			bool overlap = overlaps[i];
 			Bounds bs1 = strikeGroupShips[i].GetComponent<Renderer>().bounds;
 			for (int j = i+1; j < strikeGroup.Count; j++) {
 				Bounds bs2 = strikeGroupShips[j].GetComponent<Renderer>().bounds;
 				if (bs1.Intersects(bs2)) {
 					overlap = true;
+					overlaps[j] = true;
 					anyCollision = true;
 					
 					SetMaterial(strikeGroupShips[i], overlapMaterial);
@@ -384,7 +387,7 @@ public class FleetLoadoutUI : EventReceiverBehaviour {
 				}
 			}
 		}
-		if (!anyCollision) {
+		if (!overlaps[strikeGroup.Count-1]) {
 			int i = strikeGroupShips.Count-1;
 
 			if (strikeGroupShips[i] == selectedShip) {
