@@ -98,7 +98,7 @@ public class ParticleManager : EventReceiverBehaviour, IBattleCommandExecutor
         newParticles.Clear();
 		foreach(var p in particles)
 		{
-			if(p.Ticks > 0)
+			if(p.Ticks > 0 || p.Particles.particleCount > 0)
 			{
                 RecorderAgent.Instance.RecordParticleSystemEvent(p.Particles, LifetimeManagegementEvent.Snaphot);
 				p.Particles.Play();

@@ -48,11 +48,12 @@ public class ProjectileController : WeaponController
 	{
 		if(Category == WeaponCategory.Mist)
 		{
-			if(!paused)
+			if(!paused && remainingDistance > 0)
 			{
 				Vector3 position = transform.position;
 				position += directionVector * Time.fixedDeltaTime;
 				transform.position = position;
+				remainingDistance -= velocity * Time.fixedDeltaTime;
 			}
 
 		}

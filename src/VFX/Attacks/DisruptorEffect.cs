@@ -21,7 +21,7 @@ public class DisruptorEffect : MonoBehaviour
         if (DisruptorSounds != null && DisruptorSounds.Length > 0)
         {
             AudioSource audio = GetComponent<AudioSource>();
-            audio.clip = DisruptorSounds[(int)(UnityEngine.Random.value * DisruptorSounds.Length)];
+            audio.clip = DisruptorSounds[UnityEngine.Random.Range(0, DisruptorSounds.Length)];
             audio.Play();
         }
 

@@ -78,7 +78,7 @@ public class DroneSquadron : EventReceiverBehaviour
         if (Recalled == false)
         {
             BatteriesRemaining--;
-            if (BatteriesRemaining == 0.0f)
+            if (BatteriesRemaining <= 0.0f)
                 DisableAll();
         }
     }

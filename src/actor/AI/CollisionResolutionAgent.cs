@@ -129,7 +129,7 @@ public class CollisionResolutionAgent : EventReceiverBehaviour, IBattleCommandEx
             Transform t1 = info.collider1.transform;
             Transform t2 = info.collider2.transform;
             t1.position += info.bounce;
-            t2.position -= info.bounce;
+            t2.position -= info.bounce * Mass(info.shipInfo1) / Mass(info.shipInfo2);
             info.bounce *= bounceDecay;
             if (RecorderAgent.Instance != null)
             {
@@ -219,6 +219,13 @@ public class CollisionResolutionAgent : EventReceiverBehaviour, IBattleCommandEx
         args.Ship1 = info.shipInfo1;
         args.Ship2 = info.shipInfo2;
         Manager<PubSub>.Instance.Publish(GameEvent.OnCollisionEnded, args);
+    }
+
+    // a ship's mass as the impact shares it (1 without a CollidableInfo)
+    private static float Mass(ShipInfo ship)
+    {
+        CollidableInfo body = ship.GetComponentInChildren<CollidableInfo>();
+        return body != null ? Mathf.Max(0.01f, body.Mass) : 1f;
     }
 
     private static bool Moving(ShipInfo ship)

@@ -62,6 +62,7 @@ public class ShipMovementAgent : MovementAgent, IBattleCommandExecutor
 				{
 					startPos = targetPos;
 					targetPos = startPos + (transform.forward * Ship.Velocity);
+					startRotation = targetRotation;
 				}
 				else
 				{

@@ -149,7 +149,7 @@ public class AIBrain : MonoBehaviour {
 
     private bool HeatMapHasHotZones() {
         HeatMap3D heatMap = Overlord.HeatMap;
-        // with no hot zone at all the heat map reports an infinite distance and finds no safe place
+        // with no hot zone at all the heat map reports an infinite distance: there is no reach of enemy guns to leave
         return heatMap != null
             && heatMap.ClosestHotzoneDistance(transform.position, 0f) < float.MaxValue;
     }

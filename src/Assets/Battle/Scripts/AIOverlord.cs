@@ -411,7 +411,7 @@ public class AIOverlord : EventReceiverBehaviour {
                 distBetweenSum += distToClosestAlly;
             }
         }
-        float avgDistBetween = distBetweenSum / allShips.Count;
+        float avgDistBetween = distBetweenSum / (allShips.Count * (allShips.Count - 1) / 2f);
         tightnessFactor[teamId] = avgDistBetween;
     }
 

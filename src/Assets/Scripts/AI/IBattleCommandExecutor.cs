@@ -49,6 +49,11 @@ public class DroneMovementAgent : ShipMovementAgent
 	private void Start()
 	{
 		Manager<PubSub>.Instance.Subscribe(GameEvent.OnEndSimulation, this);
+	}
+
+	// at each launch, a docked drone's next launch too
+	private void OnEnable()
+	{
 		launchTarget = transform.position + transform.forward * 75f * Ship.MaxVelocity;
 	}
 

@@ -157,7 +157,10 @@ public class NautilidHealingAgent : EventReceiverBehaviour, IBattleCommandExecut
 						dist = Vector3.Distance(healer.transform.position, healable.Ship.transform.position);
 						dist -= healer.CollisionExclusionZoneRadius + healable.Ship.CollisionExclusionZoneRadius;
 					}
-					healable.Regenerator.Regenerate((dist / HealingRange) * MissileGrownRate);
+					if (dist < HealingRange)
+					{
+						healable.Regenerator.Regenerate((1.0f - (dist / HealingRange)) * MissileGrownRate);
+					}
 				}
 				
 			}
@@ -175,6 +178,7 @@ public class NautilidHealingAgent : EventReceiverBehaviour, IBattleCommandExecut
 				if (dist < DetonateMissileRange)
 				{
 					StartCoroutine(DetonateMissile(missile));
+					missiles.RemoveAt(i--);
 				}
 			}
 		}
@@ -204,7 +208,7 @@ public class NautilidHealingAgent : EventReceiverBehaviour, IBattleCommandExecut
 		
 		yield return new WaitForSeconds(1.0f);
 
-		if (missiles.Contains(m))
+		if (m != null && !m.Detonated)
 		{
 			m.Detonate(false);
 		}

@@ -75,6 +75,7 @@ public class AIShipMovementAgent : MovementAgent, IBattleCommandExecutor
 				{
 					startPos = targetPos;
 					targetPos = startPos + transform.forward * Ship.Velocity;
+					tickStartRotation = targetRotation;
 				}
 				else
 				{

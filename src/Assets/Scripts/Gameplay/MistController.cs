@@ -180,7 +180,7 @@ public class MistController : EventReceiverBehaviour, IBattleCommandExecutor
             return;
         }
 
-        GUI.color = Color.cyan;
+        Gizmos.color = Color.cyan;
         foreach (var m in mist)
         {
             // draw some random pie-slice looking things around the targeting path

@@ -241,13 +241,16 @@ public class ShipInfo : EventReceiverBehaviour, IBattleCommandExecutor {
 
 	public float MinVelocity {
 		get {
-			return propulsionInfo.MinVelocity;
+			return propulsionInfo != null ? propulsionInfo.MinVelocity : 0;
 		}
 	}
 	
 	public float MaxVelocity {
 		get {
 			float Max = 0;
+			if(propulsionInfo == null) {
+				return Max;
+			}
 			if(this.UseEnergyDistribution) {
 				float factor = (PendingPropulsionPower + PropulationBonus) * EnergyDebuffLevel;
 				Max = propulsionInfo.MinVelocity + (propulsionInfo.MaxVelocity - propulsionInfo.MinVelocity) * factor; 
@@ -743,7 +746,9 @@ public class ShipInfo : EventReceiverBehaviour, IBattleCommandExecutor {
 				rigidBody = this.gameObject.AddComponent<Rigidbody>();
 			}
 			
-			meshCollider.isTrigger = false;
+			if(meshCollider != null){
+				meshCollider.isTrigger = false;
+			}
 			rigidBody.interpolation = RigidbodyInterpolation.Interpolate;
 			rigidBody.collisionDetectionMode = CollisionDetectionMode.ContinuousDynamic;
 			rigidBody.isKinematic = true;
@@ -990,7 +995,6 @@ public class ShipInfo : EventReceiverBehaviour, IBattleCommandExecutor {
 					Children.Add(childgo.GetComponent<ShipInfo>());
 				} else {
 					Debug.LogWarning(childName + " - Warning: unable to find child game object! : " + childName);
-					Children.Add(null);
 				}
 			}
 		}
@@ -1572,8 +1576,9 @@ public class ShipInfo : EventReceiverBehaviour, IBattleCommandExecutor {
 			ShipGhost ghostScript = this.Ghost.GetComponent<ShipGhost>();
 			if(ghostScript == null){
 				Debug.LogError("Invalid Ghost prefab...no ghost script : " + this.ShipType.ToString());
+			} else {
+				ghostScript.Ship = this;
 			}
-			ghostScript.Ship = this;
 			HideGhost();
 		} else {
 			Debug.LogError("ERROR!!! No ghost configured for type : " + this.ShipType.ToString()); 
@@ -1613,7 +1618,7 @@ public class ShipInfo : EventReceiverBehaviour, IBattleCommandExecutor {
 
 	void OnDrawGizmos(){
 		if(ShowExclusionInEditor){
-			Color gizmoColor = Ship.IsAlive ? CollisionZoneColor : Color.black;
+			Color gizmoColor = health == null || Ship.IsAlive ? CollisionZoneColor : Color.black;
 			gizmoColor.a = 0.33f;
 			Gizmos.color = gizmoColor;
 			Gizmos.DrawSphere(transform.position, CollisionExclusionZoneRadius);

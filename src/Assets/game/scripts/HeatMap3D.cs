@@ -39,7 +39,7 @@ public class HeatMap3D : MonoBehaviour
 
 		Vector3 result = Vector3.zero;
 
-		float closestDistance = float.MaxValue;
+		float closestDistance = float.PositiveInfinity;
 	
 		while(result == Vector3.zero)
 		{

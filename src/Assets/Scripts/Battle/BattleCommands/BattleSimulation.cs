@@ -415,6 +415,7 @@ public class BattleSimulation : EventReceiverBehaviour
 	private void FireWeapon( WeaponInfo weapon, int ticksDelay )
 	{
 		weapon.DelayedFire ( ticksDelay );
+		executors.Add ( new NullCommandExecutor( weapon.Ship ) );
 	}
 
 	private void LayMine( ShipInfo ship )

@@ -219,10 +219,10 @@ public class Shields : Armour
             ImpactSound();
         }
 		
-        if (shieldLevel[quadrant] < 0)
+        if (shieldLevel[quadrant] < debuff)
         {
-            damage = -shieldLevel[quadrant];
-            shieldLevel[quadrant] = 0;
+            damage = debuff - shieldLevel[quadrant];
+            shieldLevel[quadrant] = debuff;
         }
         else
         {

@@ -18,7 +18,8 @@ public class ManagedCollisionInfo
 	/// </summary>
 	public int collisionRoundToEnd;
 	/// <summary>
-	/// Displacement per tick that pushes the first ship away from the second (the second gets the opposite).
+	/// Displacement per tick that pushes the first ship away from the second (the second gets the opposite, scaled by
+	/// the first ship's mass over its own).
 	/// </summary>
 	public Vector3 bounce;
 	public bool stopManagement;

@@ -35,7 +35,7 @@ public class ShipGhost : EventReceiverBehaviour
 		Update();
 	}
 
-	void Destroy()
+	void OnDestroy()
 	{
 		if (Manager<PubSub>.Exists)
 		{

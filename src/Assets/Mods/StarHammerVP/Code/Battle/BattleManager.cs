@@ -1620,7 +1620,7 @@ public class BattleManager : EventReceiverBehaviour
                     if (dist < spacing)
                     {
                         tooClose = false;
-                        randomPositionRange = randomPositionRange * 1.1f;
+                        randomPositionRange = Mathf.Max(spacing, randomPositionRange * 1.1f);
                     }
                 }
                 
@@ -1958,9 +1958,9 @@ public class BattleManager : EventReceiverBehaviour
                         winningTeamId = faction[1].Count > 0 ? 1 : 2;
                     }
                 }
-                else if (gameType == GameType.Skirmish)
+                else if (gameType == GameType.Skirmish || gameType == GameType.ReplayCampaign)
                 {
-                    // If it's a skirmish and you're the last ship oh dear how sad never mind
+                    // If it's a skirmish or a replayed mission and you're the last ship oh dear how sad never mind
                     if (CountPlayerShips() == 0)
                     {
                         winningTeamId = faction[1].Count > 0 ? 1 : 2;

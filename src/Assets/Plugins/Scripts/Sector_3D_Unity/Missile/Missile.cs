@@ -390,7 +390,7 @@ public class Missile : EventReceiverBehaviour, IBattleCommandExecutor
 
         if (detonationAudio != null && detonationAudio.Length > 0)
         {
-            GetComponent<AudioSource>().PlayOneShot(detonationAudio[(int)(UnityEngine.Random.value * detonationAudio.Length)]);
+            GetComponent<AudioSource>().PlayOneShot(detonationAudio[UnityEngine.Random.Range(0, detonationAudio.Length)]);
         }
 
         if (!replay)
