@@ -125,4 +125,27 @@ public class AITests : Game {
 		Assert.True(scout.LifePoints > 15);
 		Assert.Null(scout.Brain.AssignedTarget);
 	}
+
+	[Fact]
+	public void WithNoEnemyGunsAboutTheHeatMapStillFindsASafePlace() {
+		Skirmish(new[] { At(ShipType.Heavy, 100, -250, 90) }, At(ShipType.RemnantFrigate, 260, -250, 270));
+		ShipInfo frigate = Ship("RemnantFrigate0001");
+		AIOverlord overlord = Overlord(2);
+		// the Heavy's guns are the only hot zone, gone as when it is destroyed
+		overlord.HeatMap.RemoveHeatRegion(Ship("Heavy0000").transform);
+		System.Threading.Tasks.Task<Vector3> search = System.Threading.Tasks.Task.Run(() => overlord.FindSafeLocation(frigate.Brain));
+		Assert.True(search.Wait(5000), "the search does not end");
+		Assert.Equal(2 * frigate.CollisionExclusionZoneRadius, Vector3.Distance(search.Result, frigate.transform.position), 2);
+	}
+
+	[Fact]
+	public void MissilesRegrowOnlyWithinTheHealersReach() {
+		BattleManager battle = Skirmish(new[] { At(ShipType.Light, 100, -450, 90) }, At(ShipType.BioNautilidBoss, 400, -250, 270));
+		ShipFactory.Instance.prototype.First(p => p.shipType == ShipType.NautilidScout).prefab.AddComponent<MissileRegenerator>();
+		// a scout that grows missiles, 200 from the healer (its reach 40)
+		ShipInfo scout = ShipFactory.Instance.CreateShip(ShipType.NautilidScout, new Vector3(400, 20, -50), new Vector3(0, 180, 0), true).GetComponent<ShipInfo>();
+		scout.MaxMissiles = 2;
+		EndTurn(battle);
+		Assert.Equal(0, scout.Missiles);
+	}
 }

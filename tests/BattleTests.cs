@@ -133,4 +133,91 @@ public class BattleTests : Game {
 		Assert.Equal(30, light.transform.position.y);
 		Assert.True(light.transform.eulerAngles.y < 90 && light.transform.position.z > -240);
 	}
+
+	[Fact]
+	public void LosingTheLastShipOfAReplayedMissionIsADefeat() {
+		// the mission simulator of a campaign in progress replays H1M1 with a single Light, left to the scouts
+		MissionTests.Campaign();
+		Random.InitState(8);
+		Manager<GlobalData>.Instance.State.GameType = GameType.ReplayCampaign;
+		Manager<GlobalData>.Instance.MissionReplayData = new MissionReplayData { scenarioId = "H1M1", PlayerShips = new[] { At(ShipType.Light, 40, -280, 45) } };
+		Engine.LoadScene("battle");
+		RunUntil(() => BattleManager.Instance.Phase == BattlePhase.Planning && BattleManager.Instance.CanEndPlanning, 20);
+		BattleManager battle = BattleManager.Instance;
+		ShipInfo light = Ship("Light0000");
+		light.SetLifePoints(1);
+		light.Shields.SetZero();
+		for (int round = 0; round < 6 && light.IsAlive; round++) EndTurn(battle);
+
+		Assert.False(light.IsAlive);
+		RunUntil(() => battle.Phase == BattlePhase.GameOver);
+		Assert.True(battle.postBattleFailedUI.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void OrdersAfterAFireWeaponOrderStillStart() {
+		BattleManager battle = Skirmish(new[] { At(ShipType.Heavy, 100, -250, 90) }, At(ShipType.NautilidWarrior, 220, -250, 270));
+		ShipInfo heavy = Ship("Heavy0000");
+		battle.CreateFireWeaponCommand(heavy.Weapons[0], 0);
+		battle.CreateHoldFireCommand(heavy);
+		EndTurn(battle);
+		Assert.Equal(WeaponMode.HoldFire, heavy.WeaponMode);
+	}
+
+	[Fact]
+	public void AShipStunnedWhileTurningOnItsPathKeepsItsHeading() {
+		BattleManager battle = Skirmish(new[] { At(ShipType.Light, 100, -250, 90) }, At(ShipType.NautilidScout, 450, -450, 0));
+		ShipInfo light = Ship("Light0000");
+		Assert.True(light.DestinationSelector.SetDestination(new Vector3(150, 20, -200)));
+		RunUntil(() => battle.CanEndPlanning);
+		Manager<PubSub>.Instance.Publish(GameEvent.OnRequestEndTurn, null);
+		RunUntil(() => BattleSimulation.Instance.Ticks == 10);
+		light.IsStunned = true;
+		Engine.Run(0.2f);
+		float heading = light.transform.eulerAngles.y;
+		for (int i = 0; i < 25; i++) {
+			Engine.Frame();
+			Assert.Equal(heading, light.transform.eulerAngles.y, 1);
+		}
+	}
+
+	[Fact]
+	public void AShipWithoutEnginesStartsAndStandsStill() {
+		Skirmish(new[] { At(ShipType.Heavy, 100, -250, 90) }, At(ShipType.NautilidScout, 450, -450, 0));
+		Object.Destroy(ShipFactory.Instance.prototype.First(p => p.shipType == ShipType.Medium).prefab.GetComponent<PropulsionInfo>());
+		Engine.Frame();
+		ShipInfo medium = ShipFactory.Instance.CreateShip(ShipType.Medium, new Vector3(100, 20, -150), new Vector3(0, 90, 0)).GetComponent<ShipInfo>();
+		Engine.Frame();
+		Assert.NotNull(medium.CollisionZoneRoot);
+		Assert.Equal(0, medium.MaxVelocity);
+		Assert.Equal(0, medium.Velocity);
+	}
+
+	[Fact]
+	public void RammedShipsArePushedApartTheLighterOneFurther() {
+		BattleManager battle = Skirmish(new[] { At(ShipType.Light, 100, -250, 90), At(ShipType.Victory, 170, -250, 90) }, At(ShipType.NautilidScout, 450, -450, 0));
+		ShipInfo light = Ship("Light0000"), victory = Ship("Victory0001");
+		battle.CreateRamCommand(light, victory);
+		Manager<PubSub>.Instance.Publish(GameEvent.OnRequestEndTurn, null);
+		RunUntil(() => CollisionResolutionAgent.Instance.HasCollided(light.gameObject));
+		Vector3 lightAt = light.transform.position, victoryAt = victory.transform.position;
+		RunUntil(() => battle.Phase == BattlePhase.Planning && battle.CanEndPlanning, 30);
+		// a mass of 1 against 8: the Light takes eight ninths of the push
+		Assert.Equal(8, Vector3.Distance(lightAt, light.transform.position) / Vector3.Distance(victoryAt, victory.transform.position), 1);
+	}
+
+	[Fact]
+	public void AnEffectStillShowingAtTheRoundsEndPlaysOutInTheNextAndIsCleanedUp() {
+		BattleManager battle = Skirmish(new[] { At(ShipType.Heavy, 100, -250, 90) }, At(ShipType.NautilidScout, 450, -450, 0));
+		ParticleSystem smoke = new GameObject("Smoke").AddComponent<ParticleSystem>();
+		// it emits for 70 ticks of the round's 75, and its particles live 5 s on
+		ParticleManager.Instance.Add(smoke, 70, true);
+		battle.CreateHoldFireCommand(Ship("Heavy0000"));
+		EndTurn(battle);
+		Assert.True(smoke.particleCount > 0);
+		EndTurn(battle);
+		EndTurn(battle);
+		Assert.NotEqual(BattlePhase.GameOver, battle.Phase);
+		Assert.True(smoke == null);
+	}
 }

@@ -189,4 +189,17 @@ public class OrdnanceTests : Game {
 		Assert.True(hull > 0);
 		Assert.Equal(5 * hull, weapon.CurrentHealth - weapon.MaxHealth / 2, 2);
 	}
+
+	[Fact]
+	public void SprayedMistFlowsOutToItsRangeAndNoFurther() {
+		BattleManager battle = Skirmish(new[] { At(ShipType.Heavy, 100, -250, 90) }, At(ShipType.NautilidScout, 450, -450, 0));
+		ShipInfo heavy = Ship("Heavy0000");
+		ShipFactory.Instance.MistPrefab.GetComponent<ProjectileController>().Category = WeaponCategory.Mist;
+		ProjectileController mist = ShipFactory.Instance.CreateMistProjectile(new Vector3(120, 20, -250), Quaternion.identity).GetComponent<ProjectileController>();
+		mist.Launch(heavy, Vector3.forward, 60);
+		battle.CreateHoldFireCommand(heavy);
+		EndTurn(battle);
+		// at 20 a second it would fly 150 in the round
+		Assert.Equal(60, Vector3.Distance(new Vector3(120, 20, -250), mist.transform.position), 0);
+	}
 }
