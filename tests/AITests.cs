@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 using static BattleTests;
@@ -133,7 +134,7 @@ public class AITests : Game {
 		AIOverlord overlord = Overlord(2);
 		// the Heavy's guns are the only hot zone, gone as when it is destroyed
 		overlord.HeatMap.RemoveHeatRegion(Ship("Heavy0000").transform);
-		System.Threading.Tasks.Task<Vector3> search = System.Threading.Tasks.Task.Run(() => overlord.FindSafeLocation(frigate.Brain));
+		Task<Vector3> search = Task.Run(() => overlord.FindSafeLocation(frigate.Brain));
 		Assert.True(search.Wait(5000), "the search does not end");
 		Assert.Equal(2 * frigate.CollisionExclusionZoneRadius, Vector3.Distance(search.Result, frigate.transform.position), 2);
 	}
