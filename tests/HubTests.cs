@@ -18,6 +18,13 @@ public class HubTests : Game {
 		return campaign;
 	}
 
+	// tier one after its first mission: H1M2, H1M3 and the event H1E1 open
+	static CampaignData AfterTheFirstMission() {
+		CampaignData campaign = Campaign("H1M2", "H1M3", "H1E1");
+		campaign.CompletedScenarios.Add("H1M1");
+		return campaign;
+	}
+
 	// the hub opened on the campaign (autosaved: the hub loads it) with the start action that the last scene left
 	static HubUI OpenHub(CampaignData campaign, HubStartAction action, string lastScenario = null, float warscale = 0) {
 		LoadGeneralStrings();
@@ -57,9 +64,7 @@ public class HubTests : Game {
 
 	[Fact]
 	public void AfterAHubsLastMissionTheMapOffersTheNextTiersHubsThatTheWarscaleReaches() {
-		CampaignData campaign = Campaign("H1M2", "H1M3", "H1E1");
-		campaign.CompletedScenarios.Add("H1M1");
-		HubUI hub = OpenHub(campaign, HubStartAction.UpdateAvailableMissions, "H1M2", 8);
+		HubUI hub = OpenHub(AfterTheFirstMission(), HubStartAction.UpdateAvailableMissions, "H1M2", 8);
 		Assert.Equal(new[] { 2, 3, 4 }, Active.AvailableHubs);
 		Assert.Equal("Marcy", hub.crewMemberUnlockUI.nameLabel.text);
 
@@ -79,9 +84,7 @@ public class HubTests : Game {
 
 	[Fact]
 	public void ChoosingAMissionShowsItsDescriptionAndAnEventItsNews() {
-		CampaignData campaign = Campaign("H1M2", "H1M3", "H1E1");
-		campaign.CompletedScenarios.Add("H1M1");
-		HubUI hub = Resume(campaign);
+		HubUI hub = Resume(AfterTheFirstMission());
 		ClickAt(0, 16);
 		Assert.Equal("The Relay Station", hub.missionDescriptionUI.missionNameLabel.text);
 		Click("MissionBackButton");
@@ -95,9 +98,7 @@ public class HubTests : Game {
 
 	[Fact]
 	public void AClickOnTheMapUnderAnOpenBriefingChoosesNoOtherMission() {
-		CampaignData campaign = Campaign("H1M2", "H1M3", "H1E1");
-		campaign.CompletedScenarios.Add("H1M1");
-		HubUI hub = Resume(campaign);
+		HubUI hub = Resume(AfterTheFirstMission());
 		ClickAt(0, 16);
 		ClickAt(16, 0);   // the event's place, under the open briefing
 		Assert.False(hub.hubEventUI.Visible);

@@ -179,8 +179,8 @@ public class CollisionResolutionAgent : EventReceiverBehaviour, IBattleCommandEx
 
         CollidableInfo body1 = ship1.GetComponentInChildren<CollidableInfo>();
         CollidableInfo body2 = ship2.GetComponentInChildren<CollidableInfo>();
-        float mass1 = body1 != null ? Mathf.Max(0.01f, body1.Mass) : 1f;
-        float mass2 = body2 != null ? Mathf.Max(0.01f, body2.Mass) : 1f;
+        float mass1 = Mass(ship1);
+        float mass2 = Mass(ship2);
         float damageBy1 = body1 != null ? body1.CollisionDamage : 0f;
         float damageBy2 = body2 != null ? body2.CollisionDamage : 0f;
 
