@@ -120,7 +120,6 @@ public class MissionTests : Game {
 		Assert.Equal("Hold the flagship inside the marked zone until the scans are done.", battle.objectiveUI.objectiveLabel.text);
 		RunUntil(() => Comms.StartsWith("The ice hides their nest."), 5);
 		BattleTests.EndTurn(battle);
-		BattleTests.EndTurn(battle);
 		Assert.True(Shows("label: Rounds remaining: 1"));
 		BattleTests.EndTurn(battle);
 		Assert.Equal(BattlePhase.GameOver, battle.Phase);

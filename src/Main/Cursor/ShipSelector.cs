@@ -118,7 +118,7 @@ public class ShipSelector : EventReceiverBehaviour
     public override void OnDronesDocked(GameObject droneSquadron)
     {
         int indx = ships.IndexOf(droneSquadron.GetComponent<ShipInfo>());
-        if (indx >= 0) { ships.RemoveAt(indx); shipRegion.RemoveAt(indx); }
+        if (indx >= 0) { ships.RemoveAt(indx); shipRegion.RemoveAt(indx); if (indx < selectedShipIndx) selectedShipIndx--; }
     }
 
     public override void OnChangeActiveShip(ShipInfo ship)

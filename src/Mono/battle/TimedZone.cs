@@ -56,6 +56,9 @@ public class TimedZone : EventReceiverBehaviour
 	public override void OnEndSimulation()
     {
         show = true;
+		Vector3 pos = transform.position;
+		pos.y = Flagship.position.y;
+		InZone = Vector3.Distance(pos, Flagship.position) < Radius;
 		if(InZone)
 		{
 			RoundsRemaining--;

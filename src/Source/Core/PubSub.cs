@@ -94,27 +94,27 @@ public class PubSub : MonoBehaviour
             _subscribersToRemove.Clear();
         }
 
-        try
+        if ( _subscribers.ContainsKey( eventName ) )
         {
-            if ( _subscribers.ContainsKey( eventName ) )
+            int i = 0;
+            while ( i < _subscribers[ eventName ].Count )
             {
-                int i = 0;
-                while ( i < _subscribers[ eventName ].Count )
+                var receiver = _subscribers[ eventName ][ i ];
+                if ( receiver != null )
                 {
-                    var receiver = _subscribers[ eventName ][ i ];
-                    if ( receiver != null )
+                    try
                     {
                         this.InvokeReceiver( receiver, eventName, param );
                     }
-
-                    i++;
+                    catch ( MissingReferenceException ex )
+                    {
+                        Debug.LogError( "Error raising event : " + eventName.ToString() );
+                        Debug.LogException( ex, this.gameObject );
+                    }
                 }
+
+                i++;
             }
-        }
-        catch ( MissingReferenceException ex )
-        {
-            Debug.LogError( "Error raising event : " + eventName.ToString() );
-            Debug.LogException( ex, this.gameObject );
         }
     }
 
