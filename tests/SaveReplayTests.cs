@@ -3,7 +3,7 @@ using FullSerializer;
 using UnityEngine;
 using Xunit;
 
-// Job 12 and 13: pause, save and resume a campaign battle; the replay of the last round.
+// Pause, save and resume a campaign battle; the replay of the last round.
 public class SaveReplayTests : Game {
 	static GlobalData Data { get { return Manager<GlobalData>.Instance; } }
 	static InputContext Context { get { return InputManager.Instance.Context; } }
