@@ -35,7 +35,6 @@ public class OrdnanceTests : Game {
 		Manager<PubSub>.Instance.Publish(GameEvent.OnRequestEndTurn, null);
 		RunUntil(() => Find<Missile>() != null);
 		Missile torpedo = Find<Missile>();
-		Countermeasures cm = Find<Countermeasures>();
 		Assert.Equal(heavy.MaxCountermeasureCharges - 1, heavy.CountermeasureCharges);
 		RunUntil(() => torpedo.Detonated, 30);
 		Assert.True(Vector3.Distance(torpedo.DetonationPosition, new Vector3(200, 20, -250)) <= 25);
