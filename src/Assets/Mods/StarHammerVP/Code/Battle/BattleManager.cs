@@ -122,7 +122,7 @@ public class BattleManager : EventReceiverBehaviour
     }
 
     private static AIStrategy[] skirmishStrategies = new AIStrategy[] { AIStrategy.AIStrategyStrike, AIStrategy.AIStrategyLinear, AIStrategy.AIStrategyDefend };    
-    private AIOverlord[] aiOverloads;
+    private AIOverlord[] aiOverlords;
     private System.DateTime missionStartTime;
 
     // Mission objective stuff
@@ -270,7 +270,7 @@ public class BattleManager : EventReceiverBehaviour
 	{
         ActiveShip = null;
 
-        aiOverloads = FindObjectsOfType<AIOverlord>(); 
+        aiOverlords = FindObjectsOfType<AIOverlord>(); 
 
 	    shipSelector = FindObjectOfType(typeof(ShipSelector)) as ShipSelector;
 	    winningTeamId = -1;
@@ -611,7 +611,7 @@ public class BattleManager : EventReceiverBehaviour
     {
         get
         {
-            foreach (AIOverlord overlord in aiOverloads)
+            foreach (AIOverlord overlord in aiOverlords)
             {
                 if (overlord.IsWorking)
                 {
@@ -1426,11 +1426,11 @@ public class BattleManager : EventReceiverBehaviour
     private void SetAIOverlordStrategy(AIStrategy st)
     {
         Manager<DebugConsole>.Instance.Log("Setting AI strategy : " + st.ToString());
-        AIOverlord[] overloads = FindObjectsOfType<AIOverlord>();
+        AIOverlord[] overlords = FindObjectsOfType<AIOverlord>();
 
-        foreach (AIOverlord overload in overloads)
+        foreach (AIOverlord overlord in overlords)
         {
-            overload.Strategy = st;
+            overlord.Strategy = st;
         }
     }
 
