@@ -20,7 +20,7 @@ public class HighlightRing : MonoBehaviour
 	
 	void Awake()
 	{
-		Material lineMaterialOrigin = (Material)Resources.Load<Material>("HighlightLineMaterial");
+		Material lineMaterialOrigin = Resources.Load<Material>("HighlightLineMaterial");
 		
 		lineMaterial = Instantiate<Material>(lineMaterialOrigin);
 		
