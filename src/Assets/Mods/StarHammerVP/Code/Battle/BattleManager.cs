@@ -1547,7 +1547,7 @@ public class BattleManager : EventReceiverBehaviour
             ShipInfo si = go.GetComponent<ShipInfo>();
             float maxv = si.Propulsion.MaxVelocity;
 
-            float maxDistance = maxv * 10.0f * openingCinematicsRemaining;
+            float maxDistance = maxv * BattleSimulation.SimulationTicksPerSecond * openingCinematicsRemaining;
 
             go.transform.position += -go.transform.forward * maxDistance;
         }
@@ -2082,7 +2082,7 @@ public class BattleManager : EventReceiverBehaviour
 		{            
             Transform ship = faction[0][i].transform;
             ShipInfo info = faction[0][i].GetComponent<ShipInfo>();            
-            ship.position += ship.forward * (info.Propulsion.MaxVelocity * 10.0f) * Time.deltaTime;
+            ship.position += ship.forward * (info.Propulsion.MaxVelocity * BattleSimulation.SimulationTicksPerSecond) * Time.deltaTime;
 		}
 
         openingCinematicsRemaining -= Time.deltaTime;

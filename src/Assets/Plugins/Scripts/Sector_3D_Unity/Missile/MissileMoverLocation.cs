@@ -19,7 +19,7 @@ public class MissileMoverLocation : MissileMover
         t = 0;
 
         startPos = endPos;
-        endPos = startPos + (velocity * direction / 10);
+        endPos = startPos + (velocity * direction / BattleSimulation.SimulationTicksPerSecond);
         tickDistance = (endPos - startPos).magnitude;
     }
 }

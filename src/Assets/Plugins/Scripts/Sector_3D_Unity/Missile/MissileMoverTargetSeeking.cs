@@ -40,7 +40,7 @@ public class MissileMoverTargetSeeking : MissileMover
             {
                 Quaternion direc = Quaternion.LookRotation(target.position - endPos);
 
-                transform.rotation = Quaternion.RotateTowards(transform.rotation, direc, maxTurnRate / 10);
+                transform.rotation = Quaternion.RotateTowards(transform.rotation, direc, maxTurnRate / BattleSimulation.SimulationTicksPerSecond);
                 direction = transform.rotation * Vector3.forward;
             }
         }
@@ -48,7 +48,7 @@ public class MissileMoverTargetSeeking : MissileMover
         t = 0;
 
         startPos = endPos;
-        endPos = startPos + (direction * (velocity / 10));
+        endPos = startPos + (direction * (velocity / BattleSimulation.SimulationTicksPerSecond));
         tickDistance = (endPos - startPos).magnitude;
 
     }
