@@ -29,7 +29,7 @@ public class DataArchivesUI : MonoBehaviour {
 	void OnGUI () {
 		GUIEx.BeginScaling();
 		GUI.skin = skin;
-		GUI.DrawTexture(new Rect(0,0,1024, 768), backgroundTexture);
+		GUI.DrawTexture(new Rect(0,0,GUIEx.DEFAULT_WIDTH, GUIEx.DEFAULT_HEIGHT), backgroundTexture);
 
 		scanlineRenderer.LabelShadow(new Vector2(70, 70), "DATA ARCHIVES");
 		scanlineRenderer.LabelShadow(new Vector3(400, 580), "Please select a file to open");

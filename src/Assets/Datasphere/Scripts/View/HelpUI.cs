@@ -29,7 +29,7 @@ public class HelpUI : MonoBehaviour {
 	void OnGUI () {
 		GUI.skin = skin;
 		GUIEx.BeginScaling();
-		GUI.DrawTexture(new Rect(0,0,1024,768), helpPageTexture[_pageNo]);
+		GUI.DrawTexture(new Rect(0,0,GUIEx.DEFAULT_WIDTH, GUIEx.DEFAULT_HEIGHT), helpPageTexture[_pageNo]);
 		
 		GUI.enabled = !_showing;
 	

@@ -20,7 +20,7 @@ public class NautilidUI : MonoBehaviour {
 		
 		GUIEx.BeginScaling();
 		
-		GUI.DrawTexture(new Rect(0,0,1024, 768), backgroundTexture);
+		GUI.DrawTexture(new Rect(0,0,GUIEx.DEFAULT_WIDTH, GUIEx.DEFAULT_HEIGHT), backgroundTexture);
 		
 		if (GUI.Button(new Rect (20, 680, 80, 80), "Home")) {
 			Application.LoadLevel("main_menu");

@@ -30,7 +30,7 @@ public class ShipsUI : MonoBehaviour {
 		
 		GUIEx.BeginScaling();
 		
-		GUI.DrawTexture(new Rect(0,0,1024, 768), backgroundTexture);
+		GUI.DrawTexture(new Rect(0,0,GUIEx.DEFAULT_WIDTH, GUIEx.DEFAULT_HEIGHT), backgroundTexture);
 		scanlineRenderer.LabelShadow(new Vector2(350, 70), "FILE : ALLIANCE_VESSEL_SPECS");
 		
 		if (GUI.Button(new Rect (20, 680, 80, 80), "Home")) {
