@@ -35,7 +35,7 @@ public class RelationshipMatrixWidget : MonoBehaviour
 		
 		Debug.Log("Configure seats : " + seats);
 		
-		for(int i=0; i<4; i++)
+		for(int i=0; i<CampaignData.CREW_SLOTS; i++)
 		{
 			bool visible = (i < seats);
 			
