@@ -115,7 +115,7 @@ namespace CalriVik.StarHammerVP
 			var p = go.GetComponent<UIParameter>();
 			if(p != null)
 			{
-				SetActiveShip((int)p.value);
+				SetActiveShip(p.value);
 			}
 		}
 		
