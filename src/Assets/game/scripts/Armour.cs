@@ -9,7 +9,7 @@ namespace VOSMT_3D
 
 		protected virtual void Awake () 
 		{
-			Ship = ((Transform)transform.root).GetComponent<ShipInfo>();
+			Ship = transform.root.GetComponent<ShipInfo>();
 			if(Ship != null)
 			{
 				bounds = Ship.CalcSize();

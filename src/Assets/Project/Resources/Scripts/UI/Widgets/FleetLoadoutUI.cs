@@ -204,7 +204,7 @@ public class FleetLoadoutUI : EventReceiverBehaviour {
 
 	public void CancelReinforcement(int index) {
 		InputManager.AllowInput = false;
-		confirmCancelReinforcement = ConfirmDialog.Show(confirmDialog, generalStrings.GetString(37), generalStrings.GetString(340)) as ConfirmDialog;
+		confirmCancelReinforcement = ConfirmDialog.Show(confirmDialog, generalStrings.GetString(37), generalStrings.GetString(340));
 		confirmCancelReinforcement.useUIScaling = true;
 		reinforcementToCancel = index;
 	}
@@ -241,7 +241,7 @@ public class FleetLoadoutUI : EventReceiverBehaviour {
 		Debug.Log("clicked in "+id);
 		
 		bool selected = false;
-		StrikeGroupInfo s = strikeGroup.Where( x => x.shipId == id ).FirstOrDefault() as StrikeGroupInfo;
+		StrikeGroupInfo s = strikeGroup.Where( x => x.shipId == id ).FirstOrDefault();
 		if (s != null) { //remove from strike group, if it is not the battlestar
 			int idx = strikeGroup.IndexOf(s);
 			if (idx > 0) {
@@ -267,7 +267,7 @@ public class FleetLoadoutUI : EventReceiverBehaviour {
 	public void OnDismissShip() {
 		if (selectedShip == null) { return; }
 		AudioManager.Instance.Play(AudioEffectType.MenuSelectOption);
-		confirmDismissShip = ConfirmDialog.Show(confirmDialog, generalStrings.GetString(37), generalStrings.GetString(406)) as ConfirmDialog;
+		confirmDismissShip = ConfirmDialog.Show(confirmDialog, generalStrings.GetString(37), generalStrings.GetString(406));
 		confirmDismissShip.useUIScaling = true;
 	}
 
