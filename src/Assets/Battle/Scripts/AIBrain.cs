@@ -175,7 +175,7 @@ public class AIBrain : MonoBehaviour {
         }
         away.Normalize();
 
-        return myPos + away * (Ship.MaxVelocity * 75f);
+        return myPos + away * (Ship.MaxVelocity * BattleSimulation.SimulationTicksPerTurn);
     }
 
     #endregion

@@ -71,7 +71,7 @@ public class InputStateSimulation : InputState
         }
         GUIEx.EndScaling();
 
-        float simProgress = 1f - ((float)BattleSimulation.Instance.Ticks / 75f);
+        float simProgress = 1f - ((float)BattleSimulation.Instance.Ticks / BattleSimulation.SimulationTicksPerTurn);
 
         Rect barRect = new Rect(Screen.width / 2 - 100, Screen.height - 60, 200, 10);
         GUIEx.DrawColoredBar(barRect.x, barRect.y, barRect.width, barRect.height, simProgress, fullColor, emptyColor);

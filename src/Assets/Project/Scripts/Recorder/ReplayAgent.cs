@@ -100,7 +100,7 @@ public class ReplayAgent : MonoBehaviour {
 
         yield return new WaitForEndOfFrame();
 
-        while (tick <= 75)
+        while (tick <= BattleSimulation.SimulationTicksPerTurn)
         {
             float startTime = Time.time;
             while (idx < round.Events.Count && round.Events[idx].TickNo == tick)

@@ -9,7 +9,7 @@ public class ReplayEventBase {
 
     public ReplayEventBase(ReplayEventType type, Int32 ticks) {
         EventType = type;
-        TickNo = Mathf.Clamp(ticks, 0, 75);
+        TickNo = Mathf.Clamp(ticks, 0, BattleSimulation.SimulationTicksPerTurn);
     }
 }
 
