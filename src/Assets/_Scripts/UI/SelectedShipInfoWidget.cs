@@ -128,11 +128,11 @@ public class SelectedShipInfoWidget : MonoBehaviour {
         ShipUpgradeInfo shipUpgradeInfo = prefab.GetComponent<ShipUpgradeInfo>();
 
         // velocity
-        velocityStatBar.value = Mathf.Clamp01(proInfo.MaxVelocity / 3.0f);
+        velocityStatBar.value = Mathf.Clamp01(proInfo.MaxVelocity / FleetLoadoutUI.MAX_VELOCITY);
         if (shipUpgradeInfo.AllowVelocityUpgrade)
         {
             float velocityUpgradePC = 1f + ((level - 1) * shipUpgradeInfo.VelocityUpgradePerLevelPC);
-            float maxVel = (proInfo.MaxVelocity * velocityUpgradePC) / 3.0f;
+            float maxVel = (proInfo.MaxVelocity * velocityUpgradePC) / FleetLoadoutUI.MAX_VELOCITY;
             velocityStatUpgradeBar.value = maxVel;
         }
         else
@@ -142,11 +142,11 @@ public class SelectedShipInfoWidget : MonoBehaviour {
 
 
         // turn rate
-        turnStatBar.value = Mathf.Clamp01(shipInfo.MaxTurnRate / 3.0f);
+        turnStatBar.value = Mathf.Clamp01(shipInfo.MaxTurnRate / FleetLoadoutUI.MAX_TURNRATE);
         if (shipUpgradeInfo.AllowTurnRateUpgrade)
         {
             float turnUpgradePC = 1f + ((level - 1) * shipUpgradeInfo.TurnRateUpgradePerLevelPC);
-            float maxTurn = (shipInfo.MaxTurnRate * turnUpgradePC) / 3.0f;
+            float maxTurn = (shipInfo.MaxTurnRate * turnUpgradePC) / FleetLoadoutUI.MAX_TURNRATE;
             turnStatUpgradeBar.value = maxTurn;
         }
         else
@@ -157,11 +157,11 @@ public class SelectedShipInfoWidget : MonoBehaviour {
         // shields
         Shields shields = prefab.GetComponent<Shields>();
         float totalShieldStrength = shields.DefaultMaxShields.Aggregate((x, y) => x + y);
-        shieldStatBar.value = Mathf.Clamp01(totalShieldStrength / 500.0f);
+        shieldStatBar.value = Mathf.Clamp01(totalShieldStrength / FleetLoadoutUI.MAX_SHIELDS);
         if (shipUpgradeInfo.AllowShieldUpgrade)
         {
             float shieldUpgradePC = 1f + ((level - 1) * shipUpgradeInfo.ShieldUpgradePC);
-            float upShieldStrength = (totalShieldStrength * shieldUpgradePC) / 500.0f;
+            float upShieldStrength = (totalShieldStrength * shieldUpgradePC) / FleetLoadoutUI.MAX_SHIELDS;
             shieldStatUpgradeBar.value = upShieldStrength;
         }
         else
@@ -171,11 +171,11 @@ public class SelectedShipInfoWidget : MonoBehaviour {
 
         // hull
         Health health = prefab.GetComponent<Health>();
-        hullStatBar.value = Mathf.Clamp01(health.MaxHealth / 550.0f);
+        hullStatBar.value = Mathf.Clamp01(health.MaxHealth / FleetLoadoutUI.MAX_HULL);
         if (shipUpgradeInfo.AllowHullStrengthUpgrade)
         {
             float hullUpgradePC = 1f + ((level - 1) * shipUpgradeInfo.HullStrengthUpgradePerLevelPC);
-            float upHullStrength = (health.MaxHealth * hullUpgradePC) / 550.0f;
+            float upHullStrength = (health.MaxHealth * hullUpgradePC) / FleetLoadoutUI.MAX_HULL;
             hullStatUpgradeBar.value = upHullStrength;
         }else{
             hullStatUpgradeBar.value = 0.0f;
@@ -205,11 +205,11 @@ public class SelectedShipInfoWidget : MonoBehaviour {
                     break;
             }
         }
-        weaponStatBar.value = (weaponStatValue / 20f);
+        weaponStatBar.value = (weaponStatValue / FleetLoadoutUI.MAX_WEAPONS);
         if (shipUpgradeInfo.AllowWeaponPowerUpgrade)
         {
             float weaponUpgradePC = 1f + ((level - 1) * shipUpgradeInfo.WeaponPowerUpgradePerLevelPC);
-            float upWeaponStatValue = (weaponStatValue * weaponUpgradePC) / 20f;
+            float upWeaponStatValue = (weaponStatValue * weaponUpgradePC) / FleetLoadoutUI.MAX_WEAPONS;
             weaponUpgradeBar.value = upWeaponStatValue;
         }
         else
