@@ -198,17 +198,17 @@ public class OrbitCamera : CameraBase
 
             Vector3 euAngles = Vector3.zero;
 
-            if ((scrollDir & (int)ScrollDirection.Left) == (int)ScrollDirection.Left)
+            if ((scrollDir & ScrollDirection.Left) == ScrollDirection.Left)
             {
                 targetPos +=(transform.rotation * Vector3.left) * scrollSpeed;
             }
 
-            if ((scrollDir & (int)ScrollDirection.Right) == (int)ScrollDirection.Right)
+            if ((scrollDir & ScrollDirection.Right) == ScrollDirection.Right)
             {
                 targetPos += (transform.rotation * Vector3.right) * scrollSpeed;
             }
 
-            if ((scrollDir & (int)ScrollDirection.Up) == (int)ScrollDirection.Up)
+            if ((scrollDir & ScrollDirection.Up) == ScrollDirection.Up)
             {
                 euAngles = transform.rotation.eulerAngles;
                 euAngles.x = 0;
@@ -217,7 +217,7 @@ public class OrbitCamera : CameraBase
             }
 
 
-            if ((scrollDir & (int)ScrollDirection.Down) == (int)ScrollDirection.Down)
+            if ((scrollDir & ScrollDirection.Down) == ScrollDirection.Down)
             {
                 euAngles = transform.rotation.eulerAngles;
                 euAngles.x = 0;

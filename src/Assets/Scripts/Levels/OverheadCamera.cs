@@ -62,22 +62,22 @@ public class OverheadCamera : CameraBase
 
             int scrollDirection = CameraManager.GetScrollDirection();
 
-            if ((scrollDirection & (int)ScrollDirection.Left) == (int)ScrollDirection.Left)
+            if ((scrollDirection & ScrollDirection.Left) == ScrollDirection.Left)
             {
                 scrollDir += Vector3.left * scrollSpeed;
             }
 
-            if ((scrollDirection & (int)ScrollDirection.Right) == (int)ScrollDirection.Right)
+            if ((scrollDirection & ScrollDirection.Right) == ScrollDirection.Right)
             {
                 scrollDir += Vector3.right * scrollSpeed;
             }
 
-            if ((scrollDirection & (int)ScrollDirection.Up) == (int)ScrollDirection.Up)
+            if ((scrollDirection & ScrollDirection.Up) == ScrollDirection.Up)
             {
                 scrollDir += Vector3.forward * scrollSpeed;
             }
 
-            if ((scrollDirection & (int)ScrollDirection.Down) == (int)ScrollDirection.Down)
+            if ((scrollDirection & ScrollDirection.Down) == ScrollDirection.Down)
             {
                 scrollDir += Vector3.back * scrollSpeed;
             }
