@@ -266,9 +266,9 @@ public class ShipInfo : EventReceiverBehaviour, IBattleCommandExecutor {
 			{
 				if(IsNPC)
 				{
-					Max = (float) SkillsAgent.Instance.ApplyEscortMovementSpeedModifier(Max);
+					Max = SkillsAgent.Instance.ApplyEscortMovementSpeedModifier(Max);
 				} else {
-					Max = (float) SkillsAgent.Instance.ApplyFleetMovementSpeedModifier(Max);
+					Max = SkillsAgent.Instance.ApplyFleetMovementSpeedModifier(Max);
 					if(shipUpgrades != null && shipUpgrades.AllowVelocityUpgrade) {
 						float bonus = 1f + ((this.DevelopmentLevel-1) * shipUpgrades.VelocityUpgradePerLevelPC);
 						Max *= bonus;
@@ -346,7 +346,7 @@ public class ShipInfo : EventReceiverBehaviour, IBattleCommandExecutor {
 					}
 				} else {
 					if(weaponTargetOverlay == null){
-						GameObject rootOverlay = GameObject.Instantiate(WeaponTargetOverlayPrefab) as GameObject;
+						GameObject rootOverlay = GameObject.Instantiate(WeaponTargetOverlayPrefab);
 						weaponTargetOverlay = rootOverlay.GetComponent<AnimatedOverlay>();
 					}
 					weaponTargetOverlay.target = value.transform;			
@@ -810,7 +810,7 @@ public class ShipInfo : EventReceiverBehaviour, IBattleCommandExecutor {
 
 			if(IsFlagShip) {
 				SkillsAgent.Instance.ApplyFlagshipShieldSkillModifier(this.shields);
-				this.MaxTurnRate = (float) SkillsAgent.Instance.ApplyFlagshipTurnRateModifier(this.MaxTurnRate);
+				this.MaxTurnRate = SkillsAgent.Instance.ApplyFlagshipTurnRateModifier(this.MaxTurnRate);
 				this.MaxPitch = SkillsAgent.Instance.ApplyFlagshipPitchModifier(this.MaxPitch);
 			} else if (shipUpgrades != null) {
 				if(shipUpgrades.AllowTurnRateUpgrade) {

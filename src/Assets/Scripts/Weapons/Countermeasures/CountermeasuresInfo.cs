@@ -58,7 +58,7 @@ public class CountermeasuresInfo : MonoBehaviour
 	private void Awake()
     {
         if (health == null)
-            health = this.gameObject.AddComponent<Health>() as Health;
+            health = this.gameObject.AddComponent<Health>();
         health.CurrentHealth = health.MaxHealth = damagePoints;
         ship = this.GetComponentInParent<ShipInfo>();
 	}

@@ -11,7 +11,7 @@ public class Asteroid : Obstacle
 
 	private void Start()
 	{
-		GameObject model = (GameObject)GameObject.Instantiate(models[UnityEngine.Random.Range(0, models.Length)]);
+		GameObject model = GameObject.Instantiate(models[UnityEngine.Random.Range(0, models.Length)]);
 		model.transform.parent = this.gameObject.transform;
 		model.transform.localScale = new Vector3(size,size,size);
 		model.transform.localPosition = Vector2.zero;

@@ -66,7 +66,7 @@ public class NautilidMine : Obstacle
 			return;
 		}
 
-		ShipInfo[] ships = BattleManager.Instance.GetAllNonAllyShips((int)Faction.Nautilid);
+		ShipInfo[] ships = BattleManager.Instance.GetAllNonAllyShips(Faction.Nautilid);
 
 		ShipInfo closestShip = ships.OrderBy(x => Vector3.Distance(x.transform.position, transform.position)).FirstOrDefault();
 

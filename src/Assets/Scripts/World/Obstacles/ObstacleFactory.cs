@@ -13,15 +13,15 @@ public class ObstacleFactory : MonoBehaviour
 		switch(obstacleType)
 		{
 			case ObstacleType.SmallAsteroid:
-				obj = (GameObject)GameObject.Instantiate(smallAsteroidPrefab);
+				obj = GameObject.Instantiate(smallAsteroidPrefab);
 				break;
 
 			case ObstacleType.LargeAsteroid:
-				obj = (GameObject)GameObject.Instantiate(largeAsteroidPrefab);
+				obj = GameObject.Instantiate(largeAsteroidPrefab);
 				break;
 
 			case ObstacleType.NautilidMine:
-				obj = (GameObject)GameObject.Instantiate(nautilidMinePrefab);
+				obj = GameObject.Instantiate(nautilidMinePrefab);
 				break;
 		}
 
