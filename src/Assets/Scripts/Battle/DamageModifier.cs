@@ -44,8 +44,6 @@ public class DamageModifier : Armour
             factor = SkillsAgent.Instance.ApplyFlagshipCriticalModifier(factor);
         }
 
-        float finalDamage = damage * factor;
-
-        return finalDamage;
+        return damage * factor;
     }
 }

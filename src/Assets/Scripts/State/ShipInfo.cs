@@ -150,8 +150,7 @@ public class ShipInfo : EventReceiverBehaviour, IBattleCommandExecutor {
 	public float TurnRate {
 		get{ 
 			if(UseEnergyDistribution) {
-				float factor = Mathf.Clamp(MaxTurnRate/2f + (MaxTurnRate * (PendingPropulsionPower + PropulationBonus))/2f, 0f, 2.3866668f);
-				return factor;
+				return Mathf.Clamp(MaxTurnRate/2f + (MaxTurnRate * (PendingPropulsionPower + PropulationBonus))/2f, 0f, 2.3866668f);
 			} else {
 				return MaxTurnRate;
 			}
