@@ -110,7 +110,7 @@ public class AIShipMovementAgent : MovementAgent, IBattleCommandExecutor
 		}
 		else if ( bob )
 		{
-			if ( ticks == 75 - 1 )
+			if ( ticks == BattleSimulation.SimulationTicksPerTurn - 1 )
 			{
 				bob = false;
 				transform.position = initialPos;
@@ -119,7 +119,7 @@ public class AIShipMovementAgent : MovementAgent, IBattleCommandExecutor
 			{
 				targetRotation 	= transform.rotation;
 				startPos		= targetPos;
-				float y = initialPos.y + Mathf.Sin ( 720 * ( ( ticks += 1 )/75 - 1 ) * Mathf.Deg2Rad);
+				float y = initialPos.y + Mathf.Sin ( 720 * ( ( ticks += 1 )/BattleSimulation.SimulationTicksPerTurn - 1 ) * Mathf.Deg2Rad);
 				targetPos.y = y;
 				t = 0;
 			}

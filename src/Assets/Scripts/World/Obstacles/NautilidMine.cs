@@ -193,7 +193,7 @@ public class NautilidMine : Obstacle
 
 
 
-		int ticksToLive = Mathf.RoundToInt((explosion.deathExplosion.duration + 1) * 10);
+		int ticksToLive = Mathf.RoundToInt((explosion.deathExplosion.duration + 1) * BattleSimulation.SimulationTicksPerSecond);
 		Debug.Log("disable mine in ticks = " + ticksToLive);
 
 		lifetime.Disable(ticksToLive);
