@@ -60,7 +60,7 @@ public class Explosions : EventReceiverBehaviour {
         {
             // 75 ms per tick (approx.) - but ticks could be noticeably different, so we use Rounds rather than Ticks or Turn Time, to ensure
             // this synchronises exactly
-            int duration = (BattleManager.Instance.Rounds - deathRound) * 75;
+            int duration = (BattleManager.Instance.Rounds - deathRound) * BattleSimulation.SimulationTicksPerTurn;
 
             for (int i = 0; i < postDeathParticles.Count; i++)
             {

@@ -10,7 +10,7 @@ public class MovementArcUtils
     {
         Vector3 pos = ship.transform.position;
         float dist = Vector2.Distance(new Vector2(target.x, target.z), new Vector2(pos.x, pos.z));
-        if (dist < ship.MinVelocity * 75f || dist > ship.MaxVelocity * 75f)
+        if (dist < ship.MinVelocity * BattleSimulation.SimulationTicksPerTurn || dist > ship.MaxVelocity * BattleSimulation.SimulationTicksPerTurn)
         {
             return false;
         }
@@ -27,7 +27,7 @@ public class MovementArcUtils
         {
             dAngle -= 360f;
         }
-        if (Mathf.Abs(Mathf.Round(dAngle)) > ship.TurnRate * 75f)
+        if (Mathf.Abs(Mathf.Round(dAngle)) > ship.TurnRate * BattleSimulation.SimulationTicksPerTurn)
         {
             return false;
         }
@@ -42,7 +42,7 @@ public class MovementArcUtils
         float dist = Vector2.Distance(new Vector2(point.x, point.z), new Vector2(pos.x, pos.z));
 
         // clip to move range
-        dist = Mathf.Clamp(dist, ship.MinVelocity * 75f, ship.MaxVelocity * 75f);
+        dist = Mathf.Clamp(dist, ship.MinVelocity * BattleSimulation.SimulationTicksPerTurn, ship.MaxVelocity * BattleSimulation.SimulationTicksPerTurn);
         Vector2 desired = new Vector2(point.x, point.z) - new Vector2(pos.x, pos.z);
         desired.Normalize();
         desired *= dist;
@@ -64,18 +64,18 @@ public class MovementArcUtils
         {
             dAngle -= 360f;
         }
-        if (Mathf.Round(dAngle) > ship.TurnRate * 75f)
+        if (Mathf.Round(dAngle) > ship.TurnRate * BattleSimulation.SimulationTicksPerTurn)
         {
             Vector3 temp = Vector3.forward * dist;
-            float ang = ship.TurnRate * 75f;
+            float ang = ship.TurnRate * BattleSimulation.SimulationTicksPerTurn;
             temp = temp.RotateY((ship.transform.eulerAngles.y + ang) * Mathf.Deg2Rad);
             newPos = pos + temp;
             newPos.y = point.y;
         }
-        else if (Mathf.Round(dAngle) < -ship.TurnRate * 75f)
+        else if (Mathf.Round(dAngle) < -ship.TurnRate * BattleSimulation.SimulationTicksPerTurn)
         {
             Vector3 temp = Vector3.forward * dist;
-            float ang = -(ship.TurnRate * 75f);
+            float ang = -(ship.TurnRate * BattleSimulation.SimulationTicksPerTurn);
             temp = temp.RotateY((ship.transform.eulerAngles.y + ang) * Mathf.Deg2Rad);
             newPos = pos + temp;
             newPos.y = point.y;
@@ -112,7 +112,7 @@ public class MovementArcUtils
         points.Clear();
 
         // reposition to arc center
-        float maxMovement = ship.MaxVelocity * 75f;
+        float maxMovement = ship.MaxVelocity * BattleSimulation.SimulationTicksPerTurn;
         float y = ship.transform.position.y;
         Vector3 bl = Grid.Snap(new Vector3(ship.transform.position.x - maxMovement, y, ship.transform.position.z - maxMovement));
         Vector3 tr = Grid.Snap(new Vector3(ship.transform.position.x + maxMovement, y, ship.transform.position.z + maxMovement));
@@ -137,19 +137,19 @@ public class MovementArcUtils
         normal.Normalize();
         Vector3 movDir = Vector3.zero;
         Vector3 p1 = ship.transform.position;
-        movDir = Quaternion.Euler(0f, -ship.TurnRate * 75f, 0f) * (normal);
-        p1 += movDir * ship.MinVelocity * 75f;
+        movDir = Quaternion.Euler(0f, -ship.TurnRate * BattleSimulation.SimulationTicksPerTurn, 0f) * (normal);
+        p1 += movDir * ship.MinVelocity * BattleSimulation.SimulationTicksPerTurn;
         Vector3 p2 = ship.transform.position;
-        p2 += movDir * ship.MaxVelocity * 75f;
+        p2 += movDir * ship.MaxVelocity * BattleSimulation.SimulationTicksPerTurn;
         p1.y = p2.y = y;
         CameraEx.DrawLine(Camera.main, mat, p1, p2);
 
         // right line 2
         p1 = ship.transform.position;
-        movDir = Quaternion.Euler(0f, ship.TurnRate * 75f, 0f) * (normal);
-        p1 += movDir * ship.MinVelocity * 75f;
+        movDir = Quaternion.Euler(0f, ship.TurnRate * BattleSimulation.SimulationTicksPerTurn, 0f) * (normal);
+        p1 += movDir * ship.MinVelocity * BattleSimulation.SimulationTicksPerTurn;
         p2 = ship.transform.position;
-        p2 += movDir * ship.MaxVelocity * 75f;
+        p2 += movDir * ship.MaxVelocity * BattleSimulation.SimulationTicksPerTurn;
         p1.y = p2.y = y;
         CameraEx.DrawLine(Camera.main, mat, p1, p2);
 
@@ -158,9 +158,9 @@ public class MovementArcUtils
         float startAngle = ship.transform.eulerAngles.y;
         Vector3 pos = ship.transform.position;
         pos.y = y;
-        CameraEx.DrawArc(Camera.main, mat, pos, Vector3.up, ship.MinVelocity * 75f, startAngle - ship.TurnRate * 75f, startAngle + ship.TurnRate * 75f, segs1);
+        CameraEx.DrawArc(Camera.main, mat, pos, Vector3.up, ship.MinVelocity * BattleSimulation.SimulationTicksPerTurn, startAngle - ship.TurnRate * BattleSimulation.SimulationTicksPerTurn, startAngle + ship.TurnRate * BattleSimulation.SimulationTicksPerTurn, segs1);
 
         // max arc
-        CameraEx.DrawArc(Camera.main, mat, pos, Vector3.up, ship.MaxVelocity * 75f, startAngle - ship.TurnRate * 75f, startAngle + ship.TurnRate * 75f, segs1);
+        CameraEx.DrawArc(Camera.main, mat, pos, Vector3.up, ship.MaxVelocity * BattleSimulation.SimulationTicksPerTurn, startAngle - ship.TurnRate * BattleSimulation.SimulationTicksPerTurn, startAngle + ship.TurnRate * BattleSimulation.SimulationTicksPerTurn, segs1);
     }
 }

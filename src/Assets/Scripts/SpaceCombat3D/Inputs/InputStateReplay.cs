@@ -40,7 +40,7 @@ public class InputStateReplay : InputState, IReplayControls
         inputManager.DrawCameraOptionButtons();
         GUIEx.EndScaling();
 
-        var tickFraction = 1-ReplayAgent.Instance.Ticks /75.0f;
+        var tickFraction = 1-ReplayAgent.Instance.Ticks /(float)BattleSimulation.SimulationTicksPerTurn;
 
         var r = new Rect(Screen.width/2-100, Screen.height-60,200,10);
         GUIEx.DrawColoredBar(r.x,r.y,r.width,r.height, Mathf.Clamp01(tickFraction), fullColor , emptyColor);
