@@ -122,7 +122,7 @@ public class MistController : EventReceiverBehaviour, IBattleCommandExecutor
 
                 // if enough time has elapsed...
                 m.Age++;
-                if (m.Age >= MistProjectileLifetimeInSeconds * 10f)
+                if (m.Age >= MistProjectileLifetimeInSeconds * BattleSimulation.SimulationTicksPerSecond)
                 {
                     Destroy(m.Projectile.gameObject);
                     m.Projectile = null;

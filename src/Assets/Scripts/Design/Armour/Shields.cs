@@ -250,7 +250,7 @@ public class Shields : Armour
         if (!simulating)
             return;
 
-		debuff = MistController.Instance.MistIntersections(this) * 25;
+		debuff = MistController.Instance.MistIntersections(this) * MistController.MistShieldDebuff;
 
         if (Ship.Faction == (int)Faction.Player && Ship.IsFlagShip)
         {
