@@ -68,7 +68,7 @@ public class Shields : Armour
         get
         {
             var shieldRechargeRate = regenerateAmount * (Ship.PendingDefencePower + Ship.DefenceBonus);
-            if (Ship.IsFlagShip && Ship.Faction == (int)Faction.Player)
+            if (Ship.IsFlagShip && Ship.Faction == Faction.Player)
             {
                 shieldRechargeRate = SkillsAgent.Instance.ApplyShieldRepairModifier(shieldRechargeRate);
             }
@@ -252,7 +252,7 @@ public class Shields : Armour
 
 		debuff = MistController.Instance.MistIntersections(this) * MistController.MistShieldDebuff;
 
-        if (Ship.Faction == (int)Faction.Player && Ship.IsFlagShip)
+        if (Ship.Faction == Faction.Player && Ship.IsFlagShip)
         {
             debuff = SkillsAgent.Instance.ApplyFlagshipSprayAndMistDebuffModifier(debuff);
         }
