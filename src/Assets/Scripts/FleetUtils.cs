@@ -67,8 +67,7 @@ public class FleetUtils {
         {
             campaign.NextShipNumber[shipIndex] = 1;
         }
-        int currShipNumber = campaign.NextShipNumber[shipIndex];
-        return currShipNumber;
+        return campaign.NextShipNumber[shipIndex];
     }
 
 

@@ -310,8 +310,7 @@ public class SelectedShipPanel : EventReceiverBehaviour
         else
         {
             droneIcon.enabled = true;
-            var droneTexture = ship.DroneLaunchQueued ? dronesTexture : noDronesTexture;
-            droneIcon.mainTexture = droneTexture;
+            droneIcon.mainTexture = ship.DroneLaunchQueued ? dronesTexture : noDronesTexture;
 
             if (ship.ActiveSquadrons != null && ship.ActiveSquadrons.Count > 0)
             {

@@ -169,8 +169,7 @@ public class MistController : EventReceiverBehaviour, IBattleCommandExecutor
             return 0;
         }
 
-        int mistColliding = mist.Count(x => x.Collisions != null && x.Collisions.Length > 0 && x.Collisions.Contains(shield));
-        return mistColliding;
+        return mist.Count(x => x.Collisions != null && x.Collisions.Length > 0 && x.Collisions.Contains(shield));
     }
 
     private void OnDrawGizmos()

@@ -97,7 +97,6 @@ public class Cursor3D : MonoBehaviour
             Vector3 cursorLoc = cursorRay.GetPoint(rayDistance);
             cursorLoc = Grid.Snap(cursorLoc);
 
-            Vector3 originalPosition = transform.position;
             transform.position = cursorLoc;
         }
     }

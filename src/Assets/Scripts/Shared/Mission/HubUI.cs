@@ -758,9 +758,8 @@ public class HubUI : MonoBehaviour, IMainMenuOptionValidateInvokeCallback {
     }
 
     private void LookAtHub(Vector3 hubPosition, Vector3 hubOrientation) {
-        Vector3 prevPos = hubPosition;
         Quaternion q = Quaternion.Euler(hubOrientation);
-        Camera.main.transform.position = prevPos;
+        Camera.main.transform.position = hubPosition;
         Camera.main.transform.rotation = q;
         Manager<GlobalData>.Instance.State.CurrentHubScope = HubScope.MissionSelect;
     }

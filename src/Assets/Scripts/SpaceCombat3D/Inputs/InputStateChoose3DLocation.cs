@@ -90,8 +90,7 @@ public class InputStateChoose3DLocation : InputState, I3DLocationSelectedCallbac
             Cursor.UpdatePosition();
             if (Cursor.transform.position != last3DCursorLocation)
             {
-                bool valid =  Callback.LocationChanged(Cursor.transform.position);
-                Cursor.Valid = valid;
+                Cursor.Valid = Callback.LocationChanged(Cursor.transform.position);
                 last3DCursorLocation = Cursor.transform.position;
             }
         }
