@@ -40,9 +40,9 @@ public class InputStateChooseAction : InputState {
     public override void ProcessCommand(InputCommandData command) {
         // Active Ship Commands
         if (activeShipCommands != null) {
-            foreach (var command2  in activeShipCommands) {
-                if (command2.Shortcut != KeyCode.None && Input.GetKeyUp(command2.Shortcut)) {
-                    if (command2.DoCommand()) {
+            foreach (var shipCommand  in activeShipCommands) {
+                if (shipCommand.Shortcut != KeyCode.None && Input.GetKeyUp(shipCommand.Shortcut)) {
+                    if (shipCommand.DoCommand()) {
                         break;
                     }
                 }
