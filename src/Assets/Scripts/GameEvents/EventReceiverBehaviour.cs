@@ -25,7 +25,7 @@ public class EventReceiverBehaviour : MonoBehaviour {
 	{
 	}
 
-	public virtual void OnShipDestroyed(ShipDestroyedEventArgs ship)
+	public virtual void OnShipDestroyed(ShipDestroyedEventArgs args)
 	{
 	}
 
