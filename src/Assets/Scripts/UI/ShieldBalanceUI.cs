@@ -21,10 +21,10 @@ public class ShieldBalanceUI : MonoBehaviour
     {
         generalStrings = RepositoryManager<TextRepository>.Instance.GetRepository("generalStrings");
 
-        width = new float[6];
-        shield = new float[6];
-        maxShield = new float[6];
-        allowAdjust = new bool[6];
+        width = new float[Shields.SHIELD_SECTIONS];
+        shield = new float[Shields.SHIELD_SECTIONS];
+        maxShield = new float[Shields.SHIELD_SECTIONS];
+        allowAdjust = new bool[Shields.SHIELD_SECTIONS];
     }
 
     public InputStateShieldRedistribution InputStateController { get; set; }
@@ -38,7 +38,7 @@ public class ShieldBalanceUI : MonoBehaviour
             {
                 ship = BattleManager.Instance.ActiveShip;
                 var shields = BattleManager.Instance.ActiveShip.Shields;
-                for (int i = 0; i < 6; i++)
+                for (int i = 0; i < Shields.SHIELD_SECTIONS; i++)
                 {
                     shield[i] = shields.AllShieldLevels[InputManager.ShieldSegmentDrawOrder[i]];
                     maxShield[i] = shields.AllMaxShieldLevels[InputManager.ShieldSegmentDrawOrder[i]];
@@ -46,7 +46,7 @@ public class ShieldBalanceUI : MonoBehaviour
 
                 var maxShieldAll = maxShield.Max();
 
-                for (int i = 0; i < 6; i++)
+                for (int i = 0; i < Shields.SHIELD_SECTIONS; i++)
                 {
                     width[i] = maxShield[i] / maxShieldAll;
                     allowAdjust[i] = true;
@@ -103,7 +103,7 @@ public class ShieldBalanceUI : MonoBehaviour
 
         int y = 80;
 
-        for (int i = 0; i < 6; i++)
+        for (int i = 0; i < Shields.SHIELD_SECTIONS; i++)
         {
             GUI.Label(new Rect(10, y, 100, 30), generalStrings.GetString(26 + InputManager.ShieldSegmentDrawOrder[i] ));
 
@@ -119,7 +119,7 @@ public class ShieldBalanceUI : MonoBehaviour
                 while (!Mathf.Approximately(amount, 0))
                 {
                     var a = amount / maxAdjust;
-                    for (int j = 0; j < 6; j++)
+                    for (int j = 0; j < Shields.SHIELD_SECTIONS; j++)
                     {
                         if (j != i && allowAdjust[j])
                         {
@@ -168,9 +168,9 @@ public class ShieldBalanceUI : MonoBehaviour
     public void Apply()
     {
         int[] converter = new int[6] { 4, 5, 0, 1, 2, 3 };
-        float[] s = new float[6];
+        float[] s = new float[Shields.SHIELD_SECTIONS];
 
-        for (int i = 0; i < 6; i++)
+        for (int i = 0; i < Shields.SHIELD_SECTIONS; i++)
         {
             s[i] = shield[converter[i]];
         }
