@@ -122,7 +122,7 @@ public class MistController : EventReceiverBehaviour, IBattleCommandExecutor
 
                 // if enough time has elapsed...
                 m.Age++;
-                if (m.Age >= MistProjectileLifetimeInSeconds * 10f)
+                if (m.Age >= MistProjectileLifetimeInSeconds * BattleSimulation.SimulationTicksPerSecond)
                 {
                     Destroy(m.Projectile.gameObject);
                     m.Projectile = null;
@@ -169,8 +169,7 @@ public class MistController : EventReceiverBehaviour, IBattleCommandExecutor
             return 0;
         }
 
-        int mistColliding = mist.Count(x => x.Collisions != null && x.Collisions.Length > 0 && x.Collisions.Contains(shield));
-        return mistColliding;
+        return mist.Count(x => x.Collisions != null && x.Collisions.Length > 0 && x.Collisions.Contains(shield));
     }
 
     private void OnDrawGizmos()
