@@ -49,7 +49,7 @@ public class ParticleSystemConverter : fsDirectConverter<ParticleSystem>
 		ParticleSystem.Particle[] p = new ParticleSystem.Particle[savedParticles.Count];
 		for (int a = 0; a < savedParticles.Count; a++)
 		{
-			p[a].color = (Color32)savedParticles[a].color;
+			p[a].color = savedParticles[a].color;
 			p[a].position = savedParticles[a].pos;
 			p[a].lifetime = savedParticles[a].lifetime;
 			p[a].startLifetime = savedParticles[a].startLifetime;
