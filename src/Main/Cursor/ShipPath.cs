@@ -150,7 +150,7 @@ public class ShipPath
     {
         float initialVelocity = Mathf.Min(ship.Velocity, ship.MaxVelocity * 0.95f);
 
-        Vector3 destination = ship.transform.position + ship.transform.forward * (75 * initialVelocity);
+        Vector3 destination = ship.transform.position + ship.transform.forward * (BattleSimulation.SimulationTicksPerTurn * initialVelocity);
         destination.y = ship.DestinationHeight;
         FindPath(ship, destination, initialVelocity);
     }
@@ -172,7 +172,7 @@ public class ShipPath
         {
             ship.DestinationHeight = targetDestination.y;
 
-            int steps = Mathf.Min(75, points.Count);
+            int steps = Mathf.Min(BattleSimulation.SimulationTicksPerTurn, points.Count);
             ship.DeltaHeight = (targetDestination.y - ship.transform.position.y) / steps;
             SetYMovement(ref points, ship.DestinationHeight, ship.DeltaHeight, steps);
 
@@ -202,7 +202,7 @@ public class ShipPath
         // passes will be 75 - the number of iterations in the main loop.
         Quaternion desiredOrientation = Quaternion.LookRotation(targetDestination - ship.transform.position);
         float angularDist = Mathf.Abs(Mathf.DeltaAngle(ship.transform.eulerAngles.y, desiredOrientation.eulerAngles.y));
-        float numTurnInc = Mathf.Abs(angularDist / (ship.MaxTurnRate * 75));
+        float numTurnInc = Mathf.Abs(angularDist / (ship.MaxTurnRate * BattleSimulation.SimulationTicksPerTurn));
         float turnRateInc = ship.MaxTurnRate * 2.0f * numTurnInc;
 
         Vector3 testForward = Vector3.RotateTowards(forward, (flattenedTarget - destination).normalized, turnRateInc * Mathf.Deg2Rad, 1.0f);
@@ -223,7 +223,7 @@ public class ShipPath
                 }
             }
 
-            int numPasses = 75 - iteration;
+            int numPasses = BattleSimulation.SimulationTicksPerTurn - iteration;
             numPasses = Mathf.Max(numPasses, 1);
 
             longestDistance = Vector2.Distance(new Vector2(position.x, position.z), new Vector2(targetDestination.x, targetDestination.z));
@@ -243,7 +243,7 @@ public class ShipPath
                 isFinished = true;
 
             iteration++;
-            if (iteration == 75)
+            if (iteration == BattleSimulation.SimulationTicksPerTurn)
                 isFinished = true;
         }
 

@@ -33,7 +33,7 @@ public class TimeRemainingUI : EventReceiverBehaviour
     {
         if (!show) return;
 
-        float timeRemaining = 1.0f - ((float)BattleSimulation.Instance.Ticks / 75.0f);
+        float timeRemaining = 1.0f - ((float)BattleSimulation.Instance.Ticks / BattleSimulation.SimulationTicksPerTurn);
         Rect r = new Rect(Screen.width / 2 - 100, Screen.height - 60, 200, 10);
         GUIEx.DrawColoredBar(r.x, r.y, r.width, r.height, timeRemaining, fullColor, emptyColor);
     }

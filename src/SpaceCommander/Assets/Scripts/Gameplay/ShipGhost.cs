@@ -98,7 +98,7 @@ public class ShipGhost : EventReceiverBehaviour
 		for (int i = 0; i < pointList.Count - 1; i++)
 		{
 			CameraEx.DrawLine(Camera.main, mt, pointList[i], pointList[i + 1]);
-			if (i > 0 && (i + 1) % 75 == 0)
+			if (i > 0 && (i + 1) % BattleSimulation.SimulationTicksPerTurn == 0)
 			{
 				var d = (pointList[i + 1] - pointList[i]) * q;
 
