@@ -129,13 +129,13 @@ public class CrewSkillsUI : MonoBehaviour
 			
 			activeCrew = globalData.ActiveCampaign.ActiveCrew;
 			
-			if (activeCrew.Length != 4)
+			if (activeCrew.Length != CampaignData.CREW_SLOTS)
 			{
-				System.Array.Resize(ref activeCrew, 4);
+				System.Array.Resize(ref activeCrew, CampaignData.CREW_SLOTS);
 				globalData.ActiveCampaign.ActiveCrew = activeCrew;
 			}
 			
-			for (int i=crewSeats; i<4; i++)
+			for (int i=crewSeats; i<CampaignData.CREW_SLOTS; i++)
 			{
 				activeCrew[i] = string.Empty;
 			}
@@ -272,7 +272,7 @@ public class CrewSkillsUI : MonoBehaviour
 			
 			for (int i=0; i<character.DevelopmentLevel; i++)
 			{
-				if (i < 4)
+				if (i < CharacterInstance.MAX_LEVEL)
 				{
 					if (character.TraitBiasActive[i] == TraitBias.Defensive)
 					{
