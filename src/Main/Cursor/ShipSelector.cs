@@ -311,7 +311,7 @@ public class ShipSelector : EventReceiverBehaviour
         float healthPC = 0;
         if (ship.Shields != null)
         {
-            for (int i = 0; i < 6; i++)
+            for (int i = 0; i < Shields.SHIELD_SECTIONS; i++)
             {
                 int shieldId = drawOrder[i];
                 healthPC = ship.Shields.GetShieldLevelPC(shieldId);

@@ -60,7 +60,7 @@ public class BattlefieldTooltip : MonoBehaviour
 			y += 20f;
 
 			if (showShields) {
-	            for(int i = 0; i < 6; i++)
+	            for(int i = 0; i < Shields.SHIELD_SECTIONS; i++)
 	            {
 	                int side = drawOrder[i];
 					

@@ -892,7 +892,7 @@ public class InputManager : EventReceiverBehaviour
             SetState(InputContext.AdjustShieldDistribution);
         }
         
-        for (int i = 0; i < 6; ++i)
+        for (int i = 0; i < Shields.SHIELD_SECTIONS; ++i)
         {
             int segment = ShieldSegmentDrawOrder[i];
             GUI.color = Color.white;
