@@ -37,7 +37,7 @@ public class DifficultyAgent : MonoBehaviour
     public float AdjustWeaponDamage(ShipInfo firer, float damage)
     {
         if (globalData.State.GameType == GameType.Campaign)
-            if (firer.Faction == 0)
+            if (firer.Faction == Faction.Player)
                 damage *= profile.weaponsDamageFactor;
 
         return damage;
@@ -46,7 +46,7 @@ public class DifficultyAgent : MonoBehaviour
     public float AdjustMissileDamage(ShipInfo launcher, ShipInfo victim, float damage)
     {   
         if (globalData.State.GameType == GameType.Campaign)
-            if (launcher != null && victim != null && launcher.Faction == 0 && victim.Faction != 0)
+            if (launcher != null && victim != null && launcher.Faction == Faction.Player && victim.Faction != Faction.Player)
             damage *= profile.missileDamageFactor;
 
         return damage;
@@ -55,7 +55,7 @@ public class DifficultyAgent : MonoBehaviour
     public float AdjustPrecision(ShipInfo firer, float precision)
     {
         if (globalData.State.GameType == GameType.Campaign)
-            if (firer.Faction != 0)
+            if (firer.Faction != Faction.Player)
                 return precision * profile.enemyPrecisionFactor;
 
         return precision;
