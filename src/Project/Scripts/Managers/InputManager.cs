@@ -511,7 +511,7 @@ public class InputManager : EventReceiverBehaviour
         // to prevent nasty crashes
         bool inFireMode = context == InputContext.SetFireMode;
         // no fire order buttons when there are no enemies found
-        bool canFire = battleManager.ShipCountForNonAllyTeams(0) > 0;
+        bool canFire = battleManager.ShipCountForNonAllyTeams(Faction.Player) > 0;
         GUI.enabled = AllowInput && !inFireMode;
 
         // Active ship
@@ -616,7 +616,7 @@ public class InputManager : EventReceiverBehaviour
             GUI.enabled = true;
             if (Button(ghostsButton, null))
             {
-                battleManager.ToggleGhosts(0);
+                battleManager.ToggleGhosts(Faction.Player);
             }
 
             if (ship != null && Button(weaponArcButton, null))
