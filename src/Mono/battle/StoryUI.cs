@@ -46,7 +46,7 @@ public class StoryUI : MonoBehaviour
 		
 		GUIEx.BeginScaling();
 		
-		GUI.DrawTexture(new Rect(0,0,1024,768), backgroundTexture);
+		GUI.DrawTexture(new Rect(0,0,GUIEx.DEFAULT_WIDTH,GUIEx.DEFAULT_HEIGHT), backgroundTexture);
 		_scanlineRenderer.LabelShadow(new Vector2(350,70), "FILE : NAUTILID_INVASION" );
 			
 			DisplayPage();

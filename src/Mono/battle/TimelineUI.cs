@@ -32,7 +32,7 @@ public class TimelineUI : MonoBehaviour
 		
 		GUIEx.BeginScaling();
 		
-		GUI.DrawTexture(new Rect(0,0,1024,768), backgroundTexture);
+		GUI.DrawTexture(new Rect(0,0,GUIEx.DEFAULT_WIDTH,GUIEx.DEFAULT_HEIGHT), backgroundTexture);
 		scanlineRenderer.LabelShadow(new Vector2(350,70), "FILE : TIMELINE (1980-present)" );
 	
 		
