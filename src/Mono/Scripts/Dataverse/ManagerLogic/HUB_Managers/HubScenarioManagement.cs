@@ -31,15 +31,12 @@ public class HubScenarioManagement
     /// <returns></returns>
     public List<HubScenarioInfo> MakeInitialScenarioList(HubInfo hub)
     {
-        List<HubScenarioInfo> avil = hub.scenarios.Where(x => hub.initialScenarios.Contains(x.scenarioId)).ToList();
-       
-        return avil;
+        return hub.scenarios.Where(x => hub.initialScenarios.Contains(x.scenarioId)).ToList();
     }
 
     public List<HubScenarioInfo> MakeMissionList(HubInfo hub, List<string> missionIds)
     {
-        var avil = hub.scenarios.Where(x => missionIds.Contains(x.scenarioId)).ToList();
-        return avil;
+        return hub.scenarios.Where(x => missionIds.Contains(x.scenarioId)).ToList();
     }
 
 
