@@ -102,7 +102,7 @@ public class Disruptor : EventReceiverBehaviour, IBattleCommandExecutor
             GameObject disruptEffectGO = (GameObject)Instantiate(disruptEffect, transform.position, Quaternion.identity);
             Lifetime lifetime = disruptEffectGO.GetComponent<Lifetime>();
             DisruptorEffect de = disruptEffectGO.GetComponent<DisruptorEffect>();
-            lifetime.Disable(Mathf.RoundToInt(10.0f * de.DisruptorEffectDuration) + 10);
+            lifetime.Disable(Mathf.RoundToInt(BattleSimulation.SimulationTicksPerSecond * de.DisruptorEffectDuration) + 10);
         }
     }
 }

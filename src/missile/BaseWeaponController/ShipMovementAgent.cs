@@ -30,7 +30,7 @@ public class ShipMovementAgent : MovementAgent, IBattleCommandExecutor
 		if (isMoving)
 		{
 			var pos = transform.position;
-			var time = Time.deltaTime * 10f;
+			var time = Time.deltaTime * BattleSimulation.SimulationTicksPerSecond;
 			t = Mathf.Clamp01(t + time);
 
 			// Move our position a step closer to the target.
